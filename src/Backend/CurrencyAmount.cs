@@ -1,0 +1,14 @@
+using System;
+
+namespace BAT.Backend
+{
+    /// <summary>
+    /// An amount of a given currency.
+    /// </summary>
+    [Serializable]
+    public class CurrencyAmount : ISData
+    {
+        public string currencyId;
+        public int amount;
+    }
+}

@@ -1,0 +1,14 @@
+namespace BAT
+{
+	/// <summary>
+	/// Pool of reusable effect animations; the controller keeps separate positive and negative
+	/// pools.
+	/// </summary>
+	public class BuffsAnimationPool : SimplePool<BuffsBattleAnimation>
+	{
+		// Methods
+		public BuffsAnimationPool()
+		{
+		}
+	}
+}

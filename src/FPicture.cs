@@ -1,0 +1,7 @@
+namespace BAT {
+
+	[System.Serializable]
+	public struct FPicture {
+		public FPictureData data;
+	}
+}

@@ -1,0 +1,8 @@
+namespace BAT {
+
+	public enum GameActionType {
+		MainAttack,
+		Spell,
+		Consumable
+	}
+}

@@ -1,0 +1,96 @@
+using System;
+using BAT.Backend;
+using TDK;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BAT
+{
+    /// <summary>
+    /// Shared yes/no popup; only the latest callback is kept, and it is cleared after either
+    /// answer.
+    /// </summary>
+    public class GuiConfirmPopup : Singleton<GuiConfirmPopup>
+    {
+        public GameObject ConfirmPopup;
+        public Button YesButton;
+        public Button NoButton;
+        public TextMeshProUGUI Title;
+        public TextMeshProUGUI Description;
+        public TextMeshProUGUI Price;
+        public Image CurrencyIcon;
+
+        private Action<bool> popupCallback;
+
+        public Sprite SoftCurrency;
+        public Sprite HardCurrency;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            YesButton.onClick.AddListener(OnYesButton);
+            NoButton.onClick.AddListener(OnNoButton);
+        }
+
+        public void Show(string title, string description, CurrencyAmount amount, Action<bool> callback)
+        {
+            Title.text = title;
+            Description.text = description;
+
+            // A null amount hides the price. Ids other than soft and hard still show the number
+            // but without an icon.
+            if (amount == null)
+            {
+                CurrencyIcon.enabled = false;
+                Price.enabled = false;
+            }
+            else if (amount.currencyId == "soft")
+            {
+                CurrencyIcon.sprite = SoftCurrency;
+                CurrencyIcon.enabled = true;
+                Price.enabled = true;
+                Price.text = amount.amount.ToString();
+            }
+            else if (amount.currencyId == "hard")
+            {
+                CurrencyIcon.sprite = HardCurrency;
+                CurrencyIcon.enabled = true;
+                Price.enabled = true;
+                Price.text = amount.amount.ToString();
+            }
+            else
+            {
+                CurrencyIcon.enabled = false;
+                Price.enabled = true;
+                Price.text = amount.amount.ToString();
+            }
+
+
+            popupCallback = callback;
+            ConfirmPopup.SetActive(true);
+        }
+
+        /// <summary>
+        /// The callback runs before Hide clears it, so it may call Show again and its new callback
+        /// is then dropped.
+        /// </summary>
+        private void OnYesButton()
+        {
+            popupCallback?.Invoke(true);
+            Hide();
+        }
+
+        private void OnNoButton()
+        {
+            popupCallback?.Invoke(false);
+            Hide();
+        }
+
+        private void Hide()
+        {
+            popupCallback = null;
+            ConfirmPopup.SetActive(false);
+        }
+    }
+}

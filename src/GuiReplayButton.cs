@@ -1,0 +1,22 @@
+namespace BAT
+{
+	using UnityEngine;
+	using UnityEngine.UI;
+
+	public class GuiReplayButton : AutocachedBehaviour<Button>
+	{
+		void Awake()
+		{
+			var SpinReturnButton = GetComponent<Button>();
+			SpinReturnButton.onClick.AddListener(OnClick);
+		}
+
+		/// <summary>
+		/// Reloads the mission scene to play again.
+		/// </summary>
+		void OnClick()
+		{
+			GameManager.Instance.LoadScene("missionScene");
+		}
+	}
+}

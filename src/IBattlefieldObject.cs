@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BAT {
+
+	public interface IBattlefieldObject {
+		BattlefieldCell Cell { get; set; }
+		Battlefield Field { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BAT {
+
+	public interface IDamageReceiver {
+		bool IsAlive { get; }
+	}
+}

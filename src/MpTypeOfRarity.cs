@@ -1,0 +1,9 @@
+namespace BAT {
+
+	public enum MpTypeOfRarity {
+		common,
+		uncommon,
+		rare,
+		legendary
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace BAT.Tutorial
+{	
+	public class TutorialAnimationListener : MonoBehaviour
+    {
+        public void CopyElements()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using UnityEngine.Events;
+using UnityEngine;
+namespace BAT.Tutorial {
+    public class TutorialCharacterSelection : TutorialScreen
+    {
+        public GameObject TutorialMark;
+        public GameObject Blocker;
+        public float ShowTutorialMarkDelay = 10;
+
+        int _ind;
+        bool _selectedChanged;
+
+        protected override void OnShow()
+        {
+            base.OnShow();
+            Singleton<GuiCharacterSelectionScreen>.Instance.SelectedChanged += OnSelectedChanged;
+            Singleton<GuiCharacterSelectionScreen>.Instance.BackButton.gameObject.SetActive(false);
+            Singleton<GuiCharacterSelectionScreen>.Instance.ContinueButton.onClick.AddListener(OnFinishButton);
+
+            // After ShowTutorialMarkDelay seconds, the mark appears only if the player has not
+            // changed the selection yet.
+            this.InvokeAction(() =>
+            {
+                if(!_selectedChanged)
+                {
+                    TutorialMark.gameObject.SetActive(true);
+                }
+            }, ShowTutorialMarkDelay);
+        }
+
+        protected override void OnFinishButton()
+        {
+            AnalyticsWrapper.TutorialEvent("select_player_character_confirm_btn", true);
+            Singleton<GuiCharacterSelectionScreen>.Instance.ContinueButton.onClick.RemoveListener(OnFinishButton);
+            base.OnFinishButton();
+        }
+
+        void OnSelectedChanged(sCharacter obj)
+        {
+            // The first change event is skipped. The second counts as the player's own pick; the
+            // handler then unsubscribes and hides the mark and the blocker.
+            _ind++;
+            if(_ind == 1)
+            {
+                return;
+            }
+
+            _selectedChanged = true;
+            AnalyticsWrapper.TutorialEvent("select_player_character", true);
+            Singleton<GuiCharacterSelectionScreen>.Instance.SelectedChanged -= OnSelectedChanged;
+            TutorialMark.SetActive(false);
+            Blocker.SetActive(false);
+        }
+    }
+}

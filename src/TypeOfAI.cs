@@ -1,0 +1,6 @@
+namespace BAT {
+	public enum TypeOfAI {
+		random,
+		smart
+	}
+}

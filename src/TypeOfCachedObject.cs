@@ -1,0 +1,8 @@
+namespace BAT {
+
+   public enum TypeOfCachedObject {
+		audio,
+		texture,
+		json
+	}
+}

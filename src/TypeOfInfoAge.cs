@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace BAT {
+
+    public enum TypeOfInfoAge {
+		newInfo,
+		seenInfo,
+		canUpgrade
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BAT {
+	public enum TypeOfOrigin {
+		player,
+		friend,
+		npc
+	}
+}

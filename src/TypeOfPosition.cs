@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BAT {
+    public enum TypeOfPosition {
+		Melee,
+		Ranged
+	}
+}

@@ -1,0 +1,12 @@
+namespace BAT {
+
+	public enum TypeOfReward {
+		soft,
+		hard,
+		exp,
+		consumable,
+		equipment,
+		questItem,
+        energy
+    }
+}

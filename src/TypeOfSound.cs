@@ -1,0 +1,9 @@
+namespace BAT {
+
+	public enum TypeOfSound {
+		ui,
+		sfx,
+		ambient,
+		music
+	}
+}
