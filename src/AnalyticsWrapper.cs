@@ -1,8 +1,6 @@
 using System;
 using BAT.Backend;
-using BAT.Core;
 using BAT.Tutorial;
-using BAT.Skill;
 
 namespace BAT
 {

@@ -4,14 +4,8 @@ using System.Linq;
 using BAT.AI;
 using UnityEngine;
 using Spine.Unity;
-using BAT.Skins;
-using RALMEFEN;
 
 namespace BAT {
-	public delegate void TypedEventHandler<T>(T sender);
-	public delegate void TypedEventHandler<T1, T2>(T1 sender, T2 e);
-	public delegate void TypedEventHandler<T1, T2, T3>(T1 sender, T2 entity, T3 e);
-	public delegate void ValueChangedEventHandler<T1, T2>(T1 sender, T2 prevValue, T2 newValue);
 	public delegate void BuffHandler<T1, T2, T3, T4>(T1 sender, T2 target, T3 spell, T4 eventArgs);
 
 	public class BattleCharacter : FieldElement, IComparable<BattleCharacter>, IPoolable {

@@ -69,7 +69,7 @@ namespace BAT
         /// An empty parameter gives the default view; an unmatched parameter logs a warning and
         /// also falls back to the default.
         /// </summary>
-        public string GetViewId(string dataId, string parameter)
+        public string GetViewId(string dataId, string parameter = null)
         {
             var characterData = GetParamResourcePair(dataId);
             if (characterData == null)

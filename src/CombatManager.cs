@@ -5,7 +5,6 @@ namespace BAT
 	using System.Linq;
 	using Tutorial;
 	using UnityEngine;
-	using Rennevel;
 	using AI;
 	using UnityEngine.EventSystems;
 	using Random = UnityEngine.Random;
@@ -465,6 +464,17 @@ namespace BAT
 			CombatCharacters.Sort();
 
 			InitSpawnEffects();
+		}
+
+		/// <summary>
+		/// Returns the manager to None after a battle so the next battle's Init runs.
+		/// </summary>
+		public void ResetBattle()
+		{
+			state = TypeOfActionState.None;
+			turnCharacters.Clear();
+			selectedTarget = previousTarget = null;
+			isCanceled = false;
 		}
 
 		private void InitSpawnEffects()

@@ -1,7 +1,6 @@
 using Spine;
 using Spine.Unity;
 using UnityEngine;
-using Util;
 
 namespace BAT
 {

@@ -349,12 +349,12 @@ namespace BAT
 
                 // Delete markers and older versions are skipped so only the current object of each
                 // key counts.
-                if (serverData.IsDeleteMarker)
+                if (serverData.IsDeleteMarker == true)
                 {
                     continue;
                 }
 
-                if (!serverData.IsLatest)
+                if (serverData.IsLatest != true)
                 {
                     continue;
                 }

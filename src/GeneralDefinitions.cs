@@ -42,15 +42,20 @@ namespace BAT {
 	}
 
 	public enum TypeOfAffection {
+		none,
 		affected,
 		divine,
 		dodge,
 		resisted,
 		fail,
-		revive
+		revive,
+		miss,
+		cleanse,
+		immunity
 	}
 
 	public enum TypeOfActionState {
+		None,
 		BattleFinished,
 		BattleInitialized,
 		TurnStart,

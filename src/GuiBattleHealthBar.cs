@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DG.Tweening;
 using MelviZa;
 using TMPro;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using System;
 using BAT.Challenges;
-using Stores;
 
 namespace BAT
 { 

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using BAT.Challenges;
-using DG.Tweening;
 using Time = UnityEngine.Time;
 
 namespace BAT

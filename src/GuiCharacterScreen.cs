@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using Spine.Unity;
-using SuperMaxim.Core.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

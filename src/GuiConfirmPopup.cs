@@ -1,6 +1,5 @@
 using System;
 using BAT.Backend;
-using TDK;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

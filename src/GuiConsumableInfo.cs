@@ -47,7 +47,7 @@ namespace BAT
                 onNoCallback();
         }
 
-        public void Show(GuiConsumableSlot consumable, Action closeCallback, Action yesCallback)
+        public void Show(GuiConsumableSlot consumable, Action closeCallback = null, Action yesCallback = null)
         {
             gameObject.SetActive(true);
 

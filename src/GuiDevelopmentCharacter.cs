@@ -1,5 +1,4 @@
 using System;
-using TDK;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using BAT.Backend;
-using RootMotion.FinalIK;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

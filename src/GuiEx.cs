@@ -106,6 +106,11 @@ namespace BAT
     /// </summary>
     public static class GuiExtensions
     {
+        public static T GetItem<T>(this IList<T> items, T prefab, int index) where T : Component
+        {
+            return items.GetItem(prefab, index, true);
+        }
+
         public static T GetItem<T>(this IList<T> items, T prefab, int index, bool isActivate) 
             where T : Component
         {

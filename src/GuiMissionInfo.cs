@@ -1,7 +1,6 @@
 using TMPro;
 using BAT.Backend;
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.UI;
 
 namespace BAT

@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using BAT.Backend;
-using DG.Tweening;
 
 namespace BAT
 {

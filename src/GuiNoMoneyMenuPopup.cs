@@ -29,7 +29,7 @@ namespace BAT
             YesButton.onClick.AddListener(OnYesButton);
         }
 
-        public void Show(String currencyId, Action yesButtonCallback)
+        public void Show(String currencyId, Action yesButtonCallback = null)
         {
             root.SetActive(true);
             currency = currencyId;

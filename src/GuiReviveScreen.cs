@@ -1,6 +1,5 @@
 namespace BAT
 {
-	using DG.Tweening;
 	using System.Linq;
 	using TMPro;
 	using UnityEngine;

@@ -6,7 +6,6 @@ using System.Linq;
 using System;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;
-using DG.Tweening;
 using BAT;
 using BAT.Tutorial;
 

@@ -6,7 +6,6 @@ namespace BAT
 	using TMPro;
 	using System.Linq;
 	using Object = UnityEngine.Object;
-    using Scripts.Utils;
 
     public class GuiSpellHintScreen : MonoBehaviour
 	{
@@ -76,7 +75,7 @@ namespace BAT
             _maxPosition = new Vector2(Screen.width, Screen.height);
         }
 
-		public void Show(BattleCharacter character, sMagicItem item, RectTransform targetTr, bool isMainUpgrade)
+		public void Show(BattleCharacter character, sMagicItem item, RectTransform targetTr, bool isMainUpgrade = true)
 		{
 			Init();
 			gameObject.SetActive(true);

@@ -1,4 +1,3 @@
-using InitScriptName;
 using UnityEngine;
 using UnityEngine.UI;
 

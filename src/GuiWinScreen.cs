@@ -1,4 +1,3 @@
-using BAT.Dungeons;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 namespace BAT
 {
     using UnityEngine;
-    using DG.Tweening;
 
     public class MissionLocation : GameElement2D, IPoolable
     {

@@ -374,6 +374,14 @@ namespace BAT
             action?.Invoke(arg);
         }
         
+        /// <summary>
+        /// Runs the action on the next frame.
+        /// </summary>
+        public static void InvokeAction(this MonoBehaviour behaviour, Action action)
+        {
+            behaviour.InvokeAction(action, -1f);
+        }
+
         public static void InvokeAction(this MonoBehaviour behaviour, Action action, float delay)
         {
             behaviour.StartCoroutine(InvokeImpl(action, delay));

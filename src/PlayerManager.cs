@@ -4,7 +4,6 @@ using System.Linq;
 using BAT.Backend;
 using BAT.Challenges;
 using BAT.DailyRewards;
-using BAT.Encounters;
 using BAT.LocalNotifications;
 using UnityEngine;
 
@@ -692,14 +691,13 @@ namespace BAT
 			if (_equipmentInventory != null)
 			{
 				_equipmentInventory.PutOnEH -= OnPutOn;
-				_equipmentInventory.PutOnEH -= OnPutOff;
+				_equipmentInventory.PutOffEH -= OnPutOff;
 			}
 
 			_equipmentInventory = new EquipmentInventory(sData);
 
-			// Both handlers go on PutOnEH, so each put-on raises PutOnEH and then PutOffEH.
 			_equipmentInventory.PutOnEH += OnPutOn;
-			_equipmentInventory.PutOnEH += OnPutOff;
+			_equipmentInventory.PutOffEH += OnPutOff;
 		}
 
 		public int GetEquipmentLevel(string itemId)

@@ -12,7 +12,8 @@ namespace BAT {
 		equipment,
 		booster,
 		currencySoft,
-		currencyHard
+		currencyHard,
+		SOFT = currencySoft, HARD = currencyHard, ShopSoft = currencySoft, ShopHard = currencyHard
 	}
 
 	[System.Serializable]

@@ -34,6 +34,7 @@ namespace BAT {
 	public enum TypeOfStatusEffectPosition {
 		body,
 		head,
-		feet
+		feet,
+		center
 	}
 }

@@ -11,6 +11,7 @@ namespace BAT.AI
         moreThan,
         moreOrEqualsThan,
         lessThan,
-        lessOrEqualsThan
+        lessOrEqualsThan,
+        equal = equals
     }
 }

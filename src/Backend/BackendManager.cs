@@ -530,9 +530,9 @@ namespace BAT.Backend
                     if(fileName == configName)
                     {
                         //нужно обязательно проверятть все объекты, так как могут быть дубли, мы берем актуальный
-                        if(current.IsLatest)
+                        if(current.IsLatest == true)
                         {
-                            if (!current.IsDeleteMarker)
+                            if (current.IsDeleteMarker != true)
                             {
                                 objv = current;
                                 break;
@@ -600,7 +600,7 @@ namespace BAT.Backend
             else
             {
                 dataStr = dataStr.Trim();
-                configsData.Add(dataId, dataStr);
+                configsData.AddSafely(dataId, dataStr);
             }
             
             // Removing from the pending list counts this config done, failed or not.

@@ -4,7 +4,6 @@ using System.Text;
 using BAT;
 using BAT.Crypto;
 using PlayFab.ClientModels;
-using PlayFab.EconomyModels;
 using PlayFab.SharedModels;
 using UnityEngine;
 

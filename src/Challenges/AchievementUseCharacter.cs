@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Purchasing.Extension;
 using BAT;
 
 namespace BAT.Challenges

@@ -1,7 +1,4 @@
 using BAT.Backend;
-using BAT.Models;
-using BAT.Monetization;
-using BAT.Promo;
 using BAT.Tutorial;
 using System;
 using System.Collections;

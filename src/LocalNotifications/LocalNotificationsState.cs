@@ -11,6 +11,7 @@ namespace BAT.LocalNotifications
         none,
         canceled1,
         canceled2,
-        accepted
+        accepted,
+        not_initialized = none
     }
 }

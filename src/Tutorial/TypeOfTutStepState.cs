@@ -7,6 +7,7 @@ namespace BAT.Tutorial
     {
         idle,
         active,
-        finished
+        finished,
+        inactive = idle
     }
 }

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace BAT
+{
+    [Serializable]
+    public class sConsumableInventory : ISData
+    {
+        public List<sConsSlot> slots = new List<sConsSlot>();
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace BAT
+{
+    /// <summary>
+    /// A saved setting.
+    /// </summary>
+    [Serializable]
+    public class sDataPair : ISData
+    {
+        public string key;
+        public string data;
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace BAT
+{
+    [Serializable]
+    public class sEnemyPosition : ISData
+    {
+        public string enemyId;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace BAT
+{
+    [Serializable]
+    public class sQuestItem : ISData
+    {
+        public string questItemId;
+        public int questItemAmount;
+    }
+}

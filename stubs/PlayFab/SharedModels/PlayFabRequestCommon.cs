@@ -1,0 +1,7 @@
+// Stand-in for PlayFab.SharedModels.PlayFabRequestCommon (PlayFab SDK): base of the request models.
+namespace PlayFab.SharedModels
+{
+    public class PlayFabRequestCommon
+    {
+    }
+}

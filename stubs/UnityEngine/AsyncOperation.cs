@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine.AsyncOperation (Unity engine): an operation finished by the frame loop over later frames.
+using System;
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        private Action<AsyncOperation> m_Completed;
+        /// <summary>Advances the operation once a frame; returns true when it has finished.</summary>
+        internal Func<bool> step;
+
+        public bool isDone { get; private set; }
+
+        public float progress { get; internal set; }
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public int priority { get; set; }
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (isDone)
+                {
+                    value(this);
+                }
+                else
+                {
+                    m_Completed += value;
+                }
+            }
+            remove { m_Completed -= value; }
+        }
+
+        internal void Finish()
+        {
+            progress = 1f;
+            isDone = true;
+            m_Completed?.Invoke(this);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.Keyframe (Unity engine): one key (time, value) of an AnimationCurve.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.TouchPhase (Unity engine): the phase of a touch.
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+}
