@@ -28,7 +28,7 @@ namespace BAT
         {
             if (MessageLength <= 0)
                 return 1f;
-            return Mathf.Max(0f, time - StartTime) * CharsPerSecond * Singleton<TimeManager>.Instance.AnimationSpeed / MessageLength;
+            return Mathf.Max(0f, time - StartTime) * CharsPerSecond / MessageLength;
         }
     }
 }

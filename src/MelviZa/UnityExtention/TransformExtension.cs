@@ -10,5 +10,18 @@ namespace MelviZa.UnityExtention {
             p.x = x;
             transform.localPosition = p;
         }
+
+        /// <summary>
+        /// Parents first and then sets the local position, so the value is relative to the new parent.
+        /// </summary>
+        public static void SetParent(this Transform transform, Transform parent, Vector3 localPosition) {
+            transform.SetParent(parent);
+            transform.localPosition = localPosition;
+        }
+
+        public static void SetParent(this Transform transform, Transform parent, Vector3 localPosition, Vector3 localScale) {
+            transform.SetParent(parent, localPosition);
+            transform.localScale = localScale;
+        }
     }
 }
