@@ -14,12 +14,14 @@ namespace BAT.Host
         public static void Main(string[] args)
         {
             var dataPath = Environment.GetEnvironmentVariable("BAT_DATA_PATH");
-            for (int i = 0; i < args.Length - 1; i++)
+            LoadingScene.Online = Environment.GetEnvironmentVariable("BAT_ONLINE") == "1";
+            for (int i = 0; i < args.Length; i++)
             {
-                if (args[i] == "--data")
+                if (args[i] == "--data" && i + 1 < args.Length)
                 {
                     dataPath = args[i + 1];
                 }
+                LoadingScene.Online |= args[i] == "--online";
             }
             if (string.IsNullOrEmpty(dataPath))
             {

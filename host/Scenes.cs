@@ -18,7 +18,11 @@ namespace BAT.Host
                 {
                     Setup = go => go.GetComponent<Animator>().Play("splash")
                 });
-            SceneManager.RegisterScene("loadingScene");
+            Prefabs.Register();
+            LoadingScene.Register();
+            MenuScene.Register();
+            MissionScene.Register();
+            IntroScene.Register();
         }
     }
 }

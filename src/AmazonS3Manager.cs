@@ -26,6 +26,7 @@ namespace BAT
         private const string DEFAULT_BUCKET = "bat-content";
         private const string DEFAULT_REGION = "us-east-1";
         private const string DUMMY_CREDENTIAL = "local";
+        private const int FRAME_WAIT_MS = 33;
 
         /// <summary>
         /// What GetVersionInfo reports for an object: its file name without extension and its version id.
@@ -112,11 +113,13 @@ namespace BAT
         }
 
         /// <summary>
-        /// Polls the request once a frame and hands the result (default on failure) to the main thread.
+        /// Checks the request once a frame and hands the result (default on failure) to the main
+        /// thread. Each frame waits for the reply at most one frame's length, so the game's clock
+        /// keeps pace with the request while it runs.
         /// </summary>
         private IEnumerator WaitFor<T>(Task<T> task, string what, Action<T> onDone)
         {
-            while (!task.IsCompleted)
+            while (!((IAsyncResult)task).AsyncWaitHandle.WaitOne(FRAME_WAIT_MS))
             {
                 yield return null;
             }

@@ -221,7 +221,9 @@ namespace BAT
                     break;
                 case BackendManager.VersionResult.update:
                     // The only way on is the store page.
-                    GuiRequiredUpdateScreen.Instance.Show();
+                    var screen = GuiRequiredUpdateScreen.Instance;
+                    if (screen != null) screen.Show();
+                    else Debug.LogError("Update required: " + BackendManager.RequiredVersion);
                     break;
                 default:
                     ShowNoConnection(() => SetState(GameState.CheckConnection));

@@ -45,6 +45,7 @@ namespace BAT
             {
                 var toggle = _toggles.GetItem(prefabToggle, i, true);
                 toggle.gameObject.SetActive(true);
+                toggle.name = missions[i].missionId;
                 toggle.Click = OnMissionClick;
                 toggle.SetData(missions[i], QuestSpite, IsLocked(missions[i]));
             }

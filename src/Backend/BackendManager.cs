@@ -763,8 +763,9 @@ namespace BAT.Backend
             // with the next send.
             if (_isWaitCallback || IsPauseSending) return;
             _isWaitCallback = true;
-            Provider.UpdateUserData(_userDataUpdate.DataToUpdate, isPublic);
-            _userDataUpdate.DataToUpdate.Clear();
+            var batch = _userDataUpdate.DataToUpdate;
+            _userDataUpdate.DataToUpdate = new Dictionary<string, string>();
+            Provider.UpdateUserData(batch, isPublic);
         }
 
         public void UpdateUserData(Dictionary<string, string> data, bool isPublic)
@@ -774,8 +775,8 @@ namespace BAT.Backend
             _userDataUpdate.IsPublic = isPublic;
             if (_isWaitCallback || IsPauseSending) return;
             _isWaitCallback = true;
+            _userDataUpdate.DataToUpdate = new Dictionary<string, string>();
             Provider.UpdateUserData(data, isPublic);
-            _userDataUpdate.DataToUpdate.Clear();
         }
 
         public void RemoveUserDataKeys(List<string> keys)

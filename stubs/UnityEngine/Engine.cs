@@ -47,6 +47,16 @@ namespace UnityEngine
             try
             {
                 behaviours.RemoveAll(b => b.m_Destroyed);
+                // Asynchronous loads are integrated first, as the engine does, so an operation
+                // started in one frame is done when the next frame's scripts run.
+                foreach (AsyncOperation op in operations.ToArray())
+                {
+                    if (op.step())
+                    {
+                        operations.Remove(op);
+                        op.Finish();
+                    }
+                }
                 foreach (Behaviour b in pendingStart.ToArray())
                 {
                     if (b.m_Destroyed)
@@ -69,14 +79,6 @@ namespace UnityEngine
                     }
                 }
                 StepCoroutines(false);
-                foreach (AsyncOperation op in operations.ToArray())
-                {
-                    if (op.step())
-                    {
-                        operations.Remove(op);
-                        op.Finish();
-                    }
-                }
                 SendToStarted("LateUpdate");
                 StepCoroutines(true);
                 DestroyPending();

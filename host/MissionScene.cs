@@ -1,0 +1,117 @@
+using System.Linq;
+using BAT.Tutorial;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using static BAT.Host.Prefabs;
+
+namespace BAT.Host
+{
+    /// <summary>
+    /// missionScene: the mission with its two battlefields, the combat and animation controllers, every
+    /// mission screen and the mission's tutorial screens. Modules are added by the mission's code.
+    /// </summary>
+    public static class MissionScene
+    {
+        public static void Register()
+        {
+            SceneManager.RegisterScene("missionScene",
+                new Recipe("Main Camera", typeof(Camera)),
+                new Recipe("Mission", typeof(Mission)).Add(
+                    new Recipe("Root"),
+                    Field("PlayerField", typeof(Battlefield)).Add(Cells()),
+                    Field("EnemyField", typeof(Battlefield)).Add(Cells()),
+                    new Recipe("MissionCharacterResources", typeof(MissionCharacterResources))),
+                // The scene wires the mission; no character is current before the battle starts.
+                new Recipe("CombatManager", typeof(CombatManager))
+                {
+                    Setup = go =>
+                    {
+                        CombatManager combat = go.GetComponent<CombatManager>();
+                        Unset(combat, "OwnerMission");
+                        Unset(combat, "currentCharacter");
+                        combat.OwnerMission = Object.FindObjectOfType<Mission>();
+                    }
+                },
+                // The close-up's states call SetCharactersToAnimation, InitializeHit and UnsetCharactersFromAnimation;
+                // a placer for each order GetPlacerOrder gives.
+                new Recipe("AttackAnimationController", typeof(AttackAnimationController), typeof(Animator)).Add(
+                    new Recipe("Root"),
+                    new Recipe("Placers").Add(Enumerable.Range(0, 6).Select(i => new Recipe("Placer" + i, typeof(CharacterPlacer))
+                    {
+                        Setup = go => go.GetComponent<CharacterPlacer>().Order = i
+                    }).ToArray())),
+                new Recipe("BuffsAnimationController", typeof(BuffsAnimationController)),
+                new Recipe("StatusEffectAnimationController", typeof(StatusEffectAnimationController)),
+                new Recipe("ConsumableAnimationController", typeof(ConsumableAnimationController)),
+                new Recipe("ReviveAnimationsController", typeof(ReviveAnimationsController)),
+                new Recipe("Canvas", typeof(Canvas), typeof(CanvasScaler)).Add(
+                    new Recipe("GuiMissionManager", typeof(GuiMissionManager)),
+                    new Recipe("GuiBattleIndicators", typeof(GuiBattleIndicators)),
+                    Screen(typeof(GuiBattleControlsScreen), false,
+                        Hidden(Field("HintPopup", typeof(GuiSpellHintScreen)).Add(
+                            new Recipe("Popup").Add(new Recipe("Grid", typeof(GridLayoutGroup)).Add(Template(typeof(GuiSkillEffect)))))
+                        .With(go => go.GetComponent<GuiSpellHintScreen>().Icons.AddRange(TargetIcons()))),
+                        Hidden(Field("ActiveModifiersPopup", typeof(GuiActiveModifiersPopup)).Add(
+                            new Recipe("Popup").Add(new Recipe("Grid", typeof(GridLayoutGroup)).Add(Template(typeof(GuiActiveModifier))))))),
+                    Screen(typeof(GuiMissionConsumablesScreen), false,
+                        Field("ConsumableInventory", typeof(GuiConsumableInvetory)).Add(Template(typeof(GuiConsumableSlot)))),
+                    Screen(typeof(GuiRestZoneController), false,
+                        Field("GuiRestZone").Add(Many(4, "Heal", typeof(GuiHealButton))),
+                        Field("BlesssingMenu", typeof(GuiBlessingMenu)).Add(Many(3, "Blessing", typeof(GuiBlessingButton))))
+                    .With(Group("ShopToggle", "BlessingToggle")),
+                    Screen(typeof(GuiDialogPart), false, new Recipe("DialogSkip", typeof(Button))),
+                    // Show and element changes come from the animator's events, on the object that holds the callbacks.
+                    Screen(typeof(GuiNarrationPart), false,
+                        new Recipe("Animation", typeof(Animator), typeof(GuiNarrationCallbacks)).Add(new Recipe("NarrationSkip", typeof(Button)))),
+                    Screen(typeof(GuiReviveScreen), false),
+                    Screen(typeof(GuiWinScreen), false, Field("WinScreenAnimator", typeof(Animator), typeof(AnimationStateFinish))),
+                    Screen(typeof(GuiLoseScreen), false),
+                    Screen(typeof(GuiNewLevelScreen), false, new Recipe("Loot").Add(Template(typeof(GuiWinLootItem)))),
+                    Screen(typeof(GuiPauseScreen), false),
+                    Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false),
+                    new Recipe("CurrencyPanel").Add(Currency("soft"), Currency("hard")),
+                    new Recipe("GuiBattleTap", typeof(GuiBattleTap)),
+                    Tutorials()),
+                new Recipe("SoundResources", typeof(SoundResources)));
+        }
+
+        /// <summary>The four cells of a side, numbered in child order.</summary>
+        static Recipe[] Cells() => Many(4, "Cell", typeof(BattlefieldCell), typeof(BoxCollider2D));
+
+        /// <summary>
+        /// The mission's hard-tutorial screens by step id (character selection leads to the name screen), the
+        /// black overlay whose show state ends in StateFinished, and the consumable hint.
+        /// </summary>
+        static Recipe Tutorials()
+        {
+            return new Recipe("TutorialMissionManager", typeof(TutorialMissionManager))
+            {
+                Setup = go =>
+                {
+                    TutorialScreen[] screens = go.GetComponentsInChildren<TutorialScreen>(true);
+                    screens.OfType<TutorialCharacterSelection>().First().NextScreen = screens.OfType<TutorialEnterPlayerName>().First();
+                    go.GetComponent<TutorialMissionManager>().CharacterSelectionPrefabs.Add("CharacterSelectionBackground");
+                }
+            }.Add(
+                new Recipe("Root"),
+                Hidden(Field("BlackSpriteAnimation", typeof(Animator), typeof(AnimationStateFinish))),
+                MenuScene.Hard(typeof(TutorialScreen), "batIntro"),
+                Intro("billMain", "bill"),
+                MenuScene.Hard(typeof(TutorialBillSpecial), "billSpecial"),
+                Intro("tedSpecial", "ted"),
+                MenuScene.Hard(typeof(TutorialCharacterSelection), "selectCharacter"),
+                MenuScene.Hard(typeof(TutorialEnterPlayerName), "selectCharacter"),
+                // Internal to the game's assembly, so found by name.
+                MenuScene.Hard(typeof(TutorialScreen).Assembly.GetType("BAT.Tutorial.TutorialPlayerSpecialHint"), "characterSpecialHint"),
+                MenuScene.Hard(typeof(TutorialScreen), "selectShaman"),
+                MenuScene.Hard(typeof(TutorialScreen), "spellPointHint"),
+                MenuScene.Hard(typeof(TutorialBuffHint), "buffHint"),
+                MenuScene.Soft(typeof(TutorialUseConsumable), TypeOfSoftTutStep.UseConsumable, 0));
+        }
+
+        static Recipe Intro(string step, string character)
+            => MenuScene.Hard(typeof(TutorialCharacterIntroScreen), step)
+                .With(go => go.GetComponent<TutorialCharacterIntroScreen>().CharacterId = character);
+    }
+}
