@@ -110,10 +110,18 @@ namespace BAT.Host
         /// </summary>
         public static GameObject Find(string path)
         {
-            var all = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList();
+            var all = UnityEngine.Object.FindObjectsOfType<Transform>().Where(Visible).ToList();
             return (all.FirstOrDefault(t => PathOf(t) == path)
                 ?? all.FirstOrDefault(t => PathOf(t).EndsWith("/" + path))
                 ?? all.FirstOrDefault(t => t.name == path))?.gameObject;
+        }
+
+        /// <summary>
+        /// Active, and not under a disabled Canvas (a screen hidden by its canvas).
+        /// </summary>
+        static bool Visible(Transform t)
+        {
+            return t.gameObject.activeInHierarchy && t.GetComponentsInParent<Canvas>(true).All(c => c.enabled);
         }
 
         static string PathOf(Transform t)
@@ -138,7 +146,7 @@ namespace BAT.Host
                 Describe(screen, screen, sb, shown);
             }
             var rest = UnityEngine.Object.FindObjectsOfType<Transform>()
-                .Where(t => t.gameObject.activeInHierarchy && !shown.Contains(t) && Line(t) != null)
+                .Where(t => Visible(t) && !shown.Contains(t) && Line(t) != null)
                 .OrderBy(PathOf);
             foreach (var t in rest)
             {

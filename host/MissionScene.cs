@@ -72,7 +72,10 @@ namespace BAT.Host
                     Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false),
                     new Recipe("CurrencyPanel").Add(Currency("soft"), Currency("hard")),
                     new Recipe("GuiBattleTap", typeof(GuiBattleTap)),
-                    Tutorials()),
+                    Tutorials(),
+                    // Debug: a hidden canvas with reset, main-menu and back buttons, opened by its own button.
+                    new Recipe("GuiResetScreen", typeof(Canvas), typeof(GuiResetScreen)) { Setup = go => go.GetComponent<Canvas>().enabled = false },
+                    new Recipe("ResetScreenButton", typeof(Button)) { Setup = go => go.GetComponent<Button>().onClick.AddListener(() => GuiResetScreen.Instance.Show()) }),
                 new Recipe("SoundResources", typeof(SoundResources)));
         }
 
