@@ -60,7 +60,9 @@ namespace BAT.Host
                         Field("BoostersModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("SoftModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("HardModule").Add(Many(6, "Item", typeof(GuiShopItem)))),
-                    Screen(typeof(GuiSettingsScreen), false),
+                    // The account buttons: Facebook sign-in with the profile picture, and log-in to the server with Facebook.
+                    Screen(typeof(GuiSettingsScreen), false, new Recipe("FacebookLogin", typeof(GuiFacebookLogin)),
+                        new Recipe("FacebookServerLogin", typeof(GuiPlayfabLoginButton)).With(go => go.GetComponent<GuiPlayfabLoginButton>().LoginType = Backend.TypeOfAccount.Facebook)),
                     Screen(typeof(GuiDialScreen), false),
                     Screen(typeof(GuiQuestItemsScreen), false, new Recipe("Items").Add(Template(typeof(GuiQuestItem)))),
                     Screen(typeof(GuiChallengesScreen), false, new Recipe("Items").Add(Template(typeof(GuiChallengeItem)))),

@@ -238,7 +238,12 @@ namespace BAT
             {
                 _isServicesInited = true;
                 if (AnalyticsWrapper.Instance != null) AnalyticsWrapper.Instance.Init();
-                if (FacebookManager.Instance != null) FacebookManager.Instance.InitFacebook();
+                if (FacebookManager.Instance != null)
+                {
+                    FacebookManager.Instance.LoggedIn += OnFacebookLoggedIn;
+                    FacebookManager.Instance.InitFacebook();
+                }
+                backend.AccountAlreadyLinked += OnAccountAlreadyLinked;
             }
 
             // Reading the property first lets a stored ConfigsMode choose the provider in Init.
@@ -274,6 +279,7 @@ namespace BAT
 
             _progress |= TypeOfLoadingProgress.Login;
             AnalyticsWrapper.SetLoadingProgress(AnalyticsWrapper.GameLoadingProgress.playfab_logged_in);
+            backend.GetFriendsData();
 
             backend.ConfigsLoaded += OnConfigsLoaded;
             backend.ConfigsLoadingErrorEH += OnConfigsLoadingError;
@@ -302,6 +308,32 @@ namespace BAT
             _progress |= TypeOfLoadingProgress.Configs;
             AnalyticsWrapper.SetLoadingProgress(AnalyticsWrapper.GameLoadingProgress.config_loaded);
             SetState(GameState.AudioLoading);
+        }
+
+        /// <summary>
+        /// A Facebook sign-in made in the game links the Facebook account to the server account.
+        /// </summary>
+        private void OnFacebookLoggedIn(FLoginResult result)
+        {
+            if (BackendManager.Instance.IsLoggedIn)
+            {
+                BackendManager.Instance.LinkAccount(TypeOfAccount.Facebook, FacebookManager.Instance.AccessToken, false);
+            }
+        }
+
+        /// <summary>
+        /// The account belongs to another player: offers to move it to this one.
+        /// </summary>
+        private void OnAccountAlreadyLinked(TypeOfAccount account)
+        {
+            var localization = LocalizationManager.Instance;
+            GuiConfirmPopup.Instance.Show(localization.GetTranslation("accountLinkedTitle"), localization.GetTranslation("accountLinkedText"), null, yes =>
+            {
+                if (yes)
+                {
+                    BackendManager.Instance.LinkAccount(account, FacebookManager.Instance.AccessToken, true);
+                }
+            });
         }
 
         private void OnConfigsLoadingError()

@@ -15,7 +15,8 @@ namespace PlayFab
     /// <summary>
     /// One server per data file: when Application.persistentDataPath changes, the server loads that
     /// folder's file and the session ends, as on another device. Each answer returns either a
-    /// result or a PlayFabError.
+    /// result or a PlayFabError. BAT_PLAYFAB_DATA names a folder for a server that several data
+    /// folders (devices) share.
     /// </summary>
     public static class PlayFabLocalServer
     {
@@ -55,7 +56,7 @@ namespace PlayFab
         {
             get
             {
-                var p = Path.Combine(Application.persistentDataPath, FileName);
+                var p = Path.Combine(Environment.GetEnvironmentVariable("BAT_PLAYFAB_DATA") ?? Application.persistentDataPath, FileName);
                 if (p != path)
                 {
                     path = p;

@@ -13,12 +13,15 @@ namespace UnityEngine
 
         /// <summary>
         /// SHA-1 hex of the machine id (/etc/machine-id, else the machine name): stable on this
-        /// machine, different on another.
+        /// machine, different on another. BAT_DEVICE_ID, when set, stands for another device's id.
         /// </summary>
         public static string deviceUniqueIdentifier
         {
             get
             {
+                var other = Environment.GetEnvironmentVariable("BAT_DEVICE_ID");
+                if (!string.IsNullOrEmpty(other))
+                    return other;
                 if (uniqueIdentifier == null)
                 {
                     string source = ReadFirstLine("/etc/machine-id") ?? Environment.MachineName;

@@ -1,0 +1,202 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Amazon.Runtime;
+using Amazon.S3;
+using Amazon.S3.Model;
+using BAT.Backend;
+using BAT.Host;
+using Newtonsoft.Json;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+using Xunit;
+
+namespace BAT.Tests
+{
+    /// <summary>
+    /// The local content store (stubs/s3) on a free port for the online tests, and the host started online.
+    /// </summary>
+    public sealed class ContentStore : IDisposable
+    {
+        public readonly string Endpoint;
+        private readonly string port;
+
+        public ContentStore()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            listener.Stop();
+            Endpoint = "http://127.0.0.1:" + port;
+            Environment.SetEnvironmentVariable("BAT_S3_ENDPOINT", Endpoint);
+            LoadingScene.Online = true;
+            Start();
+        }
+
+        public void Start() => Script("start.sh");
+
+        public void Stop() => Script("stop.sh");
+
+        public void Put(string key, string body)
+        {
+            using (var s3 = new AmazonS3Client(new BasicAWSCredentials("local", "local"), new AmazonS3Config { ServiceURL = Endpoint, ForcePathStyle = true }))
+            {
+                s3.PutObjectAsync(new PutObjectRequest { BucketName = "bat-content", Key = key, ContentBody = body }).Wait();
+            }
+        }
+
+        private void Script(string name)
+        {
+            var dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs/s3", name)))
+            {
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            }
+            using (var process = Process.Start("bash", new[] { Path.Combine(dir, "stubs/s3", name), port }))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            LoadingScene.Online = false;
+            Environment.SetEnvironmentVariable("BAT_S3_ENDPOINT", null);
+        }
+    }
+
+    public class OnlineTests : IClassFixture<ContentStore>
+    {
+        private readonly ContentStore store;
+
+        public OnlineTests(ContentStore store)
+        {
+            this.store = store;
+        }
+
+        [Fact]
+        public void ConfigsComeFromTheStoreAndProgressIsFoundOnTheServer()
+        {
+            var player = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Release/player.json"));
+            store.Put("Release/player.json", player.Replace("\"amount\":1500", "\"amount\":1234"));
+            string dataPath;
+            try
+            {
+                dataPath = GameHost.StartToMenu();
+                Assert.Equal(1234, PlayerManager.Instance.GetCurrencyBalance("soft"));
+            }
+            finally
+            {
+                store.Put("Release/player.json", player);
+            }
+
+            GameHost.Restart(dataPath);
+            GameHost.Tap("CloseButton");
+            GameHost.AssertScene("menuScene");
+            Assert.Equal(1234, PlayerManager.Instance.GetCurrencyBalance("soft"));
+            Assert.False(BackendManager.Instance.IsOfflineMode);
+        }
+
+        [Fact]
+        public void RequiredVersionAboveTheBuildShowsTheUpdateScreen()
+        {
+            store.Put("Release/requiredVersion.json", "{\"version\":\"99.0.0\"}");
+            try
+            {
+                GameHost.Start();
+                GameHost.Tap("CloseButton");
+                Assert.True(Engine.RunUntil(() => GuiRequiredUpdateScreen.Instance.IsActive, 30f));
+                Assert.False(GameManager.Instance.IsInited);
+            }
+            finally
+            {
+                store.Put("Release/requiredVersion.json", "{\"version\":\"" + Application.version + "\"}");
+            }
+        }
+
+        [Fact]
+        public void NoConnectionScreenRetriesOnceTheStoreIsBack()
+        {
+            store.Stop();
+            try
+            {
+                GameHost.Start();
+                GameHost.Tap("SkipTutorialToggle");
+                GameHost.Tap("CloseButton");
+                Assert.True(Engine.RunUntil(() => GuiNoConnectionScreen.Instance.IsActive, 30f));
+            }
+            finally
+            {
+                store.Start();
+            }
+            GameHost.Tap("TryButton");
+            GameHost.AssertScene("menuScene");
+        }
+
+        [Fact]
+        public void FacebookLinkedByOnePlayerIsOfferedToTheSecond()
+        {
+            var server = Path.Combine(Path.GetTempPath(), "bat-tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("BAT_PLAYFAB_DATA", server);
+            try
+            {
+                GameHost.StartToMenu();
+                GameHost.Tap("SettingsButton");
+                GameHost.Tap("FacebookButton");
+                Assert.False(GuiConfirmPopup.Instance.ConfirmPopup.activeSelf);
+                var first = PlayerManager.Instance.PlayerId;
+                Assert.Equal(first, FacebookOwner(server));
+
+                Environment.SetEnvironmentVariable("BAT_DEVICE_ID", "second-device");
+                GameHost.StartToMenu();
+                GameHost.Tap("SettingsButton");
+                GameHost.Tap("FacebookButton");
+                Assert.True(GuiConfirmPopup.Instance.ConfirmPopup.activeSelf);
+                Assert.Equal(first, FacebookOwner(server));
+                GameHost.Tap("YesButton");
+                Assert.Equal(PlayerManager.Instance.PlayerId, FacebookOwner(server));
+                Assert.NotEqual(first, PlayerManager.Instance.PlayerId);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BAT_PLAYFAB_DATA", null);
+                Environment.SetEnvironmentVariable("BAT_DEVICE_ID", null);
+            }
+        }
+
+        private static string FacebookOwner(string server)
+        {
+            var data = JsonConvert.DeserializeObject<PlayFabLocalServer.Data>(File.ReadAllText(Path.Combine(server, PlayFabLocalServer.FileName)));
+            return data.Accounts.Single(a => a.Ids.ContainsKey("Facebook")).PlayFabId;
+        }
+
+        [Fact]
+        public void FriendsFromTheServerFillTheTeamScreen()
+        {
+            // The server already holds this device's account with one friend who has played.
+            var dataPath = Path.Combine(Path.GetTempPath(), "bat-tests", Guid.NewGuid().ToString("N"));
+            var friend = new PlayFabLocalServer.Account { PlayFabId = "FRIEND1" };
+            friend.UserData["player"] = new UserDataRecord { Value = "{\"characterId\":\"hero_guitarist\",\"playerName\":\"Rex\"}" };
+            var own = new PlayFabLocalServer.Account { PlayFabId = "PLAYER1", Friends = { "FRIEND1" } };
+            own.Ids["CustomId"] = SystemInfo.deviceUniqueIdentifier;
+            var data = new PlayFabLocalServer.Data { Accounts = { friend, own } };
+            Directory.CreateDirectory(dataPath);
+            File.WriteAllText(Path.Combine(dataPath, PlayFabLocalServer.FileName), JsonConvert.SerializeObject(data));
+
+            GameHost.Restart(dataPath);
+            GameHost.Tap("SkipTutorialToggle");
+            GameHost.Tap("CloseButton");
+            GameHost.AssertScene("menuScene");
+            GameHost.Tap("mission_1");
+
+            var slot = UnityEngine.Object.FindObjectsOfType<GuiCharButton>().First(b => b.CharacterUsage != null && b.CharacterUsage.playerId == "FRIEND1");
+            Assert.Equal("Rex", slot.PlayerNameText.text);
+        }
+    }
+}
