@@ -322,7 +322,8 @@ namespace BAT
         }
 
         /// <summary>
-        /// The account belongs to another player: offers to move it to this one.
+        /// The account belongs to another player: offers to move it to this one (the game links
+        /// only Facebook, so its token is the one sent).
         /// </summary>
         private void OnAccountAlreadyLinked(TypeOfAccount account)
         {
