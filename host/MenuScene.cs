@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using BAT.DailyRewards;
 using BAT.Tutorial;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -45,16 +46,22 @@ namespace BAT.Host
                         Field("SpellInfoPopup", typeof(GuiSpellInfoPopup)))
                     .With(Group("CommandModeToggle", "ConsShopToggle")),
                     Screen(typeof(GuiCharacterScreen), false,
-                        new Recipe("Equipments").Add(Template(typeof(GuiEquipSlot))),
-                        new Recipe("ActiveSlots").Add(Many(4, "Slot", typeof(GuiActiveSlot))),
-                        new Recipe("GuiEquipPopup", typeof(GuiEquipPopup)) { Active = false },
-                        new Recipe("GuiSpellScreen", typeof(GuiSpellScreen)) { Active = false }),
+                        // The action buttons and each effect sit in a holder of their own, which the code switches.
+                        Field("EquipmentsList").Add(Template(typeof(GuiEquipSlot)),
+                            new Recipe("Buttons").Add(Field("PutOnButton", typeof(Button)), Field("InfoButton", typeof(Button)), Field("UpgradeButton", typeof(Button))),
+                            Field("CloseEquipListButton", typeof(Button))),
+                        new Recipe("ActiveSlots").Add(Many(6, "Slot", typeof(GuiActiveSlot)))
+                        .With(go => { foreach (GuiActiveSlot slot in go.GetComponentsInChildren<GuiActiveSlot>()) slot.SlotId = "slot" + (slot.transform.GetSiblingIndex() + 1); }),
+                        Effect("EquipAnimation"),
+                        new Recipe("GuiEquipPopup", typeof(GuiEquipPopup)) { Active = false }.Add(new Recipe("Root").Add(Effect("UpgradeAnimation"), Effect("EquipAnimation"))),
+                        new Recipe("GuiSpellScreen", typeof(GuiSpellScreen)) { Active = false },
+                        new Recipe("TestEquipUI", typeof(TestEquipUI))),
                     Screen(typeof(GuiAbilityUpgradesScreen), false,
                         new Recipe("GuiAbilityUpgradePopup", typeof(GuiAbilityUpgradePopup))
                         {
                             Active = false,
                             Setup = go => go.GetComponent<GuiAbilityUpgradePopup>().Icons.AddRange(TargetIcons())
-                        }.Add(new Recipe("Content").Add(Template(typeof(GuiSkillEffect))))),
+                        }.Add(new Recipe("Content").Add(Template(typeof(GuiSkillEffect)), Effect("UpgradeAnimation")))),
                     Screen(typeof(GuiShop), false,
                         Field("EquipmentModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("BoostersModule").Add(Many(6, "Item", typeof(GuiShopItem))),
@@ -86,6 +93,8 @@ namespace BAT.Host
             return Hidden(Field(field, typeof(GuiConsumableShop)).Add(
                 Field("ShopInventory", typeof(GuiConsumableInvetory)).Add(Template(typeof(GuiConsumableSlot)))));
         }
+
+        static Recipe Effect(string field) => new Recipe(field + "Effect").Add(Field(field, typeof(SkeletonGraphic)));
 
         static Recipe Hud(string currency) => new Recipe("Hud_" + currency, typeof(GuiCurrencyHud))
         {
