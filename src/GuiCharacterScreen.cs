@@ -366,6 +366,8 @@ namespace BAT {
       // Lists items that fit this slot type, except ones already equipped in a different active
       // slot.
       foreach (GuiEquipSlot slot in _guiEquipSlots) {
+        // A toggle left on from an earlier visit would not report the pick below.
+        slot.Cached.isOn = false;
         bool isSlotVisible = slot.Equipment.EquipData.slotTypes.Contains(guiSlot.SlotId);
         if (isSlotVisible) {
           sActiveSlot activeSlot = Inventory.ActiveSlots.FirstOrDefault(x => x.itemId == slot.Equipment.DataId);

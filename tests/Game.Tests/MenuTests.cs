@@ -139,6 +139,19 @@ namespace BAT.Tests
         }
 
         [Fact]
+        public void ReopenedListPicksTheEquippedItemAgain()
+        {
+            GameHost.StartToMenu();
+            GameHost.Tap("CharacterToggle");
+            GameHost.Tap("ActiveSlots/Slot0");
+            GameHost.Tap("CloseEquipListButton");
+
+            GameHost.Tap("ActiveSlots/Slot0");
+
+            Assert.True(GuiCharacterScreen.Instance.InfoButton.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
         public void UpgradeTakesSoftCurrencyAndCards()
         {
             var data = GameHost.StartToMenu();
