@@ -96,7 +96,7 @@ namespace BAT.Host
 
         static Recipe Effect(string field) => new Recipe(field + "Effect").Add(Field(field, typeof(SkeletonGraphic)));
 
-        static Recipe Hud(string currency) => new Recipe("Hud_" + currency, typeof(GuiCurrencyHud))
+        internal static Recipe Hud(string currency) => new Recipe("Hud_" + currency, typeof(GuiCurrencyHud))
         {
             Setup = go => go.GetComponent<GuiCurrencyHud>().currencyId = currency
         };

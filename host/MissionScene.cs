@@ -69,8 +69,8 @@ namespace BAT.Host
                     Screen(typeof(GuiLoseScreen), false),
                     Screen(typeof(GuiNewLevelScreen), false, new Recipe("Loot").Add(Template(typeof(GuiWinLootItem)))),
                     Screen(typeof(GuiPauseScreen), false),
-                    Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false),
-                    new Recipe("CurrencyPanel").Add(Currency("soft"), Currency("hard")),
+                    Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false, new Recipe("Price").Add(Field("CurrencyIcon", typeof(Image)))),
+                    new Recipe("CurrencyPanel").Add(Currency("soft"), Currency("hard"), MenuScene.Hud("soft"), MenuScene.Hud("hard")),
                     new Recipe("GuiBattleTap", typeof(GuiBattleTap)),
                     Tutorials()),
                 new Recipe("SoundResources", typeof(SoundResources)));

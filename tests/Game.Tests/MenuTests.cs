@@ -238,5 +238,40 @@ namespace BAT.Tests
             GameHost.Tap("Hud_hard");
             Assert.Same(GuiShop.Instance, Current);
         }
+
+        /// <summary>In a mission, the currency bar offers the smallest pack; one bought with hard currency is credited.</summary>
+        [Fact]
+        public void MissionCurrencyBarSellsAPack()
+        {
+            GameHost.StartToMenu();
+            int soft = Player.SoftCurrency, hard = Hard;
+            GameHost.Tap("mission_1");
+            GameHost.Tap("PlayButton");
+            GameHost.AssertScene("missionScene");
+
+            GameHost.Tap("Hud_soft");
+            GameHost.Tap("GuiNoMoneyPopup/Root/YesButton");
+
+            Assert.Equal(soft + 1000, Player.SoftCurrency);
+            Assert.Equal(hard - 10, Hard);
+        }
+
+        [Fact]
+        public void PackTooDearOffersTheCurrencyItCosts()
+        {
+            GameHost.StartToMenu();
+            int soft = Player.SoftCurrency;
+            Spend("hard", 5);
+            GameHost.Tap("mission_1");
+            GameHost.Tap("PlayButton");
+            GameHost.AssertScene("missionScene");
+            GameHost.Tap("Hud_soft");
+
+            GameHost.Tap("GuiNoMoneyPopup/Root/YesButton");
+
+            Assert.Equal("100", GuiNoMoneyPopup.Instance.AmountToBuy.text);
+            Assert.Equal(soft, Player.SoftCurrency);
+            Assert.Equal(5, Hard);
+        }
     }
 }
