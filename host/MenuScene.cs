@@ -60,10 +60,14 @@ namespace BAT.Host
                         Field("BoostersModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("SoftModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("HardModule").Add(Many(6, "Item", typeof(GuiShopItem)))),
-                    Screen(typeof(GuiSettingsScreen), false),
+                    Screen(typeof(GuiSettingsScreen), false, new Recipe("VibrationToggle", typeof(Toggle), typeof(GuiSettingsToggle))
+                    {
+                        Setup = go => go.GetComponent<GuiSettingsToggle>().SettingKey = "IsVibration"
+                    }),
                     Screen(typeof(GuiDialScreen), false),
                     Screen(typeof(GuiQuestItemsScreen), false, new Recipe("Items").Add(Template(typeof(GuiQuestItem)))),
-                    Screen(typeof(GuiChallengesScreen), false, new Recipe("Items").Add(Template(typeof(GuiChallengeItem)))),
+                    Screen(typeof(GuiChallengesScreen), false, new Recipe("Items").Add(Template(typeof(GuiChallengeItem))
+                        .Add(new Recipe("Root").Add(new Recipe("Progress").Add(Field("ProgressImage", typeof(Image))))))),
                     Screen(typeof(GuiNoEnergyScreen), false),
                     Screen(typeof(GuiCharacterSelectionScreen), false,
                         Field("_selectionList", typeof(GuiCharacterSelectionList), typeof(Animator))),
@@ -75,7 +79,11 @@ namespace BAT.Host
                     new Recipe("GuiConfirmPopup", typeof(GuiConfirmPopup)).Add(Hidden(Field("ConfirmPopup"))),
                     new Recipe("GuiVisitOurBlogPopup", typeof(GuiVisitOurBlogPopup)) { Active = false },
                     new Recipe("GuiCurrencyStore", typeof(GuiCurrencyStore)),
-                    Tutorials()),
+                    Tutorials(),
+                    // The developer helpers; the FPS view removes its own parent.
+                    new Recipe("DevUI").Add(Cheat("soft"), Cheat("hard"), Cheat("exp"), new Recipe("GuiTimeScaler", typeof(GuiTimeScaler)),
+                        new Recipe("Fps").Add(new Recipe("GuiFpsView", typeof(GuiFpsView))),
+                        new Recipe("TestEquipUI", typeof(TestEquipUI)), new Recipe("TempVibroTest", typeof(TempVibroTest)))),
                 new Recipe("Main Camera", typeof(Camera)),
                 new Recipe("SoundResources", typeof(SoundResources)));
         }
@@ -90,6 +98,11 @@ namespace BAT.Host
         static Recipe Hud(string currency) => new Recipe("Hud_" + currency, typeof(GuiCurrencyHud))
         {
             Setup = go => go.GetComponent<GuiCurrencyHud>().currencyId = currency
+        };
+
+        static Recipe Cheat(string currency) => new Recipe("Add_" + currency, typeof(Button), typeof(InputField), typeof(GuiAddCurrency))
+        {
+            Setup = go => go.GetComponent<GuiAddCurrency>().currencyId = currency
         };
 
         /// <summary>

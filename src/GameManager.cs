@@ -320,6 +320,22 @@ namespace BAT
             if (LocalNotificationsManager.Instance != null)
             {
                 LocalNotificationsManager.Instance.Init();
+                LocalNotificationsManager.Instance.RegisterNotifications -= ScheduleEnergyReminder;
+                LocalNotificationsManager.Instance.RegisterNotifications += ScheduleEnergyReminder;
+            }
+        }
+
+        /// <summary>
+        /// The energy reminder the player accepted: when the game goes to the background with energy short,
+        /// a notification for the time it is full again.
+        /// </summary>
+        private void ScheduleEnergyReminder()
+        {
+            var wait = PlayerManager.Instance.TimeToRefillLifeEnergy();
+            if (wait > TimeSpan.Zero)
+            {
+                var texts = LocalizationManager.Instance;
+                LocalNotificationsManager.Instance.ScheduleNotification(DateTime.Now + wait, texts.GetTranslation("enableLocalNotificationTitle"), texts.GetTranslation("energyFullNotification"));
             }
         }
 

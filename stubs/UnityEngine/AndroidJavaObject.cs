@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AndroidJavaObject (Unity engine): there is no Java VM here, so each call is logged and answers the default value.
+// Stand-in for UnityEngine.AndroidJavaObject (Unity engine): there is no Java VM here, so each call is logged and answers a stand-in object, the machine's device id or the default value.
 namespace UnityEngine
 {
     public class AndroidJavaObject
@@ -13,13 +13,13 @@ namespace UnityEngine
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
             Log("Call", methodName, args);
-            return default(ReturnType);
+            return Answer<ReturnType>(methodName, args);
         }
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
             Log("CallStatic", methodName, args);
-            return default(ReturnType);
+            return Answer<ReturnType>(methodName, args);
         }
 
         public void CallStatic(string methodName, params object[] args)
@@ -30,7 +30,21 @@ namespace UnityEngine
         public FieldType GetStatic<FieldType>(string fieldName)
         {
             Log("GetStatic", fieldName, new object[0]);
-            return default(FieldType);
+            return Answer<FieldType>(fieldName, new object[0]);
+        }
+
+        /// <summary>Java objects answer as further stand-ins, the device id as this machine's id, the rest as defaults.</summary>
+        private static T Answer<T>(string member, object[] args)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject))
+            {
+                return (T)(object)new AndroidJavaObject(member);
+            }
+            if (typeof(T) == typeof(string) && System.Array.IndexOf(args, "android_id") >= 0)
+            {
+                return (T)(object)SystemInfo.deviceUniqueIdentifier;
+            }
+            return default(T);
         }
 
         private void Log(string kind, string member, object[] args)

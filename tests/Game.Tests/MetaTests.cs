@@ -1,0 +1,177 @@
+using System.Linq;
+using Assets.SimpleAndroidNotifications;
+using BAT.Challenges;
+using BAT.DailyRewards;
+using BAT.Host;
+using BAT.LocalNotifications;
+using GameAnalyticsSDK;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace BAT.Tests
+{
+    public class MetaTests
+    {
+        static PlayerManager Player => PlayerManager.Instance;
+
+        static void Return(string data)
+        {
+            GameHost.Restart(data);
+            GameHost.Tap("CloseButton");
+            GameHost.AssertScene("menuScene");
+        }
+
+        static string Text(string path) => Commands.Find(path)?.GetComponent<TMP_Text>()?.text;
+
+        [Fact]
+        public void SettingsAreSavedAndTheIdCopied()
+        {
+            var data = GameHost.StartToMenu();
+            GameHost.Tap("SettingsButton");
+            Assert.Contains(Player.PlayerId, UniClipboard.GetText());
+
+            GameHost.Tap("SoundToggle");
+            GameHost.Tap("AnimationsSpeedToggle");
+            GameHost.Tap("VibrationToggle");
+
+            Return(data);
+            Assert.False(Player.GetSetting("IsSound", true));
+            Assert.True(Player.GetSetting("IsVibration", false));
+            Assert.Equal(2f, TimeManager.Instance.AnimationSpeed);
+        }
+
+        [Fact]
+        public void DailyRewardIsClaimedOnceADay()
+        {
+            var data = GameHost.StartToMenu();
+            var soft = Player.SoftCurrency;
+
+            GameHost.Tap("GuiDailyRewardsScreen/Root/CloseButton");
+            Assert.True(Player.SoftCurrency > soft);
+
+            Return(data);
+            Assert.True(DailyRewardsManager.Instance.IsRewardedToday());
+            Assert.Null(Commands.Find("GuiDailyRewardsScreen/Root/CloseButton"));
+        }
+
+        [Fact]
+        public void DailyQuestProgressesIsRewardedAndOneIsDeclined()
+        {
+            var data = GameHost.StartToMenu();
+            // A returning player whose second quest today is to spend 10 energy.
+            Player.DailyQuestsData.currentQuests[1] = new sPlayerDailyQuest { dataId = "dq_spend_energy", questType = "spendEnergy", neededAmount = 10, reward = 50 };
+            Player.UpdateDailyQuestsData();
+            Return(data);
+            var soft = Player.SoftCurrency;
+
+            Player.SubtractLifeEnergy(10);
+            GameHost.Tap("AchievementsButton");
+            GameHost.Tap("RewardButton");
+            Assert.Equal(soft + 50, Player.SoftCurrency);
+
+            GameHost.Tap("DeclineButton");
+            Assert.Null(Commands.Find("DeclineButton"));
+            Return(data);
+            Assert.True(Player.DailyQuestsData.isDeclinedToday);
+            Assert.DoesNotContain(DailyQuestsManager.Instance.DailyQuests, q => q.DataId == "dq_spend_energy");
+        }
+
+        [Fact]
+        public void AchievementProgressesFromABoosterAndIsRewarded()
+        {
+            var data = GameHost.StartToMenu();
+            GameHost.Tap("ShopToggle");
+            GameHost.Tap("BoostersModule/Item0");
+            GameHost.Tap("ConfirmBoosterScreen/Root/YesButton");
+            var hard = Player.HardCurrency;
+
+            GameHost.Tap("AchievementsButton");
+            GameHost.Tap("AchievementsToggle");
+            GameHost.Tap("RewardButton");
+
+            Return(data);
+            Assert.Equal(hard + 5, Player.HardCurrency);
+            Assert.Equal(TypeOfAchState.rewarded, AchievementsManager.Instance.Achievements.Single(a => a.DataId == "ach_open_booster").State);
+        }
+
+        [Fact]
+        public void QuestItemsScreenShowsHeldAndNeeded()
+        {
+            GameHost.StartToMenu();
+
+            GameHost.Tap("QuestItemsButton");
+
+            Assert.Equal("Forest Map", Text("GuiQuestItem(Clone)/Root/Title"));
+            Assert.Equal("0/1", Text("GuiQuestItem(Clone)/Root/AmountText"));
+        }
+
+        [Fact]
+        public void AcceptedEnergyReminderIsScheduledAndCancelled()
+        {
+            GameHost.StartToMenu();
+            Player.SubtractLifeEnergy(Player.TotalLifeEnergy);
+            GameHost.Tap("mission_1");
+            GameHost.Tap("PlayButton");
+            GameHost.Tap("GuiNoEnergyScreen/Root/CloseButton");
+
+            GameHost.Tap("ConfirmPopup/YesButton");
+            Assert.Equal(LocalNotificationsState.accepted, LocalNotificationsManager.Instance.State);
+
+            Engine.Pause(true);
+            Assert.Single(NotificationManager.Scheduled);
+            Engine.Pause(false);
+            Assert.Empty(NotificationManager.Scheduled);
+        }
+
+        [Fact]
+        public void DeclinedEnergyReminderIsAskedOnceMore()
+        {
+            GameHost.StartToMenu();
+            NotificationManager.Scheduled.Clear();
+            Player.SubtractLifeEnergy(Player.TotalLifeEnergy);
+            GameHost.Tap("mission_1");
+            GameHost.Tap("PlayButton");
+            GameHost.Tap("GuiNoEnergyScreen/Root/CloseButton");
+
+            GameHost.Tap("ConfirmPopup/NoButton");
+            GameHost.Tap("PlayButton");
+            GameHost.Tap("GuiNoEnergyScreen/Root/CloseButton");
+            GameHost.Tap("ConfirmPopup/NoButton");
+
+            Assert.Equal(LocalNotificationsState.canceled2, LocalNotificationsManager.Instance.State);
+            Engine.Pause(true);
+            Assert.Empty(NotificationManager.Scheduled);
+        }
+
+        [Fact]
+        public void DevelopmentHelpersAddAndScale()
+        {
+            GameHost.StartToMenu();
+            var soft = Player.SoftCurrency;
+            var exp = Player.Experience;
+            var cards = Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount);
+
+            GameHost.Tap("Add_soft");
+            Assert.Equal(soft + 100, Player.SoftCurrency);
+            GameHost.Tap("Add_exp");
+            GameHost.Tap("UpTimeButton");
+            GameHost.Tap("TestEquipUI/Root/AddButton");
+
+            Assert.Equal(exp + 100, Player.Experience);
+            Assert.Equal(2f, Time.timeScale);
+            Assert.True(Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount) > cards);
+        }
+
+        [Fact]
+        public void AnalyticsEventsReachTheStandIn()
+        {
+            GameHost.StartToMenu();
+            GameAnalytics.SentEvents.Clear();
+
+            GameHost.Tap("ShopToggle");
+
+            Assert.Contains("design:tap:metagame_shop:0", GameAnalytics.SentEvents);
+        }
+    }
+}
