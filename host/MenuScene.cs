@@ -59,7 +59,10 @@ namespace BAT.Host
                         Field("EquipmentModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("BoostersModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("SoftModule").Add(Many(6, "Item", typeof(GuiShopItem))),
-                        Field("HardModule").Add(Many(6, "Item", typeof(GuiShopItem)))),
+                        Field("HardModule").Add(Many(6, "Item", typeof(GuiShopItem))),
+                        Hidden(Field("ConfirmScreen", typeof(GuiShopConfirmScreen))),
+                        Hidden(Field("ConfirmBoosterScreen", typeof(GuiShopBoosterConfirmScreen))),
+                        Hidden(Field("ConfirmEquipScreen", typeof(GuiShopEquipComfirmScreen)))),
                     Screen(typeof(GuiSettingsScreen), false, new Recipe("VibrationToggle", typeof(Toggle), typeof(GuiSettingsToggle))
                     {
                         Setup = go => go.GetComponent<GuiSettingsToggle>().SettingKey = "IsVibration"
@@ -80,10 +83,10 @@ namespace BAT.Host
                     new Recipe("GuiVisitOurBlogPopup", typeof(GuiVisitOurBlogPopup)) { Active = false },
                     new Recipe("GuiCurrencyStore", typeof(GuiCurrencyStore)),
                     Tutorials(),
-                    // The developer helpers; the FPS view removes its own parent.
+                    // The developer helpers (the equipment one is on the character screen); the FPS view removes its own parent.
                     new Recipe("DevUI").Add(Cheat("soft"), Cheat("hard"), Cheat("exp"), new Recipe("GuiTimeScaler", typeof(GuiTimeScaler)),
                         new Recipe("Fps").Add(new Recipe("GuiFpsView", typeof(GuiFpsView))),
-                        new Recipe("TestEquipUI", typeof(TestEquipUI)), new Recipe("TempVibroTest", typeof(TempVibroTest)))),
+                        new Recipe("TempVibroTest", typeof(TempVibroTest)))),
                 new Recipe("Main Camera", typeof(Camera)),
                 new Recipe("SoundResources", typeof(SoundResources)));
         }

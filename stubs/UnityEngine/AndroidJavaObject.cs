@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AndroidJavaObject (Unity engine): there is no Java VM here, so each call is logged and answers a stand-in object, the machine's device id or the default value.
+// Stand-in for UnityEngine.AndroidJavaObject (Unity engine): there is no Java VM here, so each call is logged and answers the default value
+// (a Java object for an object result; the machine's id for android_id).
 namespace UnityEngine
 {
     public class AndroidJavaObject
@@ -33,7 +34,6 @@ namespace UnityEngine
             return Answer<FieldType>(fieldName, new object[0]);
         }
 
-        /// <summary>Java objects answer as further stand-ins, the device id as this machine's id, the rest as defaults.</summary>
         private static T Answer<T>(string member, object[] args)
         {
             if (typeof(T) == typeof(AndroidJavaObject))
@@ -49,7 +49,7 @@ namespace UnityEngine
 
         private void Log(string kind, string member, object[] args)
         {
-            Debug.LogFormat("[AndroidJava] {0} {1}.{2}({3}): no Java VM, default value", kind, className, member, string.Join(", ", args));
+            Debug.LogFormat("[AndroidJava] {0} {1}.{2}({3}): no Java VM", kind, className, member, string.Join(", ", args));
         }
     }
 }

@@ -150,17 +150,14 @@ namespace BAT.Tests
             GameHost.StartToMenu();
             var soft = Player.SoftCurrency;
             var exp = Player.Experience;
-            var cards = Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount);
 
             GameHost.Tap("Add_soft");
             Assert.Equal(soft + 100, Player.SoftCurrency);
             GameHost.Tap("Add_exp");
             GameHost.Tap("UpTimeButton");
-            GameHost.Tap("TestEquipUI/Root/AddButton");
 
             Assert.Equal(exp + 100, Player.Experience);
             Assert.Equal(2f, Time.timeScale);
-            Assert.True(Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount) > cards);
         }
 
         [Fact]
