@@ -59,8 +59,9 @@ namespace BAT.Tests
         public void DailyQuestProgressesIsRewardedAndOneIsDeclined()
         {
             var data = GameHost.StartToMenu();
-            // A returning player whose second quest today is to spend 10 energy.
+            // A returning player whose quests today are to spend 10 energy and to upgrade an item.
             Player.DailyQuestsData.currentQuests[1] = new sPlayerDailyQuest { dataId = "dq_spend_energy", questType = "spendEnergy", neededAmount = 10, reward = 50 };
+            Player.DailyQuestsData.currentQuests[2] = new sPlayerDailyQuest { dataId = "dq_upgrade_equipment", questType = "upgradeEquipment", neededAmount = 1, reward = 50 };
             Player.UpdateDailyQuestsData();
             Return(data);
             var soft = Player.SoftCurrency;

@@ -35,6 +35,7 @@ namespace BAT.Tests
             var soft = Player.SoftCurrency;
             var item = OpenShopItem("EquipmentModule/Item0");
             var cards = Cards(item.dataId);
+            var stock = Player.LastShopEquipments.Single(s => s.shopItemId == item.dataId).amount;
 
             GameHost.Tap("ConfirmEquipScreen/Root/YesButton");
 
@@ -43,18 +44,22 @@ namespace BAT.Tests
             GameHost.AssertScene("menuScene");
             Assert.Equal(soft - item.price[0].amount, Player.SoftCurrency);
             Assert.Equal(cards + item.amount, Cards(item.dataId));
+            Assert.Equal(stock - item.amount, Player.LastShopEquipments.Single(s => s.shopItemId == item.dataId).amount);
         }
 
         [Fact]
-        public void BoosterIsPaidAndOpened()
+        public void BoosterIsPaidOpenedAndSaved()
         {
-            GameHost.StartToMenu();
+            var data = GameHost.StartToMenu();
             var cards = Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount);
             var soft = Player.SoftCurrency;
 
             OpenShopItem("BoostersModule/Item0");
             GameHost.Tap("ConfirmBoosterScreen/Root/YesButton");
 
+            GameHost.Restart(data);
+            GameHost.Tap("CloseButton");
+            GameHost.AssertScene("menuScene");
             Assert.True(Player.SoftCurrency < soft);
             Assert.True(Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount) > cards);
         }
