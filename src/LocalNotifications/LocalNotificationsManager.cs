@@ -107,7 +107,7 @@ namespace BAT.LocalNotifications {
             }
         }
 
-        private void OnAppliactionQuit() {
+        private void OnApplicationQuit() {
             if(!isInited)
                 return;
             if(State != LocalNotificationsState.accepted)

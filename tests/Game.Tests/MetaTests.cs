@@ -123,6 +123,8 @@ namespace BAT.Tests
             Assert.Single(NotificationManager.Scheduled);
             Engine.Pause(false);
             Assert.Empty(NotificationManager.Scheduled);
+            Engine.Quit();
+            Assert.Single(NotificationManager.Scheduled);
         }
 
         [Fact]
