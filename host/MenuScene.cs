@@ -66,13 +66,21 @@ namespace BAT.Host
                         Field("EquipmentModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("BoostersModule").Add(Many(6, "Item", typeof(GuiShopItem))),
                         Field("SoftModule").Add(Many(6, "Item", typeof(GuiShopItem))),
-                        Field("HardModule").Add(Many(6, "Item", typeof(GuiShopItem)))),
+                        Field("HardModule").Add(Many(6, "Item", typeof(GuiShopItem))),
+                        Hidden(Field("ConfirmScreen", typeof(GuiShopConfirmScreen))),
+                        Hidden(Field("ConfirmBoosterScreen", typeof(GuiShopBoosterConfirmScreen))),
+                        Hidden(Field("ConfirmEquipScreen", typeof(GuiShopEquipComfirmScreen)))),
                     // The account buttons: Facebook sign-in with the profile picture, and log-in to the server with Facebook.
                     Screen(typeof(GuiSettingsScreen), false, new Recipe("FacebookLogin", typeof(GuiFacebookLogin)),
-                        new Recipe("FacebookServerLogin", typeof(GuiPlayfabLoginButton)).With(go => go.GetComponent<GuiPlayfabLoginButton>().LoginType = Backend.TypeOfAccount.Facebook)),
+                        new Recipe("FacebookServerLogin", typeof(GuiPlayfabLoginButton)).With(go => go.GetComponent<GuiPlayfabLoginButton>().LoginType = Backend.TypeOfAccount.Facebook),
+                        new Recipe("VibrationToggle", typeof(Toggle), typeof(GuiSettingsToggle))
+                        {
+                            Setup = go => go.GetComponent<GuiSettingsToggle>().SettingKey = "IsVibration"
+                        }),
                     Screen(typeof(GuiDialScreen), false),
                     Screen(typeof(GuiQuestItemsScreen), false, new Recipe("Items").Add(Template(typeof(GuiQuestItem)))),
-                    Screen(typeof(GuiChallengesScreen), false, new Recipe("Items").Add(Template(typeof(GuiChallengeItem)))),
+                    Screen(typeof(GuiChallengesScreen), false, new Recipe("Items").Add(Template(typeof(GuiChallengeItem))
+                        .Add(new Recipe("Root").Add(new Recipe("Progress").Add(Field("ProgressImage", typeof(Image))))))),
                     Screen(typeof(GuiNoEnergyScreen), false),
                     Screen(typeof(GuiCharacterSelectionScreen), false,
                         Field("_selectionList", typeof(GuiCharacterSelectionList), typeof(Animator))),
@@ -84,7 +92,11 @@ namespace BAT.Host
                     new Recipe("GuiConfirmPopup", typeof(GuiConfirmPopup)).Add(Hidden(Field("ConfirmPopup"))),
                     new Recipe("GuiVisitOurBlogPopup", typeof(GuiVisitOurBlogPopup)) { Active = false },
                     new Recipe("GuiCurrencyStore", typeof(GuiCurrencyStore)),
-                    Tutorials()),
+                    Tutorials(),
+                    // The developer helpers (the equipment one is on the character screen); the FPS view removes its own parent.
+                    new Recipe("DevUI").Add(Cheat("soft"), Cheat("hard"), Cheat("exp"), new Recipe("GuiTimeScaler", typeof(GuiTimeScaler)),
+                        new Recipe("Fps").Add(new Recipe("GuiFpsView", typeof(GuiFpsView))),
+                        new Recipe("TempVibroTest", typeof(TempVibroTest)))),
                 new Recipe("Main Camera", typeof(Camera)),
                 new Recipe("SoundResources", typeof(SoundResources)));
         }
@@ -101,6 +113,11 @@ namespace BAT.Host
         internal static Recipe Hud(string currency) => new Recipe("Hud_" + currency, typeof(GuiCurrencyHud))
         {
             Setup = go => go.GetComponent<GuiCurrencyHud>().currencyId = currency
+        };
+
+        static Recipe Cheat(string currency) => new Recipe("Add_" + currency, typeof(Button), typeof(InputField), typeof(GuiAddCurrency))
+        {
+            Setup = go => go.GetComponent<GuiAddCurrency>().currencyId = currency
         };
 
         /// <summary>
