@@ -86,7 +86,9 @@ namespace BAT.Host
             {
                 return "not interactable: " + path;
             }
-            button.onClick.Invoke();
+            // As a finger does: press, then click (a long-press button answers the click with its short click).
+            button.OnPointerDown(null);
+            button.OnPointerClick(null);
             return null;
         }
 

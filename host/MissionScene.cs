@@ -49,6 +49,8 @@ namespace BAT.Host
                     new Recipe("GuiMissionManager", typeof(GuiMissionManager)),
                     new Recipe("GuiBattleIndicators", typeof(GuiBattleIndicators)),
                     Screen(typeof(GuiBattleControlsScreen), false,
+                        // Init hides the cooldown label's parent as its background.
+                        new Recipe("CooldownBG").Add(Field("Cooldown", typeof(TMPro.TextMeshProUGUI))),
                         Hidden(Field("HintPopup", typeof(GuiSpellHintScreen)).Add(
                             new Recipe("Popup").Add(new Recipe("Grid", typeof(GridLayoutGroup)).Add(Template(typeof(GuiSkillEffect)))))
                         .With(go => go.GetComponent<GuiSpellHintScreen>().Icons.AddRange(TargetIcons()))),

@@ -9,6 +9,10 @@ namespace UnityEngine
         [SerializeField]
         private Keyframe[] m_Keys;
 
+        public AnimationCurve()
+        {
+        }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;

@@ -88,7 +88,8 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (chain.Contains(type))
+                // Every object has its own RectTransform, so a Transform field is never a repeat.
+                if (chain.Contains(type) && !typeof(Transform).IsAssignableFrom(type))
                 {
                     return null;
                 }
