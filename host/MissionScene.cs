@@ -35,7 +35,15 @@ namespace BAT.Host
                 },
                 // The close-up's states call SetCharactersToAnimation, InitializeHit and UnsetCharactersFromAnimation;
                 // a placer for each order GetPlacerOrder gives.
-                new Recipe("AttackAnimationController", typeof(AttackAnimationController), typeof(Animator)).Add(
+                // The scene keeps its curves; blank ones here.
+                new Recipe("AttackAnimationController", typeof(AttackAnimationController), typeof(Animator))
+                {
+                    Setup = go =>
+                    {
+                        AttackAnimationController a = go.GetComponent<AttackAnimationController>();
+                        a.CharactersXCurve = a.CharactersYCurve = a.ScaleCurve = a.TextPosY = a.TextScale = a.TextAlpha = a.BlinkingCurve = new AnimationCurve();
+                    }
+                }.Add(
                     new Recipe("Root"),
                     new Recipe("Placers").Add(Enumerable.Range(0, 6).Select(i => new Recipe("Placer" + i, typeof(CharacterPlacer))
                     {
@@ -48,7 +56,9 @@ namespace BAT.Host
                 new Recipe("Canvas", typeof(Canvas), typeof(CanvasScaler)).Add(
                     new Recipe("GuiMissionManager", typeof(GuiMissionManager)),
                     new Recipe("GuiBattleIndicators", typeof(GuiBattleIndicators)),
+                    // The cooldown label sits on its own background, which Init hides.
                     Screen(typeof(GuiBattleControlsScreen), false,
+                        new Recipe("CooldownBG").Add(Field("Cooldown", typeof(TMPro.TextMeshProUGUI))),
                         Hidden(Field("HintPopup", typeof(GuiSpellHintScreen)).Add(
                             new Recipe("Popup").Add(new Recipe("Grid", typeof(GridLayoutGroup)).Add(Template(typeof(GuiSkillEffect)))))
                         .With(go => go.GetComponent<GuiSpellHintScreen>().Icons.AddRange(TargetIcons()))),
@@ -57,7 +67,7 @@ namespace BAT.Host
                     Screen(typeof(GuiMissionConsumablesScreen), false,
                         Field("ConsumableInventory", typeof(GuiConsumableInvetory)).Add(Template(typeof(GuiConsumableSlot)))),
                     Screen(typeof(GuiRestZoneController), false,
-                        Field("GuiRestZone").Add(Many(4, "Heal", typeof(GuiHealButton))),
+                        Field("GuiRestZone").Add(Many(4, "Heal", typeof(GuiHealButton)).Select(r => r.Add(new Recipe("Root").Add(new Recipe("Button", typeof(Button))))).ToArray()),
                         Field("BlesssingMenu", typeof(GuiBlessingMenu)).Add(Many(3, "Blessing", typeof(GuiBlessingButton))))
                     .With(Group("ShopToggle", "BlessingToggle")),
                     Screen(typeof(GuiDialogPart), false, new Recipe("DialogSkip", typeof(Button))),

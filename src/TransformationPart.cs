@@ -88,7 +88,8 @@ namespace BAT
 			}
 		}
 
-		public float Duration;
+		// The part is added with AddComponent, so only this initialiser sets it: a teleport out and in.
+		public float Duration = 1.5f;
 
 		private List<CharAnimData> charsData = new List<CharAnimData>();
 		private float startTime;

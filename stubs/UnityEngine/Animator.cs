@@ -29,9 +29,10 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            if (!isActiveAndEnabled)
+            // A disabled Animator keeps the state and plays it once enabled (the game enables it right after Play).
+            if (!gameObject.activeInHierarchy)
             {
-                Debug.LogWarning("Animator is not playing: '" + name + "' is inactive or disabled.");
+                Debug.LogWarning("Animator is not playing: '" + name + "' is inactive.");
                 return;
             }
             pending.Clear();
