@@ -45,7 +45,7 @@ namespace BAT
             Button.onLongClick.AddListener(OnLongClick);
         }
 
-        public void SetCharUsageInfo(sCharacterUsage usage)
+        public virtual void SetCharUsageInfo(sCharacterUsage usage)
         {
             CharacterUsage = usage;
             _character = null;

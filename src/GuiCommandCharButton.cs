@@ -38,6 +38,16 @@ namespace BAT
             }
         }
 
+        /// <summary>
+        /// The hero put in this slot takes its position, which places it on the battlefield.
+        /// </summary>
+        public override void SetCharUsageInfo(sCharacterUsage usage)
+        {
+            if (usage != null)
+                usage.position = Position;
+            base.SetCharUsageInfo(usage);
+        }
+
         protected override void OnClick()
         {
             if (IsLocked || IsFixed)

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BAT.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace BAT.Tests
+{
+    /// <summary>
+    /// Missions from the team screen to the win or lose screen: mission_1 has every module kind and two battles.
+    /// </summary>
+    public class MissionTests
+    {
+        /// <summary>A new player starts mission_1 with the team the screen offers; returns the data folder.</summary>
+        static string StartMission()
+        {
+            var dataPath = GameHost.StartToMenu();
+            GameHost.Tap("CloseButton");
+            GameHost.Tap("mission_1");
+            GameHost.Tap("PlayButton");
+            GameHost.AssertScene("missionScene");
+            return dataPath;
+        }
+
+        /// <summary>
+        /// Taps on as a player does (dialog and narration skips, the rest zone's fight, auto-battle) until done.
+        /// </summary>
+        static void PlayUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 300 && !done(); i++)
+            {
+                foreach (var name in new[] { "DialogSkip", "NarrationSkip", "FightButton" })
+                {
+                    if (Commands.Find(name) != null)
+                    {
+                        GameHost.Tap(name);
+                    }
+                }
+                var auto = Commands.Find("AutoBattleToggle");
+                if (auto != null && !auto.GetComponent<Toggle>().isOn)
+                {
+                    GameHost.Tap("AutoBattleToggle");
+                }
+                Engine.Run(0.5f);
+            }
+            Assert.True(done(), Commands.Show());
+        }
+
+        static int Cards(PlayerManager player) => player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount);
+
+        [Fact]
+        public void TeamIsChosenAndTheMissionStartsForItsEnergy()
+        {
+            GameHost.StartToMenu();
+            GameHost.Tap("CloseButton");
+            GameHost.Tap("mission_1");
+            var player = PlayerManager.Instance;
+            int energy = player.TotalLifeEnergy;
+
+            GameHost.Tap("SelectCommandRoot/Slot0/Root/Button");
+            GameHost.Tap("SelectCommandRoot/Slot1/Root/Button");
+            GameHost.Tap("charPrefab(Clone)/Root/Button");
+            GameHost.Tap("PlayButton");
+
+            GameHost.AssertScene("missionScene");
+            Assert.Equal(energy - 5, player.TotalLifeEnergy);
+            Assert.NotNull(player.GetPlayedInfo("mission_1"));
+            var team = Mission.Instance.PlayerCommand.Select(c => c.DataId).ToList();
+            Assert.Contains(player.MainCharacter.dataId, team);
+            Assert.Contains(player.Command.Single(c => c.position == 1).charId, team);
+            Assert.DoesNotContain("bill", team);
+        }
+
+        [Fact]
+        public void TooLittleEnergyOpensTheNoEnergyScreen()
+        {
+            GameHost.StartToMenu();
+            GameHost.Tap("CloseButton");
+            var player = PlayerManager.Instance;
+            player.SubtractLifeEnergy(player.TotalLifeEnergy - 4);
+            GameHost.Tap("mission_1");
+
+            GameHost.Tap("PlayButton");
+
+            Assert.True(GuiNoEnergyScreen.Instance.IsActive);
+            Assert.Equal("menuScene", SceneManager.GetActiveScene().name);
+            Assert.Equal(4, player.TotalLifeEnergy);
+        }
+
+        [Fact]
+        public void MissionRunsThroughItsModulesInOrder()
+        {
+            GameHost.StartToMenu();
+            GameHost.Tap("CloseButton");
+            var modules = new List<string>();
+            GameManager.Instance.SceneLoadedEH += scene => Mission.Instance.ModuleChanged += (m, part) => modules.Add(part.GetType().Name);
+            GameHost.Tap("mission_1");
+            GameHost.Tap("PlayButton");
+
+            PlayUntil(() => GuiWinScreen.Instance != null && GuiWinScreen.Instance.IsActive);
+
+            Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "BattlePart", "NarrationPart", "PlayerMovePart",
+                "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "EnemyMovePart", "TransformationPart", "BattlePart",
+                "DialogPart", "PlayerMovePart" }, modules);
+            Assert.Equal(TypeOfPartState.finished, Mission.Instance.State);
+        }
+
+        [Fact]
+        public void WinCreditsTheRewardsAndSavesTheMission()
+        {
+            var dataPath = StartMission();
+            var player = PlayerManager.Instance;
+            int exp = player.Experience, cards = Cards(player);
+            sTotalReward reward = null;
+            GameManager.Instance.MissionFinished += (isWin, r) => reward = isWin ? r : null;
+
+            PlayUntil(() => GuiWinScreen.Instance.IsActive);
+
+            int Sum(string type) => reward.items.Where(x => x.rewardType == type || x.item == type).Sum(x => x.quantity);
+            Assert.True(Sum("soft") > 200 && Sum("exp") > 300 && Sum("equipment") > 0, "kills, the mission's own and the booster");
+            Assert.Equal(exp + Sum("exp"), player.Experience);
+            Assert.Equal(cards + Sum("equipment"), Cards(player));
+            Assert.Equal(Mission.Instance.CalculateResult(), player.GetCompletedInfo("mission_1").result);
+            GameHost.Tap("DoneButton");
+            Assert.True(GuiNewLevelScreen.Instance.IsActive);
+
+            GameHost.Restart(dataPath);
+            GameHost.Tap("CloseButton");
+            GameHost.AssertScene("menuScene");
+            Assert.True(PlayerManager.Instance.IsMissionCompleted("mission_1"));
+        }
+
+        [Fact]
+        public void WipedPartyRevivesForHardCurrencyThenGivesUp()
+        {
+            GameHost.StartToMenu();
+            GameHost.Tap("CloseButton");
+            GameHost.Tap("mission_1");
+            // Enemies of a mission with its own strength, far above the party's.
+            var data = MissionManager.Instance.SelectedMission;
+            data.missionType = "dungeon";
+            data.HP = data.DMG = 10000;
+            GameHost.Tap("PlayButton");
+            var player = PlayerManager.Instance;
+            int hard = player.GetCurrencyBalance("hard");
+            PlayUntil(() => GuiReviveScreen.Instance.IsActive);
+
+            Commands.Tap("ReviveButton");
+
+            Assert.Equal(hard - 30, player.GetCurrencyBalance("hard"));
+            Assert.All(Mission.Instance.PlayerCommand, c => Assert.True(c.IsAlive));
+            Assert.True(GuiBattleControlsScreen.Instance.IsActive);
+            PlayUntil(() => GuiReviveScreen.Instance.IsActive);
+            GameHost.Tap("GuiReviveScreen/Root/CancelButton");
+            Assert.True(GuiLoseScreen.Instance.IsActive);
+            Assert.Equal(TypeOfPartState.lost, Mission.Instance.State);
+            GameHost.Tap("ExitButton");
+            GameHost.AssertScene("menuScene");
+        }
+
+        [Fact]
+        public void PauseResumesAndTheMainMenuButtonLosesTheMission()
+        {
+            StartMission();
+            PlayUntil(() => GuiBattleControlsScreen.Instance.IsActive);
+
+            GameHost.Tap("GuiBattleControlsScreen/Root/MenuButton");
+            Assert.True(GuiPauseScreen.Instance.IsActive);
+            Assert.Equal(0f, Time.timeScale);
+            GameHost.Tap("GuiPauseScreen/Root/CloseButton");
+            Assert.Equal(1f, Time.timeScale);
+            GameHost.Tap("GuiBattleControlsScreen/Root/MenuButton");
+            GameHost.Tap("MainMenuButton");
+            Assert.True(GuiLoseScreen.Instance.IsActive);
+            GameHost.Tap("ReplayButton");
+            GameHost.AssertScene("missionScene");
+            Assert.Equal(TypeOfPartState.inProgress, Mission.Instance.State);
+        }
+    }
+}
