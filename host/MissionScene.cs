@@ -68,7 +68,7 @@ namespace BAT.Host
                         Field("ConsumableInventory", typeof(GuiConsumableInvetory)).Add(Template(typeof(GuiConsumableSlot)))),
                     Screen(typeof(GuiRestZoneController), false,
                         Field("GuiRestZone").Add(Many(4, "Heal", typeof(GuiHealButton)).Select(r => r.Add(new Recipe("Root").Add(new Recipe("Button", typeof(Button))))).ToArray()),
-                        Field("BlesssingMenu", typeof(GuiBlessingMenu)).Add(Many(3, "Blessing", typeof(GuiBlessingButton))))
+                        Hidden(Field("BlesssingMenu", typeof(GuiBlessingMenu)).Add(Many(3, "Blessing", typeof(GuiBlessingButton)))))
                     .With(Group("ShopToggle", "BlessingToggle")),
                     Screen(typeof(GuiDialogPart), false, new Recipe("DialogSkip", typeof(Button))),
                     // Show and element changes come from the animator's events, on the object that holds the callbacks.
@@ -84,7 +84,8 @@ namespace BAT.Host
                         Field("PowerParameter", typeof(TMPro.TextMeshProUGUI)), Field("SpeedParameter", typeof(TMPro.TextMeshProUGUI)),
                         Field("ToughnessParameter", typeof(TMPro.TextMeshProUGUI))),
                     Screen(typeof(GuiPauseScreen), false),
-                    Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false),
+                    // The currency icon's row hides for packs bought with real money.
+                    Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false, new Recipe("PriceRow").Add(Field("CurrencyIcon", typeof(Image)))),
                     new Recipe("CurrencyPanel").Add(Currency("soft"), Currency("hard")),
                     new Recipe("GuiBattleTap", typeof(GuiBattleTap)),
                     Tutorials()),

@@ -133,20 +133,25 @@ namespace BAT.Tests
             Assert.True(PlayerManager.Instance.IsMissionCompleted("mission_1"));
         }
 
-        [Fact]
-        public void WipedPartyRevivesForHardCurrencyThenGivesUp()
+        /// <summary>Starts mission_1 with enemies far above the party (a mission with its own strength) until the party is wiped.</summary>
+        static void WipeParty()
         {
             GameHost.StartToMenu();
             GameHost.Tap("CloseButton");
             GameHost.Tap("mission_1");
-            // Enemies of a mission with its own strength, far above the party's.
             var data = MissionManager.Instance.SelectedMission;
             data.missionType = "dungeon";
             data.HP = data.DMG = 10000;
             GameHost.Tap("PlayButton");
+            PlayUntil(() => GuiReviveScreen.Instance.IsActive);
+        }
+
+        [Fact]
+        public void WipedPartyRevivesForHardCurrencyThenGivesUp()
+        {
+            WipeParty();
             var player = PlayerManager.Instance;
             int hard = player.GetCurrencyBalance("hard");
-            PlayUntil(() => GuiReviveScreen.Instance.IsActive);
 
             Commands.Tap("ReviveButton");
 
@@ -159,6 +164,21 @@ namespace BAT.Tests
             Assert.Equal(TypeOfPartState.lost, Mission.Instance.State);
             GameHost.Tap("ExitButton");
             GameHost.AssertScene("menuScene");
+        }
+
+        [Fact]
+        public void ReviveWithTooLittleHardCurrencyOpensTheNoMoneyPopup()
+        {
+            WipeParty();
+            var player = PlayerManager.Instance;
+            player.SubtractCurrencyAmount("hard", player.GetCurrencyBalance("hard") - 5, "", "");
+
+            GameHost.Tap("ReviveButton");
+
+            Assert.True(GuiNoMoneyPopup.Instance.transform.GetChild(0).gameObject.activeSelf);
+            Assert.True(GuiReviveScreen.Instance.IsActive);
+            Assert.Equal(5, player.GetCurrencyBalance("hard"));
+            Assert.All(Mission.Instance.PlayerCommand, c => Assert.False(c.IsAlive));
         }
 
         [Fact]
