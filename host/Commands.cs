@@ -80,13 +80,21 @@ namespace BAT.Host
             var button = Get<Button>(go);
             if (button == null)
             {
+                // A character or cell on the battlefield: a finger on its place, for the game's own touch input.
+                if (Get<Collider2D>(go) != null && Camera.main != null)
+                {
+                    Input.Touch(Camera.main.WorldToScreenPoint(go.transform.position));
+                    return null;
+                }
                 return "nothing to tap on " + path;
             }
             if (!button.interactable)
             {
                 return "not interactable: " + path;
             }
-            button.onClick.Invoke();
+            // As a finger does: press, then click (a long-press button answers the click with its short click).
+            button.OnPointerDown(null);
+            button.OnPointerClick(null);
             return null;
         }
 
