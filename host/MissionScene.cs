@@ -17,10 +17,12 @@ namespace BAT.Host
         {
             SceneManager.RegisterScene("missionScene",
                 new Recipe("Main Camera", typeof(Camera)),
+                // Touches on the battlefield ask it whether the pointer is over the UI.
+                new Recipe("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)),
                 new Recipe("Mission", typeof(Mission)).Add(
                     new Recipe("Root"),
-                    Field("PlayerField", typeof(Battlefield)).Add(Cells()),
-                    Field("EnemyField", typeof(Battlefield)).Add(Cells()),
+                    Field("PlayerField", typeof(Battlefield)).Add(Cells(-1f)),
+                    Field("EnemyField", typeof(Battlefield)).Add(Cells(1f)),
                     new Recipe("MissionCharacterResources", typeof(MissionCharacterResources))),
                 // The scene wires the mission; no character is current before the battle starts.
                 new Recipe("CombatManager", typeof(CombatManager))
@@ -86,8 +88,9 @@ namespace BAT.Host
                 new Recipe("SoundResources", typeof(SoundResources)));
         }
 
-        /// <summary>The four cells of a side, numbered in child order.</summary>
-        static Recipe[] Cells() => Many(4, "Cell", typeof(BattlefieldCell), typeof(BoxCollider2D));
+        /// <summary>The four cells of a side, numbered in child order, front column nearest the middle; a tap finds them by place.</summary>
+        static Recipe[] Cells(float side) => Many(4, "Cell", typeof(BattlefieldCell), typeof(BoxCollider2D))
+            .Select((r, i) => r.With(go => go.transform.localPosition = new Vector3(side * (1.5f + 2f * (i / 2)), 2f * (i % 2) - 1f, 0f))).ToArray();
 
         /// <summary>
         /// The mission's hard-tutorial screens by step id (character selection leads to the name screen), the
