@@ -96,14 +96,21 @@ namespace BAT.Tests
             GameHost.StartToMenu();
             GameHost.Tap("CloseButton");
             var modules = new List<string>();
-            GameManager.Instance.SceneLoadedEH += scene => Mission.Instance.ModuleChanged += (m, part) => modules.Add(part.GetType().Name);
+            GameManager.Instance.SceneLoadedEH += scene => Mission.Instance.ModuleChanged += (m, part) =>
+            {
+                modules.Add(part.GetType().Name);
+                if (part is TransformationPart transformation)
+                {
+                    transformation.TransformationStateChanged += (t, state) => modules.Add(state.ToString());
+                }
+            };
             GameHost.Tap("mission_1");
             GameHost.Tap("PlayButton");
 
             PlayUntil(() => GuiWinScreen.Instance != null && GuiWinScreen.Instance.IsActive);
 
             Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "BattlePart", "NarrationPart", "PlayerMovePart",
-                "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "EnemyMovePart", "TransformationPart", "BattlePart",
+                "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "EnemyMovePart", "TransformationPart", "Out", "In", "BattlePart",
                 "DialogPart", "PlayerMovePart" }, modules);
             Assert.Equal(TypeOfPartState.finished, Mission.Instance.State);
         }
@@ -119,7 +126,7 @@ namespace BAT.Tests
 
             PlayUntil(() => GuiWinScreen.Instance.IsActive);
 
-            int Sum(string type) => reward.items.Where(x => x.rewardType == type || x.item == type).Sum(x => x.quantity);
+            int Sum(string type) => reward.items.Where(x => x.rewardType == type).Sum(x => x.quantity);
             Assert.True(Sum("soft") > 200 && Sum("exp") > 300 && Sum("equipment") > 0, "kills, the mission's own and the booster");
             Assert.Equal(exp + Sum("exp"), player.Experience);
             Assert.Equal(cards + Sum("equipment"), Cards(player));
