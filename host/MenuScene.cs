@@ -42,7 +42,8 @@ namespace BAT.Host
                         Field("SelectCommandRoot").Add(Many(4, "Slot", typeof(GuiCommandCharButton))),
                         Field("BriefingModeRoot").Add(Many(4, "Slot", typeof(GuiCommandCharButton))),
                         ConsumableShop("ShopPopup"),
-                        Field("SpellInfoPopup", typeof(GuiSpellInfoPopup)))
+                        Field("SpellInfoPopup", typeof(GuiSpellInfoPopup)),
+                        Hidden(Field("charPrefab", typeof(GuiCharButton))))
                     .With(Group("CommandModeToggle", "ConsShopToggle")),
                     Screen(typeof(GuiCharacterScreen), false,
                         new Recipe("Equipments").Add(Template(typeof(GuiEquipSlot))),
