@@ -43,7 +43,8 @@ namespace BAT.Host
                         Field("SelectCommandRoot").Add(Many(4, "Slot", typeof(GuiCommandCharButton))),
                         Field("BriefingModeRoot").Add(Many(4, "Slot", typeof(GuiCommandCharButton))),
                         ConsumableShop("ShopPopup"),
-                        Field("SpellInfoPopup", typeof(GuiSpellInfoPopup)))
+                        Field("SpellInfoPopup", typeof(GuiSpellInfoPopup)),
+                        Hidden(Field("charPrefab", typeof(GuiCharButton))))
                     .With(Group("CommandModeToggle", "ConsShopToggle")),
                     Screen(typeof(GuiCharacterScreen), false,
                         // The action buttons and each effect sit in a holder of their own, which the code switches.

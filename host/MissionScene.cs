@@ -17,10 +17,12 @@ namespace BAT.Host
         {
             SceneManager.RegisterScene("missionScene",
                 new Recipe("Main Camera", typeof(Camera)),
+                // Touches on the battlefield ask it whether the pointer is over the UI.
+                new Recipe("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)),
                 new Recipe("Mission", typeof(Mission)).Add(
                     new Recipe("Root"),
-                    Field("PlayerField", typeof(Battlefield)).Add(Cells()),
-                    Field("EnemyField", typeof(Battlefield)).Add(Cells()),
+                    Field("PlayerField", typeof(Battlefield)).Add(Cells(-1f)),
+                    Field("EnemyField", typeof(Battlefield)).Add(Cells(1f)),
                     new Recipe("MissionCharacterResources", typeof(MissionCharacterResources))),
                 // The scene wires the mission; no character is current before the battle starts.
                 new Recipe("CombatManager", typeof(CombatManager))
@@ -35,7 +37,15 @@ namespace BAT.Host
                 },
                 // The close-up's states call SetCharactersToAnimation, InitializeHit and UnsetCharactersFromAnimation;
                 // a placer for each order GetPlacerOrder gives.
-                new Recipe("AttackAnimationController", typeof(AttackAnimationController), typeof(Animator)).Add(
+                // The scene keeps its curves; blank ones here.
+                new Recipe("AttackAnimationController", typeof(AttackAnimationController), typeof(Animator))
+                {
+                    Setup = go =>
+                    {
+                        AttackAnimationController a = go.GetComponent<AttackAnimationController>();
+                        a.CharactersXCurve = a.CharactersYCurve = a.ScaleCurve = a.TextPosY = a.TextScale = a.TextAlpha = a.BlinkingCurve = new AnimationCurve();
+                    }
+                }.Add(
                     new Recipe("Root"),
                     new Recipe("Placers").Add(Enumerable.Range(0, 6).Select(i => new Recipe("Placer" + i, typeof(CharacterPlacer))
                     {
@@ -48,8 +58,8 @@ namespace BAT.Host
                 new Recipe("Canvas", typeof(Canvas), typeof(CanvasScaler)).Add(
                     new Recipe("GuiMissionManager", typeof(GuiMissionManager)),
                     new Recipe("GuiBattleIndicators", typeof(GuiBattleIndicators)),
+                    // The cooldown label sits on its own background, which Init hides.
                     Screen(typeof(GuiBattleControlsScreen), false,
-                        // Init hides the cooldown label's parent as its background.
                         new Recipe("CooldownBG").Add(Field("Cooldown", typeof(TMPro.TextMeshProUGUI))),
                         Hidden(Field("HintPopup", typeof(GuiSpellHintScreen)).Add(
                             new Recipe("Popup").Add(new Recipe("Grid", typeof(GridLayoutGroup)).Add(Template(typeof(GuiSkillEffect)))))
@@ -59,8 +69,8 @@ namespace BAT.Host
                     Screen(typeof(GuiMissionConsumablesScreen), false,
                         Field("ConsumableInventory", typeof(GuiConsumableInvetory)).Add(Template(typeof(GuiConsumableSlot)))),
                     Screen(typeof(GuiRestZoneController), false,
-                        Field("GuiRestZone").Add(Many(4, "Heal", typeof(GuiHealButton))),
-                        Field("BlesssingMenu", typeof(GuiBlessingMenu)).Add(Many(3, "Blessing", typeof(GuiBlessingButton))))
+                        Field("GuiRestZone").Add(Many(4, "Heal", typeof(GuiHealButton)).Select(r => r.Add(new Recipe("Root").Add(new Recipe("Button", typeof(Button))))).ToArray()),
+                        Hidden(Field("BlesssingMenu", typeof(GuiBlessingMenu)).Add(Many(3, "Blessing", typeof(GuiBlessingButton)))))
                     .With(Group("ShopToggle", "BlessingToggle")),
                     Screen(typeof(GuiDialogPart), false, new Recipe("DialogSkip", typeof(Button))),
                     // Show and element changes come from the animator's events, on the object that holds the callbacks.
@@ -68,10 +78,16 @@ namespace BAT.Host
                         new Recipe("Animation", typeof(Animator), typeof(GuiNarrationCallbacks)).Add(new Recipe("NarrationSkip", typeof(Button)))),
                     Screen(typeof(GuiReviveScreen), false),
                     Screen(typeof(GuiWinScreen), false, Field("WinScreenAnimator", typeof(Animator), typeof(AnimationStateFinish))),
-                    Screen(typeof(GuiLoseScreen), false),
-                    Screen(typeof(GuiNewLevelScreen), false, new Recipe("Loot").Add(Template(typeof(GuiWinLootItem)))),
+                    // A reward row the mission did not earn is hidden; replay loads the mission again.
+                    Screen(typeof(GuiLoseScreen), false, new Recipe("SoftRow").Add(Field("SoftText", typeof(TMPro.TextMeshProUGUI))),
+                        new Recipe("ExpRow").Add(Field("ExpText", typeof(TMPro.TextMeshProUGUI))),
+                        new Recipe("ReplayButton", typeof(Button), typeof(GuiReplayButton))),
+                    Screen(typeof(GuiNewLevelScreen), false, new Recipe("Loot").Add(Template(typeof(GuiWinLootItem))),
+                        Field("PowerParameter", typeof(TMPro.TextMeshProUGUI)), Field("SpeedParameter", typeof(TMPro.TextMeshProUGUI)),
+                        Field("ToughnessParameter", typeof(TMPro.TextMeshProUGUI))),
                     Screen(typeof(GuiPauseScreen), false),
-                    Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false, new Recipe("Price").Add(Field("CurrencyIcon", typeof(Image)))),
+                    // The currency icon's row hides for packs bought with real money.
+                    Screen("GuiNoMoneyPopup", new[] { typeof(GuiNoMoneyPopup) }, false, new Recipe("PriceRow").Add(Field("CurrencyIcon", typeof(Image)))),
                     new Recipe("CurrencyPanel").Add(Currency("soft"), Currency("hard"), MenuScene.Hud("soft"), MenuScene.Hud("hard")),
                     new Recipe("GuiBattleTap", typeof(GuiBattleTap)),
                     Tutorials(),
@@ -81,8 +97,9 @@ namespace BAT.Host
                 new Recipe("SoundResources", typeof(SoundResources)));
         }
 
-        /// <summary>The four cells of a side, numbered in child order.</summary>
-        static Recipe[] Cells() => Many(4, "Cell", typeof(BattlefieldCell), typeof(BoxCollider2D));
+        /// <summary>The four cells of a side, numbered in child order, front column nearest the middle; a tap finds them by place.</summary>
+        static Recipe[] Cells(float side) => Many(4, "Cell", typeof(BattlefieldCell), typeof(BoxCollider2D))
+            .Select((r, i) => r.With(go => go.transform.localPosition = new Vector3(side * (1.5f + 2f * (i / 2)), 2f * (i % 2) - 1f, 0f))).ToArray();
 
         /// <summary>
         /// The mission's hard-tutorial screens by step id (character selection leads to the name screen), the
