@@ -152,6 +152,13 @@ namespace BAT.Host
             {
                 sb.AppendLine("  " + PathOf(t) + " " + Line(t));
             }
+            // The battlefield as the screen shows it: who stands on each cell, health, effects and highlight.
+            foreach (var cell in UnityEngine.Object.FindObjectsOfType<BAT.BattlefieldCell>().Where(c => c.BCharacter != null).OrderBy(c => PathOf(c.transform)))
+            {
+                var ch = cell.BCharacter;
+                sb.AppendLine("  " + PathOf(cell.transform) + " " + ch.DataId + " " + ch.CurrentHealth + "/" + ch.Health.healthMax + " hp"
+                    + (ch.State != BAT.TypeOfStatusEffect.Nothing ? " " + ch.State : "") + (cell.Selection != BAT.TypeOfCellSelection.None ? " (" + cell.Selection + ")" : ""));
+            }
             return sb.ToString();
         }
 

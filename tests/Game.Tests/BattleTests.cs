@@ -22,7 +22,7 @@ namespace BAT.Tests
             GameHost.Tap("mission_2");
             GameHost.Tap("PlayButton");
             GameHost.AssertScene("missionScene");
-            Assert.True(Engine.RunUntil(() => PlayerTurn(Hero), 30f));
+            Assert.True(Engine.RunUntil(() => PlayerTurn(Hero), 30f), Battle());
             Combat.AttackFinished += results.Add;
         }
 
@@ -34,6 +34,10 @@ namespace BAT.Tests
             => Combat.State == TypeOfActionState.Thinking && Combat.CurrentCharacter == character;
 
         static void TapCell(BattleCharacter character) => GameHost.Tap(character.Field.name + "/" + character.Cell.name);
+
+        /// <summary>Where the battle stands, for failure messages.</summary>
+        string Battle() => Combat.State + " " + Combat.CurrentCharacter?.DataId + ": " + string.Join(", ", Combat.CombatCharacters.Select(x => x.DataId + " " + x.CurrentHealth))
+            + "; " + string.Join(", ", results.Select(r => r.magicItem.dataId + " " + string.Join(" ", r.charResults.Select(c => c.Character.DataId + " " + c.Affection + " " + c.DeltaHealth))));
 
         static bool Dodged(CharacterAttackResult result)
             => result.Affection == TypeOfAffection.dodge || result.Affection == TypeOfAffection.miss;
@@ -49,7 +53,7 @@ namespace BAT.Tests
             TapCell(thug);
             GameHost.Tap("AttackButton");
 
-            Assert.True(Engine.RunUntil(() => results.Count > 0, 10f));
+            Assert.True(Engine.RunUntil(() => results.Count > 0, 10f), Battle());
             Assert.Equal(new[] { thug }, results[0].mainTargets);
             Assert.True(thug.CurrentHealth < health || Dodged(results[0].GetCharactResult(thug)));
         }
@@ -59,17 +63,17 @@ namespace BAT.Tests
         {
             StartBattle();
             GameHost.Tap("SpellButton");
-            Assert.True(Engine.RunUntil(() => results.Count > 0, 10f));
+            Assert.True(Engine.RunUntil(() => results.Count > 0, 10f), Battle());
             Assert.Equal(Hero.SpecialSpell, results[0].magicItem);
             Assert.False(Hero.IsCanUseSpell());
 
             // The singer's heal targets an ally: Cancel shows until an ally is tapped.
             BattleCharacter ted = Character("ted");
-            Assert.True(Engine.RunUntil(() => PlayerTurn(ted), 20f));
+            Assert.True(Engine.RunUntil(() => PlayerTurn(ted), 20f), Battle());
             GameHost.Tap("SpellButton");
             Assert.NotNull(Commands.Find("CancelButton"));
             TapCell(Hero);
-            Assert.True(Engine.RunUntil(() => results.Count > 1, 10f));
+            Assert.True(Engine.RunUntil(() => results.Count > 1, 10f), Battle());
             Assert.Equal(new[] { Hero }, results[1].mainTargets);
         }
 
@@ -81,9 +85,9 @@ namespace BAT.Tests
             GameHost.Tap("GuiConsumableSlot(Clone)");
             TapCell(Hero);
 
-            Assert.True(Engine.RunUntil(() => results.Count > 0, 10f));
+            Assert.True(Engine.RunUntil(() => results.Count > 0, 10f), Battle());
             Assert.Equal(2, PlayerManager.Instance.ConsInventory.slots.First(x => x.itemId == "potion_heal").amount);
-            Assert.True(Engine.RunUntil(() => PlayerTurn(Hero), 10f));
+            Assert.True(Engine.RunUntil(() => PlayerTurn(Hero), 10f), Battle());
         }
 
         [Fact]
@@ -93,7 +97,7 @@ namespace BAT.Tests
             EncounterPart battle = Mission.Instance.CurrentModule;
             GameHost.Tap("AutoBattleToggle");
 
-            Assert.True(Engine.RunUntil(() => battle.State == TypeOfPartState.finished, 60f));
+            Assert.True(Engine.RunUntil(() => battle.State == TypeOfPartState.finished, 60f), Battle());
         }
 
         [Fact]
@@ -103,14 +107,59 @@ namespace BAT.Tests
             // Burn the thug and heal an ally, so the shaman lives to take the first enemy turn.
             TapCell(Character("enemy_thug"));
             GameHost.Tap("SpellButton");
-            Assert.True(Engine.RunUntil(() => PlayerTurn(Character("ted")), 20f));
+            Assert.True(Engine.RunUntil(() => PlayerTurn(Character("ted")), 20f), Battle());
             GameHost.Tap("SpellButton");
             TapCell(Hero);
 
-            Assert.True(Engine.RunUntil(() => results.Count == 3, 30f));
+            Assert.True(Engine.RunUntil(() => results.Count == 3, 30f), Battle());
             // The shaman's support branch needs turn 1: on turn 0 its template leaves the basic attack.
             Assert.Equal(Character("enemy_shaman").AttackSpell, results[2].magicItem);
             Assert.All(results[2].mainTargets, x => Assert.Equal(Combat.PlayerField, x.Field));
+        }
+
+        [Fact]
+        public void BurnTicksWhenItsTargetsTurnStartsAndShieldTaunts()
+        {
+            StartBattle();
+            BattleCharacter thug = Character("enemy_thug");
+            BattleCharacter bill = Character("bill");
+            TapCell(thug);
+            GameHost.Tap("SpellButton");
+            Assert.True(Engine.RunUntil(() => PlayerTurn(Character("ted")), 20f), Battle());
+            Assert.Contains(thug.activeModifiers.spellDamages, x => x.durationTurns > 0);
+            int burnt = thug.CurrentHealth;
+            GameHost.Tap("SpellButton");
+            TapCell(Hero);
+
+            // The bassist's shield: defense for the party, taunt on himself.
+            Assert.True(Engine.RunUntil(() => PlayerTurn(bill), 20f), Battle());
+            GameHost.Tap("SpellButton");
+            TapCell(bill);
+            Assert.True(Engine.RunUntil(() => results.Count == 4, 20f), Battle());
+            Assert.True(bill.State.HasFlag(TypeOfStatusEffect.taunt));
+            Assert.NotEmpty(Hero.activeModifiers.defenseBuffs);
+            // The burn ticks as the thug's turn starts, unless its first hit has killed it.
+            Assert.True(Engine.RunUntil(() => thug.CurrentHealth < burnt || burnt == 0, 20f), Battle());
+        }
+
+        [Fact]
+        public void DeadEnemyCannotBeChosen()
+        {
+            StartBattle();
+            Assert.True(Engine.RunUntil(() =>
+            {
+                if (PlayerTurn(Combat.CurrentCharacter) && !Combat.IsEnemy && Combat.EnemyField.DeadCharacters.Count == 0)
+                    Commands.Tap("AttackButton");
+                return Combat.EnemyField.DeadCharacters.Count > 0 && PlayerTurn(Combat.CurrentCharacter) && !Combat.IsEnemy;
+            }, 60f));
+            BattleCharacter dead = Combat.EnemyField.DeadCharacters[0];
+            int count = results.Count;
+
+            TapCell(dead);
+            GameHost.Tap("AttackButton");
+
+            Assert.True(Engine.RunUntil(() => results.Count > count, 10f), Battle());
+            Assert.False(results[count].mainTargets.Contains(dead), Battle());
         }
     }
 }
