@@ -39,9 +39,6 @@ namespace BAT.Tests
         string Battle() => Combat.State + " " + Combat.CurrentCharacter?.DataId + ": " + string.Join(", ", Combat.CombatCharacters.Select(x => x.DataId + " " + x.CurrentHealth))
             + "; " + string.Join(", ", results.Select(r => r.magicItem.dataId + " " + string.Join(" ", r.charResults.Select(c => c.Character.DataId + " " + c.Affection + " " + c.DeltaHealth))));
 
-        static bool Dodged(CharacterAttackResult result)
-            => result.Affection == TypeOfAffection.dodge || result.Affection == TypeOfAffection.miss;
-
         [Fact]
         public void AttackHitsTheTappedEnemy()
         {
@@ -55,7 +52,7 @@ namespace BAT.Tests
 
             Assert.True(Engine.RunUntil(() => results.Count > 0, 10f), Battle());
             Assert.Equal(new[] { thug }, results[0].mainTargets);
-            Assert.True(thug.CurrentHealth < health || Dodged(results[0].GetCharactResult(thug)));
+            Assert.True(thug.CurrentHealth < health);
         }
 
         [Fact]
