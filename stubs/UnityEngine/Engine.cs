@@ -146,6 +146,7 @@ namespace UnityEngine
             Animator.Reset();
             PlayerPrefs.Reset();
             Time.Reset();
+            Random.Reset();
             HasQuit = false;
         }
 

@@ -3,7 +3,10 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random generator = new System.Random();
+        private static System.Random generator = new System.Random();
+
+        /// <summary>Stand-in only: Engine.Reset starts every run from the same seed, so tests repeat.</summary>
+        internal static void Reset() => generator = new System.Random(0);
 
         /// <summary>A float in [0, 1], both ends included.</summary>
         public static float value => (float)(generator.Next(0, 16777217) / 16777216.0);
