@@ -4,12 +4,10 @@ using System;
 public class AndroidPermissionCallback
 {
     private readonly Action<string> onGranted;
-    private readonly Action<string> onDenied;
 
     public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback)
     {
         onGranted = onGrantedCallback;
-        onDenied = onDeniedCallback;
     }
 
     public void OnPermissionGranted(string permissionName)
@@ -17,14 +15,6 @@ public class AndroidPermissionCallback
         if (onGranted != null)
         {
             onGranted(permissionName);
-        }
-    }
-
-    public void OnPermissionDenied(string permissionName)
-    {
-        if (onDenied != null)
-        {
-            onDenied(permissionName);
         }
     }
 }

@@ -9,26 +9,6 @@ namespace UnityEngine
         [SerializeField]
         private Keyframe[] m_Keys;
 
-        public AnimationCurve()
-        {
-        }
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys;
-        }
-
-        /// <summary>The keys, kept sorted by time.</summary>
-        public Keyframe[] keys
-        {
-            get => m_Keys == null ? new Keyframe[0] : (Keyframe[])m_Keys.Clone();
-            set
-            {
-                m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
-            }
-        }
-
         /// <summary>
         /// 0 with no keys; before the first key and after the last the end values hold; between
         /// two keys the value is interpolated linearly.

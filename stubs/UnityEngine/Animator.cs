@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
 
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
-
         public void Play(string stateName, int layer, float normalizedTime)
         {
             // A disabled Animator on an active object keeps the state and plays it once enabled.
@@ -44,10 +42,6 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) => Play(name);
-
-        public void ResetTrigger(string name)
-        {
-        }
 
         private void Update()
         {

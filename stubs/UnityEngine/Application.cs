@@ -38,20 +38,9 @@ namespace UnityEngine
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
             : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
-        public static bool isEditor => false;
-
-        public static bool isPlaying => true;
-
-        public static bool isMobilePlatform => false;
-
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
-        public static int targetFrameRate { get; set; } = -1;
-
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-
-        /// <summary>Raises OnApplicationQuit; the host stops once Engine.HasQuit is set.</summary>
-        public static void Quit() => Engine.Quit();
 
         private static string Setting(string key, string fallback)
         {

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> m_Completed;
         /// <summary>Advances the operation once a frame; returns true when it has finished.</summary>
         internal Func<bool> step;
 
@@ -15,29 +14,10 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
 
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    m_Completed += value;
-                }
-            }
-            remove { m_Completed -= value; }
-        }
-
         internal void Finish()
         {
             progress = 1f;
             isDone = true;
-            m_Completed?.Invoke(this);
         }
     }
 }

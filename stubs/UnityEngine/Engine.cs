@@ -15,10 +15,7 @@ namespace UnityEngine
         private sealed class Timer
         {
             public float at;
-            public bool unscaled;
             public Action action;
-            public Object owner;
-            public string tag;
         }
 
         /// <summary>Unscaled length of one frame, in seconds.</summary>
@@ -40,7 +37,7 @@ namespace UnityEngine
         /// <summary>Set once <see cref="Quit"/> (or Application.Quit) has run.</summary>
         public static bool HasQuit { get; private set; }
 
-        /// <summary>Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys; then advances Time.</summary>
+        /// <summary>Runs one frame: Start, Update, delayed destroys, coroutines, LateUpdate, end of frame, destroys; then advances Time.</summary>
         public static void Frame()
         {
             InFrame = true;
@@ -73,7 +70,7 @@ namespace UnityEngine
                 SendToStarted("Update");
                 foreach (Timer t in timers.ToArray())
                 {
-                    if ((t.unscaled ? Time.unscaledTime : Time.time) >= t.at && timers.Remove(t) && (ReferenceEquals(t.owner, null) || !t.owner.m_Destroyed))
+                    if (Time.time >= t.at && timers.Remove(t))
                     {
                         t.action();
                     }
@@ -494,16 +491,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void Schedule(float delay, bool unscaled, Action action, Object owner, string tag)
-        {
-            float now = unscaled ? Time.unscaledTime : Time.time;
-            timers.Add(new Timer { at = now + delay, unscaled = unscaled, action = action, owner = owner, tag = tag });
-        }
-
-        internal static void CancelScheduled(Object owner, string tag)
-            => timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && (tag == null || t.tag == tag));
-
-        internal static bool IsScheduled(Object owner, string tag)
-            => timers.Exists(t => ReferenceEquals(t.owner, owner) && t.tag == tag);
+        internal static void Schedule(float delay, Action action)
+            => timers.Add(new Timer { at = Time.time + delay, action = action });
     }
 }

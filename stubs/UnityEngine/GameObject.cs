@@ -64,8 +64,6 @@ namespace UnityEngine
             Engine.LiveChanged(this, was);
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)

@@ -42,13 +42,5 @@ namespace UnityEngine
             JsonConvert.PopulateObject(json, target, settings);
             return target;
         }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (!string.IsNullOrEmpty(json))
-            {
-                JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-            }
-        }
     }
 }

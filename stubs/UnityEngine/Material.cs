@@ -22,12 +22,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => Set(floatNames, floatValues, name, value);
 
-        public float GetFloat(string name)
-        {
-            int i = floatNames.IndexOf(name);
-            return i < 0 ? 0f : floatValues[i];
-        }
-
         public void SetColor(string name, Color value) => Set(colorNames, colorValues, name, value);
 
         public Color GetColor(string name)

@@ -21,8 +21,6 @@ namespace UnityEngine
 
         internal virtual void SetName(string value) => m_Name = value;
 
-        public int GetInstanceID() => instanceId;
-
         internal Object ShallowCopy()
         {
             Object copy = (Object)MemberwiseClone();
@@ -55,22 +53,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
             => (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = (T)Cloner.Clone(original, null, false);
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
-        }
-
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false);
-
         /// <summary>Destroys the object at the end of the current frame (or after <paramref name="t"/> seconds).</summary>
         public static void Destroy(Object obj, float t = 0f)
         {
@@ -80,7 +62,7 @@ namespace UnityEngine
             }
             if (t > 0f)
             {
-                Engine.Schedule(t, false, () => Engine.DestroyAtEndOfFrame(obj), null, null);
+                Engine.Schedule(t, () => Engine.DestroyAtEndOfFrame(obj));
             }
             else
             {

@@ -39,24 +39,8 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-            => Values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-            => Values.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
-
         public static string GetString(string key, string defaultValue = "")
             => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-
-        public static void SetInt(string key, int value) => Set(key, (long)value);
-
-        public static void SetFloat(string key, float value) => Set(key, (double)value);
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
 

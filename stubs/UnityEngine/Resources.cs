@@ -55,8 +55,6 @@ namespace UnityEngine
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
 
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-
         /// <summary>Completes on the next frame.</summary>
         public static ResourceRequest LoadAsync(string path, Type type)
         {
@@ -68,13 +66,6 @@ namespace UnityEngine
             };
             Engine.AddOperation(request);
             return request;
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Finish();
-            return op;
         }
 
         private static T Cached<T>(string path, Type type, Func<T> load) where T : Object

@@ -30,8 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes => m_Bytes;
-
         public override string ToString() => text;
     }
 }

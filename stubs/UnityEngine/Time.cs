@@ -11,10 +11,6 @@ namespace UnityEngine
 
         public static float unscaledTime { get; internal set; }
 
-        public static float unscaledDeltaTime => Engine.FrameStep;
-
-        public static float realtimeSinceStartup => unscaledTime;
-
         public static int frameCount { get; internal set; }
 
         public static float timeScale

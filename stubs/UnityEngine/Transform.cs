@@ -75,34 +75,6 @@ namespace UnityEngine
 
         public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.children.IndexOf(this);
 
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent != null)
-            {
-                m_Parent.children.Remove(this);
-                m_Parent.children.Insert(Mathf.Clamp(index, 0, m_Parent.children.Count), this);
-            }
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        /// <summary>Finds a child by name or by a path of names ("Panel/Button"), active or not.</summary>
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (string part in path.Split('/'))
-            {
-                t = t.children.Find(c => c.name == part);
-                if (t == null)
-                {
-                    return null;
-                }
-            }
-            return t;
-        }
-
         public bool IsChildOf(Transform parent)
         {
             for (Transform t = this; t != null; t = t.m_Parent)

@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -46,8 +45,6 @@ namespace UnityEngine
 
         public string url { get; }
 
-        public bool isDone => done;
-
         public override bool keepWaiting => !done;
 
         /// <summary>Null on success; the reason (e.g. "404 Not Found") on failure.</summary>
@@ -56,17 +53,6 @@ namespace UnityEngine
         public byte[] bytes => done ? data : new byte[0];
 
         public int bytesDownloaded => done ? data.Length : 0;
-
-        /// <summary>The body as UTF-8, without a byte order mark.</summary>
-        public string text
-        {
-            get
-            {
-                byte[] body = bytes;
-                int skip = body.Length >= 3 && body[0] == 0xEF && body[1] == 0xBB && body[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(body, skip, body.Length - skip);
-            }
-        }
 
         public Texture2D texture
         {

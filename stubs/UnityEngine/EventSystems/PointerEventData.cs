@@ -3,10 +3,6 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData
     {
-        public PointerEventData(EventSystem eventSystem)
-        {
-        }
-
         public Vector2 delta { get; set; }
     }
 }

@@ -13,10 +13,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get; }
 
-        public bool isLoaded => name != null;
-
-        public bool IsValid() => name != null;
-
         public override string ToString() => name;
     }
 }

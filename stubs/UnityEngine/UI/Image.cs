@@ -7,8 +7,6 @@ namespace UnityEngine.UI
         {
             Horizontal,
             Vertical,
-            Radial90,
-            Radial180,
             Radial360
         }
 
