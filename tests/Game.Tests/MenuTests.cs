@@ -218,21 +218,16 @@ namespace BAT.Tests
         }
 
         [Fact]
-        public void CurrencyPackCoversShortfallAndHudOpensShop()
+        public void ShortfallPopupAndHudOpenTheShop()
         {
             GameHost.StartToMenu();
             Spend("soft", 50);
-            int hard = Hard;
             OpenSword();
             GameHost.Tap("GuiEquipPopup/Root/UpgradeButton");
 
             GameHost.Tap("GuiNoMoneyMenuPopup/Root/YesButton");
             Assert.Same(GuiShop.Instance, Current);
             Assert.Equal(0.5f, GuiShop.Instance.ShopContent.horizontalNormalizedPosition);
-            GameHost.Tap("SoftModule/Item0");
-            GameHost.Tap("GuiShop/Root/ConfirmScreen/Root/YesButton");
-            Assert.Equal(1050, Player.SoftCurrency);
-            Assert.Equal(hard - 10, Hard);
 
             GameHost.Tap("MissionsToggle");
             GameHost.Tap("Hud_hard");

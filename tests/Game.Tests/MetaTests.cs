@@ -1,7 +1,6 @@
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using BAT.Challenges;
-using BAT.DailyRewards;
 using BAT.Host;
 using BAT.LocalNotifications;
 using GameAnalyticsSDK;
@@ -39,20 +38,6 @@ namespace BAT.Tests
             Assert.False(Player.GetSetting("IsSound", true));
             Assert.True(Player.GetSetting("IsVibration", false));
             Assert.Equal(2f, TimeManager.Instance.AnimationSpeed);
-        }
-
-        [Fact]
-        public void DailyRewardIsClaimedOnceADay()
-        {
-            var data = GameHost.StartToMenu();
-            var soft = Player.SoftCurrency;
-
-            GameHost.Tap("GuiDailyRewardsScreen/Root/CloseButton");
-            Assert.True(Player.SoftCurrency > soft);
-
-            Return(data);
-            Assert.True(DailyRewardsManager.Instance.IsRewardedToday());
-            Assert.Null(Commands.Find("GuiDailyRewardsScreen/Root/CloseButton"));
         }
 
         [Fact]

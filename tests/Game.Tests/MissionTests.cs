@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BAT.Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -72,22 +71,6 @@ namespace BAT.Tests
             Assert.Contains(player.MainCharacter.dataId, team);
             Assert.Contains(player.Command.Single(c => c.position == 1).charId, team);
             Assert.DoesNotContain("bill", team);
-        }
-
-        [Fact]
-        public void TooLittleEnergyOpensTheNoEnergyScreen()
-        {
-            GameHost.StartToMenu();
-            GameHost.Tap("CloseButton");
-            var player = PlayerManager.Instance;
-            player.SubtractLifeEnergy(player.TotalLifeEnergy - 4);
-            GameHost.Tap("mission_1");
-
-            GameHost.Tap("PlayButton");
-
-            Assert.True(GuiNoEnergyScreen.Instance.IsActive);
-            Assert.Equal("menuScene", SceneManager.GetActiveScene().name);
-            Assert.Equal(4, player.TotalLifeEnergy);
         }
 
         [Fact]

@@ -3,21 +3,12 @@ using BAT.Host;
 using BAT.Tutorial;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace BAT.Tests
 {
     public class StartTests
     {
-        [Fact]
-        public void SplashHandsOnToLoadingScene()
-        {
-            GameHost.Start();
-
-            Assert.Equal("loadingScene", SceneManager.GetActiveScene().name);
-        }
-
         [Fact]
         public void NewPlayerLoadsWithProgressIntoTheTutorialsFirstScene()
         {

@@ -148,7 +148,6 @@ namespace BAT.Tests
             GameHost.Restart(dataPath);
             GameHost.Tap("CloseButton");
             return dataPath;
-            GameHost.Tap("CloseButton");
         }
 
         static void TapWhileShown(string path)
