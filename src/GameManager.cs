@@ -180,10 +180,9 @@ namespace BAT
         /// </summary>
         private void SelectConfigs()
         {
-            var screen = GuiSelectConfigsScreen.Instance;
-            if (Debug.isDebugBuild && screen != null)
+            if (Debug.isDebugBuild)
             {
-                screen.Show(() => SetState(GameState.CheckConnection));
+                GuiSelectConfigsScreen.Instance.Show(() => SetState(GameState.CheckConnection));
             }
             else
             {
@@ -221,9 +220,7 @@ namespace BAT
                     break;
                 case BackendManager.VersionResult.update:
                     // The only way on is the store page.
-                    var screen = GuiRequiredUpdateScreen.Instance;
-                    if (screen != null) screen.Show();
-                    else Debug.LogError("Update required: " + BackendManager.RequiredVersion);
+                    GuiRequiredUpdateScreen.Instance.Show();
                     break;
                 default:
                     ShowNoConnection(() => SetState(GameState.CheckConnection));
@@ -237,12 +234,9 @@ namespace BAT
             if (!_isServicesInited)
             {
                 _isServicesInited = true;
-                if (AnalyticsWrapper.Instance != null) AnalyticsWrapper.Instance.Init();
-                if (FacebookManager.Instance != null)
-                {
-                    FacebookManager.Instance.LoggedIn += OnFacebookLoggedIn;
-                    FacebookManager.Instance.InitFacebook();
-                }
+                AnalyticsWrapper.Instance.Init();
+                FacebookManager.Instance.LoggedIn += OnFacebookLoggedIn;
+                FacebookManager.Instance.InitFacebook();
                 backend.AccountAlreadyLinked += OnAccountAlreadyLinked;
             }
 
@@ -350,12 +344,9 @@ namespace BAT
         {
             ContentLoader.Instance.InitFromServerData(ConfigsData);
             ContentLoader.Instance.SetPlayerData();
-            if (LocalNotificationsManager.Instance != null)
-            {
-                LocalNotificationsManager.Instance.Init();
-                LocalNotificationsManager.Instance.RegisterNotifications -= ScheduleEnergyReminder;
-                LocalNotificationsManager.Instance.RegisterNotifications += ScheduleEnergyReminder;
-            }
+            LocalNotificationsManager.Instance.Init();
+            LocalNotificationsManager.Instance.RegisterNotifications -= ScheduleEnergyReminder;
+            LocalNotificationsManager.Instance.RegisterNotifications += ScheduleEnergyReminder;
         }
 
         /// <summary>
@@ -399,13 +390,7 @@ namespace BAT
 
         private void ShowNoConnection(Action retry)
         {
-            var screen = GuiNoConnectionScreen.Instance;
-            if (screen == null)
-            {
-                Debug.LogError(NO_CONNECTION_MESSAGE);
-                return;
-            }
-            screen.Show(NO_CONNECTION_MESSAGE, retry);
+            GuiNoConnectionScreen.Instance.Show(NO_CONNECTION_MESSAGE, retry);
         }
 
         #endregion
@@ -437,11 +422,6 @@ namespace BAT
         public void StartMission(bool allowActivation = true)
         {
             var mission = MissionManager.Instance.SelectedMission;
-            if (mission == null)
-            {
-                Debug.LogError("StartMission: no mission selected");
-                return;
-            }
             if (!PlayerManager.Instance.SubtractLifeEnergy(mission.energyCost))
             {
                 Debug.LogWarningFormat("StartMission: not enough energy for {0}", mission.missionId);
@@ -488,12 +468,6 @@ namespace BAT
         private void InitMission()
         {
             Mission = Mission.Instance;
-            if (Mission == null)
-            {
-                Debug.LogError("missionScene has no Mission");
-                SceneLoadedEH?.Invoke(MISSION_SCENE);
-                return;
-            }
 
             if (IsSabreAspectRatio)
             {
@@ -505,11 +479,6 @@ namespace BAT
             Mission.StateChanged += OnMissionStateChanged;
 
             var data = MissionManager.Instance.SelectedMission;
-            if (data == null)
-            {
-                Debug.LogError("missionScene loaded without a selected mission");
-                return;
-            }
             // Init rewrites the mission's modules and stats, so it gets a copy of the config entry.
             Mission.Init(SData.Copy(data));
             AnalyticsWrapper.FinishMissionLoading(data.missionId);
