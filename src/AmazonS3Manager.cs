@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using Amazon;
 using Amazon.Runtime;
 using Amazon.S3;
 using Amazon.S3.Model;
@@ -16,15 +15,12 @@ namespace BAT
     /// Reads the content store (configs, required version, sounds) through the S3 client. Requests
     /// run on a worker task; callbacks come back on the main thread from a coroutine.
     /// Settings, each from PlayerPrefs or else the environment: endpoint "S3Endpoint" /
-    /// BAT_S3_ENDPOINT (empty: the AWS region endpoint), bucket "S3Bucket" / BAT_S3_BUCKET,
-    /// region "S3Region" / BAT_S3_REGION, path-style addressing "S3PathStyle" / BAT_S3_PATH_STYLE
-    /// (default: on with an endpoint). Credentials come from AWS_ACCESS_KEY_ID and
-    /// AWS_SECRET_ACCESS_KEY, or are dummies for a local store.
+    /// BAT_S3_ENDPOINT, bucket "S3Bucket" / BAT_S3_BUCKET. Credentials come from AWS_ACCESS_KEY_ID
+    /// and AWS_SECRET_ACCESS_KEY, or are dummies for a local store.
     /// </summary>
     public class AmazonS3Manager : Singleton<AmazonS3Manager>
     {
         private const string DEFAULT_BUCKET = "bat-content";
-        private const string DEFAULT_REGION = "us-east-1";
         private const string DUMMY_CREDENTIAL = "local";
         private const int FRAME_WAIT_MS = 33;
 
@@ -90,14 +86,11 @@ namespace BAT
                 do
                 {
                     response = await _client.ListVersionsAsync(request);
-                    if (response.Versions != null)
-                    {
-                        versions.AddRange(response.Versions);
-                    }
+                    versions.AddRange(response.Versions);
                     request.KeyMarker = response.NextKeyMarker;
                     request.VersionIdMarker = response.NextVersionIdMarker;
                 }
-                while (response.IsTruncated == true);
+                while (response.IsTruncated);
                 return versions;
             });
             StartCoroutine(WaitFor(task, prefix, versions => callback(versions != null, versions ?? new List<S3ObjectVersion>())));
@@ -143,32 +136,15 @@ namespace BAT
             }
 
             var endpoint = Setting("S3Endpoint", "BAT_S3_ENDPOINT", string.Empty);
-            var region = Setting("S3Region", "BAT_S3_REGION", DEFAULT_REGION);
-            var pathStyle = Setting("S3PathStyle", "BAT_S3_PATH_STYLE", string.IsNullOrEmpty(endpoint) ? "false" : "true");
             _bucket = Setting("S3Bucket", "BAT_S3_BUCKET", DEFAULT_BUCKET);
+            _urlPrepath = string.Format("{0}/{1}/", endpoint.TrimEnd('/'), _bucket);
 
             var config = new AmazonS3Config
             {
-                ForcePathStyle = pathStyle == "1" || pathStyle.Equals("true", StringComparison.OrdinalIgnoreCase),
+                ServiceURL = endpoint,
                 Timeout = TimeSpan.FromSeconds(15),
                 MaxErrorRetry = 1
             };
-            if (string.IsNullOrEmpty(endpoint))
-            {
-                config.RegionEndpoint = RegionEndpoint.GetBySystemName(region);
-                _urlPrepath = config.ForcePathStyle == true
-                    ? string.Format("https://s3.{0}.amazonaws.com/{1}/", region, _bucket)
-                    : string.Format("https://{0}.s3.{1}.amazonaws.com/", _bucket, region);
-            }
-            else
-            {
-                config.ServiceURL = endpoint;
-                config.AuthenticationRegion = region;
-                var root = endpoint.TrimEnd('/');
-                _urlPrepath = config.ForcePathStyle == true
-                    ? string.Format("{0}/{1}/", root, _bucket)
-                    : new UriBuilder(root) { Host = _bucket + "." + new Uri(root).Host }.Uri.ToString();
-            }
 
             var accessKey = Environment.GetEnvironmentVariable("AWS_ACCESS_KEY_ID");
             var secretKey = Environment.GetEnvironmentVariable("AWS_SECRET_ACCESS_KEY");

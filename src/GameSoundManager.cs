@@ -349,12 +349,12 @@ namespace BAT
 
                 // Delete markers and older versions are skipped so only the current object of each
                 // key counts.
-                if (serverData.IsDeleteMarker == true)
+                if (serverData.IsDeleteMarker)
                 {
                     continue;
                 }
 
-                if (serverData.IsLatest != true)
+                if (!serverData.IsLatest)
                 {
                     continue;
                 }

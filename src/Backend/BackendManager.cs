@@ -530,9 +530,9 @@ namespace BAT.Backend
                     if(fileName == configName)
                     {
                         //нужно обязательно проверятть все объекты, так как могут быть дубли, мы берем актуальный
-                        if(current.IsLatest == true)
+                        if(current.IsLatest)
                         {
-                            if (current.IsDeleteMarker != true)
+                            if (!current.IsDeleteMarker)
                             {
                                 objv = current;
                                 break;
