@@ -15,11 +15,12 @@ namespace BAT
     /// Reads the content store (configs, required version, sounds) through the S3 client. Requests
     /// run on a worker task; callbacks come back on the main thread from a coroutine.
     /// Settings, each from PlayerPrefs or else the environment: endpoint "S3Endpoint" /
-    /// BAT_S3_ENDPOINT, bucket "S3Bucket" / BAT_S3_BUCKET. Credentials come from AWS_ACCESS_KEY_ID
+    /// BAT_S3_ENDPOINT (default this machine), bucket "S3Bucket" / BAT_S3_BUCKET. Credentials come from AWS_ACCESS_KEY_ID
     /// and AWS_SECRET_ACCESS_KEY, or are dummies for a local store.
     /// </summary>
     public class AmazonS3Manager : Singleton<AmazonS3Manager>
     {
+        private const string DEFAULT_ENDPOINT = "http://127.0.0.1:4566";
         private const string DEFAULT_BUCKET = "bat-content";
         private const string DUMMY_CREDENTIAL = "local";
         private const int FRAME_WAIT_MS = 33;
@@ -135,7 +136,7 @@ namespace BAT
                 return;
             }
 
-            var endpoint = Setting("S3Endpoint", "BAT_S3_ENDPOINT", string.Empty);
+            var endpoint = Setting("S3Endpoint", "BAT_S3_ENDPOINT", DEFAULT_ENDPOINT);
             _bucket = Setting("S3Bucket", "BAT_S3_BUCKET", DEFAULT_BUCKET);
             _urlPrepath = string.Format("{0}/{1}/", endpoint.TrimEnd('/'), _bucket);
 
