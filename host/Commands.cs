@@ -11,7 +11,7 @@ using UnityEngine.UI;
 namespace BAT.Host
 {
     /// <summary>
-    /// The typed commands: tap, type, show, wait, quit. Each command is followed by a short run of frames.
+    /// The typed commands: tap, hold, type, show, wait, pause, resume, quit. Each command is followed by a short run of frames.
     /// </summary>
     public static class Commands
     {
@@ -41,12 +41,22 @@ namespace BAT.Host
                 case "tap":
                     Report(Tap(arg));
                     break;
+                case "hold":
+                    Report(Hold(arg));
+                    break;
+                // The application goes to the background (no frames run there) and comes back.
+                case "pause":
+                    Engine.Pause(true);
+                    return true;
+                case "resume":
+                    Engine.Pause(false);
+                    break;
                 case "type":
                     var typed = arg.Split(new[] { ' ' }, 2);
                     Report(Type(typed[0], typed.Length > 1 ? typed[1] : ""));
                     break;
                 default:
-                    Console.WriteLine("commands: tap <path or name>, type <path> <text>, show, wait <seconds>, quit");
+                    Console.WriteLine("commands: tap <path or name>, hold <path or name>, type <path> <text>, show, wait <seconds>, pause, resume, quit");
                     return true;
             }
             Engine.Run(SettleSeconds);
@@ -94,6 +104,22 @@ namespace BAT.Host
             }
             // As a finger does: press, then click (a long-press button answers the click with its short click).
             button.OnPointerDown(null);
+            button.OnPointerClick(null);
+            return null;
+        }
+
+        /// <summary>
+        /// Presses the Button found by path or name, holds it two frames past a long-press button's delay, then releases it.
+        /// </summary>
+        public static string Hold(string path)
+        {
+            var button = Get<Button>(Find(path));
+            if (button == null || !button.interactable)
+            {
+                return "no interactable button: " + path;
+            }
+            button.OnPointerDown(null);
+            Engine.Run(((button as GuiLongPressButton)?.delay ?? 0f) + 2 * Engine.FrameStep);
             button.OnPointerClick(null);
             return null;
         }

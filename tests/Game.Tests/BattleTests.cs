@@ -46,6 +46,9 @@ namespace BAT.Tests
             // The thug is not the weakest enemy, which the attack takes without a tap.
             BattleCharacter thug = Character("enemy_thug");
             int health = thug.CurrentHealth;
+            // Held, the button shows its hint and does not attack.
+            Assert.Null(Commands.Hold("AttackButton"));
+            Assert.NotNull(Commands.Find("HintPopup"));
 
             TapCell(thug);
             GameHost.Tap("AttackButton");

@@ -119,9 +119,9 @@ namespace BAT.Tests
             GameHost.Tap("ConfirmPopup/YesButton");
             Assert.Equal(LocalNotificationsState.accepted, LocalNotificationsManager.Instance.State);
 
-            Engine.Pause(true);
+            Commands.Run("pause");
             Assert.Single(NotificationManager.Scheduled);
-            Engine.Pause(false);
+            Commands.Run("resume");
             Assert.Empty(NotificationManager.Scheduled);
             Engine.Quit();
             Assert.Single(NotificationManager.Scheduled);
