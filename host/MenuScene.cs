@@ -80,8 +80,10 @@ namespace BAT.Host
                         }),
                     Screen(typeof(GuiDialScreen), false),
                     Screen(typeof(GuiQuestItemsScreen), false, new Recipe("Items").Add(Template(typeof(GuiQuestItem)))),
+                    // The tabs are one group that keeps one on (Unity's default); a row's progress text sits in Progress, which a finished row hides.
                     Screen(typeof(GuiChallengesScreen), false, new Recipe("Items").Add(Template(typeof(GuiChallengeItem))
-                        .Add(new Recipe("Root").Add(new Recipe("Progress").Add(Field("ProgressImage", typeof(Image))))))),
+                        .Add(new Recipe("Root").Add(new Recipe("Progress").Add(Field("ProgressImage", typeof(Image)), Field("ProgressText", typeof(TMPro.TextMeshProUGUI)))))))
+                    .With(Group("QuestsToggle", "AchievementsToggle")).With(go => go.GetComponentInChildren<ToggleGroup>(true).allowSwitchOff = false),
                     Screen(typeof(GuiNoEnergyScreen), false),
                     Screen(typeof(GuiCharacterSelectionScreen), false,
                         Field("_selectionList", typeof(GuiCharacterSelectionList), typeof(Animator))),

@@ -68,6 +68,7 @@ namespace BAT.Tests
 
             Player.SubtractLifeEnergy(10);
             GameHost.Tap("AchievementsButton");
+            Assert.False(Commands.Find("RewardButton").GetComponentInParent<GuiChallengeItem>().ProgressText.gameObject.activeInHierarchy);
             GameHost.Tap("RewardButton");
             Assert.Equal(soft + 50, Player.SoftCurrency);
 
@@ -89,6 +90,7 @@ namespace BAT.Tests
 
             GameHost.Tap("AchievementsButton");
             GameHost.Tap("AchievementsToggle");
+            Assert.False(GuiChallengesScreen.Instance.QuestsToggle.isOn);
             GameHost.Tap("RewardButton");
 
             Return(data);
