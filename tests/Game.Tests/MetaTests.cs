@@ -53,6 +53,7 @@ namespace BAT.Tests
 
             Player.SubtractLifeEnergy(10);
             GameHost.Tap("AchievementsButton");
+            Assert.False(Commands.Find("RewardButton").GetComponentInParent<GuiChallengeItem>().ProgressText.gameObject.activeInHierarchy);
             GameHost.Tap("RewardButton");
             Assert.Equal(soft + 50, Player.SoftCurrency);
 
@@ -74,6 +75,7 @@ namespace BAT.Tests
 
             GameHost.Tap("AchievementsButton");
             GameHost.Tap("AchievementsToggle");
+            Assert.False(GuiChallengesScreen.Instance.QuestsToggle.isOn);
             GameHost.Tap("RewardButton");
 
             Return(data);
@@ -104,9 +106,9 @@ namespace BAT.Tests
             GameHost.Tap("ConfirmPopup/YesButton");
             Assert.Equal(LocalNotificationsState.accepted, LocalNotificationsManager.Instance.State);
 
-            Engine.Pause(true);
+            Commands.Run("pause");
             Assert.Single(NotificationManager.Scheduled);
-            Engine.Pause(false);
+            Commands.Run("resume");
             Assert.Empty(NotificationManager.Scheduled);
             Engine.Quit();
             Assert.Single(NotificationManager.Scheduled);
