@@ -1,4 +1,4 @@
-# Stand-in for the game's Amazon S3 content store: waits for the store, then puts each <version>/*.json and <version>/requiredVersion.json.
+# Stand-in for the game's Amazon S3 content store: waits for the store, then puts Release/*.json as each <version>/*.json, and <version>/requiredVersion.json.
 import json, os, sys, time, urllib.request
 import boto3
 
@@ -14,13 +14,9 @@ for _ in range(100):
         time.sleep(0.1)
 s3.create_bucket(Bucket=bucket)
 s3.put_bucket_versioning(Bucket=bucket, VersioningConfiguration={"Status": "Enabled"})
-settings = os.path.join(resources, "ProjectSettings.json")
-version = json.load(open(settings)).get("version", "1.0.0") if os.path.exists(settings) else "1.0.0"
-for folder in sorted(os.listdir(resources)):
-    path = os.path.join(resources, folder)
-    if not os.path.isdir(path):
-        continue
+path = os.path.join(resources, "Release")
+for folder in ("Release", "GameDev", "ReleaseEven", "Dev"):
     for name in sorted(os.listdir(path)):
         if name.endswith(".json"):
             s3.upload_file(os.path.join(path, name), bucket, folder + "/" + name)
-    s3.put_object(Bucket=bucket, Key=folder + "/requiredVersion.json", Body=json.dumps({"version": version}))
+    s3.put_object(Bucket=bucket, Key=folder + "/requiredVersion.json", Body=json.dumps({"version": "1.0.0"}))

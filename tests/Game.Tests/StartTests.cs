@@ -60,6 +60,7 @@ namespace BAT.Tests
 
             GameHost.AssertScene("menuScene");
             Assert.Equal(TypeOfConfigs.GameDev, GameManager.Instance.ConfigsVersion);
+            Assert.Equal(1500, PlayerManager.Instance.GetCurrencyBalance("soft"));
             Assert.True(TutorialManager.Instance.IsHardFinished);
         }
 
