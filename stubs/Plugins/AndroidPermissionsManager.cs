@@ -1,12 +1,9 @@
-// Stand-in for AndroidPermissionsManager (Android permissions plug-in): a desktop grants every permission; requests are recorded and logged.
-using System.Collections.Generic;
+// Stand-in for AndroidPermissionsManager (Android permissions plug-in): a desktop grants every permission; requests are logged.
 using StandIns;
 using UnityEngine;
 
 public static class AndroidPermissionsManager
 {
-    public static readonly List<string> Requested = new List<string>();
-
     public static bool IsPermissionGranted(string permissionName)
     {
         return true;
@@ -19,7 +16,6 @@ public static class AndroidPermissionsManager
     {
         foreach (var name in permissionNames)
         {
-            Requested.Add(name);
             Debug.Log("Android permissions: " + name + " requested, granted");
         }
         LaterFrame.Run(() =>

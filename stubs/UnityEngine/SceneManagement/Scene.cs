@@ -1,17 +1,14 @@
-// Stand-in for UnityEngine.SceneManagement.Scene (Unity engine): a loaded scene's name and index.
+// Stand-in for UnityEngine.SceneManagement.Scene (Unity engine): a loaded scene's name.
 namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
 
         public string name { get; }
-
-        public int buildIndex { get; }
 
         public override string ToString() => name;
     }

@@ -6,19 +6,14 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        private static readonly List<string> names = new List<string>();
         private static readonly Dictionary<string, Recipe[]> scenes = new Dictionary<string, Recipe[]>();
         private static Scene active;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-        /// <summary>Stand-in only: registers a scene's root objects; the order of registration is the build index.</summary>
+        /// <summary>Stand-in only: registers a scene's root objects.</summary>
         public static void RegisterScene(string name, params Recipe[] roots)
         {
-            if (!scenes.ContainsKey(name))
-            {
-                names.Add(name);
-            }
             scenes[name] = roots;
         }
 
@@ -87,7 +82,7 @@ namespace UnityEngine.SceneManagement
                 }
             }
             Recipe[] roots = scenes[sceneName];
-            Scene scene = new Scene(sceneName, names.IndexOf(sceneName));
+            Scene scene = new Scene(sceneName);
             if (mode == LoadSceneMode.Single)
             {
                 active = scene;
