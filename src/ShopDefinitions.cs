@@ -13,7 +13,10 @@ namespace BAT {
 		booster,
 		currencySoft,
 		currencyHard,
-		SOFT = currencySoft, HARD = currencyHard, ShopSoft = currencySoft, ShopHard = currencyHard
+		SOFT = currencySoft,
+		HARD = currencyHard,
+		ShopSoft = currencySoft,
+		ShopHard = currencyHard
 	}
 
 	[System.Serializable]
