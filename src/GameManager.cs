@@ -41,6 +41,7 @@ namespace BAT
         private AsyncOperation _sceneLoading;
         private bool _isServicesInited;
         private bool _isOnlineConfigsRequested;
+        private string _playerId;
 
         public event Action InitedEH;
         public event Action<string> StartSceneLoadingEH;
@@ -271,10 +272,25 @@ namespace BAT
             }
         }
 
+        /// <summary>
+        /// The start-up's login goes on to the configs. A later one (the settings' account buttons)
+        /// into another player's account loads that account's progress in place of the profile on
+        /// screen before anything is saved, and plays on from it as the start-up does.
+        /// </summary>
         private void OnLogin()
         {
             var backend = BackendManager.Instance;
-            backend.LoginEH -= OnLogin;
+            if (Has(TypeOfLoadingProgress.Login))
+            {
+                if (_playerId != backend.PlayerId)
+                {
+                    _playerId = backend.PlayerId;
+                    ContentLoader.Instance.SetPlayerData();
+                    SetState(GameState.Playing);
+                }
+                return;
+            }
+            _playerId = backend.PlayerId;
             backend.ErrorEH -= OnBackendError;
 
             _progress |= TypeOfLoadingProgress.Login;

@@ -146,7 +146,7 @@ namespace BAT.Tests
             Environment.SetEnvironmentVariable("BAT_PLAYFAB_DATA", server);
             try
             {
-                GameHost.StartToMenu();
+                var firstData = GameHost.StartToMenu();
                 GameHost.Tap("SettingsButton");
                 GameHost.Tap("FacebookButton");
                 Assert.False(GuiConfirmPopup.Instance.ConfirmPopup.activeSelf);
@@ -155,6 +155,7 @@ namespace BAT.Tests
 
                 Environment.SetEnvironmentVariable("BAT_DEVICE_ID", "second-device");
                 GameHost.StartToMenu();
+                GameHost.Tap("Add_hard");
                 GameHost.Tap("SettingsButton");
                 GameHost.Tap("FacebookButton");
                 Assert.True(GuiConfirmPopup.Instance.ConfirmPopup.activeSelf);
@@ -162,6 +163,18 @@ namespace BAT.Tests
                 GameHost.Tap("YesButton");
                 Assert.Equal(PlayerManager.Instance.PlayerId, FacebookOwner(server));
                 Assert.NotEqual(first, PlayerManager.Instance.PlayerId);
+
+                // The first device, logging in with that Facebook, shows the second player's progress and keeps it on a save.
+                Environment.SetEnvironmentVariable("BAT_DEVICE_ID", null);
+                GameHost.Restart(firstData);
+                GameHost.Tap("CloseButton");
+                GameHost.AssertScene("menuScene");
+                GameHost.Tap("SettingsButton");
+                GameHost.Tap("FacebookServerLogin");
+                GameHost.AssertScene("menuScene");
+                Assert.Equal("150", GameObject.Find("Currency_hard").GetComponent<UnityEngine.UI.Text>().text);
+                GameHost.Tap("Add_soft");
+                Assert.Contains("\"hard\",\"amount\":150", File.ReadAllText(Path.Combine(server, PlayFabLocalServer.FileName)).Replace("\\", ""));
             }
             finally
             {
