@@ -67,7 +67,9 @@ namespace BAT.Host
                         Hidden(Field("ActiveModifiersPopup", typeof(GuiActiveModifiersPopup)).Add(
                             new Recipe("Popup").Add(new Recipe("Grid", typeof(GridLayoutGroup)).Add(Template(typeof(GuiActiveModifier))))))),
                     Screen(typeof(GuiMissionConsumablesScreen), false,
-                        Field("ConsumableInventory", typeof(GuiConsumableInvetory)).Add(Template(typeof(GuiConsumableSlot)))),
+                        // A held slot shows its info.
+                        Field("ConsumableInventory", typeof(GuiConsumableInvetory)).Add(
+                            new Recipe(nameof(GuiConsumableSlot), typeof(GuiLongPressButton), typeof(GuiConsumableSlot)) { Active = false })),
                     Screen(typeof(GuiRestZoneController), false,
                         Field("GuiRestZone").Add(Many(4, "Heal", typeof(GuiHealButton)).Select(r => r.Add(new Recipe("Root").Add(new Recipe("Button", typeof(Button))))).ToArray()),
                         Hidden(Field("BlesssingMenu", typeof(GuiBlessingMenu)).Add(Many(3, "Blessing", typeof(GuiBlessingButton)))))

@@ -36,6 +36,7 @@ namespace BAT
             if (LongSlotButton != null)
             {
                 LongSlotButton.onShortClick.AddListener(OnButtonClick);
+                LongSlotButton.onLongClick.AddListener(OnButtonLongClick);
             }
             else
             {

@@ -82,6 +82,9 @@ namespace BAT.Tests
         {
             StartBattle();
             GameHost.Tap("ConsumableButton");
+            // Held, the slot shows the consumable's info and is not used.
+            Assert.Null(Commands.Hold("GuiConsumableSlot(Clone)"));
+            Assert.Equal("Health Potion", GuiMissionConsumablesScreen.Instance.ConsumableInfo.Title.text);
             GameHost.Tap("GuiConsumableSlot(Clone)");
             TapCell(Hero);
 
