@@ -187,6 +187,7 @@ namespace BAT.Tests
             var data = GameHost.StartToMenu();
             int hard = Hard;
             GameHost.Tap("AbilitiesToggle");
+            GameHost.Tap("Main2");
             GameHost.Tap("Main1");
             GameHost.Tap("GuiAbilityUpgradePopup/Content/UpgradeButton");
             Assert.Equal(0, Player.SpellPoints);
