@@ -201,10 +201,7 @@ namespace BAT {
                 mpDr.guaranteedDrop.common, mpDr.guaranteedDrop.uncommon, mpDr.guaranteedDrop.rare, mpDr.guaranteedDrop.legendary);
 
             sBoosterQuantity dr;
-            // The sum is written back into mpDr.guaranteedDrop, so each call on the same sBooster
-            // adds on top of the previous result.
-            mpDr.guaranteedDrop += GetRandomLootQuantity(mpDr, powerLevel, out dr);
-            var guar = mpDr.guaranteedDrop;
+            var guar = mpDr.guaranteedDrop + GetRandomLootQuantity(mpDr, powerLevel, out dr);
 
             booster.soft = dr.soft;
             booster.hard = dr.hard;
@@ -227,19 +224,19 @@ namespace BAT {
 
             // Rarities run from common to legendary, and earlier ones use up restMax first.
             if (guar.common != 0) {
-                booster.AddRange(GetItemsByRarity(mpDr.guaranteedDrop.common, TypeOfRarity.common, powerLevel, ref restMax), TypeOfRarity.common);
+                booster.AddRange(GetItemsByRarity(guar.common, TypeOfRarity.common, powerLevel, ref restMax), TypeOfRarity.common);
             }
 
             if (guar.uncommon != 0) {
-                booster.AddRange(GetItemsByRarity(mpDr.guaranteedDrop.uncommon, TypeOfRarity.uncommon, powerLevel, ref restMax), TypeOfRarity.uncommon);
+                booster.AddRange(GetItemsByRarity(guar.uncommon, TypeOfRarity.uncommon, powerLevel, ref restMax), TypeOfRarity.uncommon);
             }
 
             if (guar.rare != 0) {
-                booster.AddRange(GetItemsByRarity(mpDr.guaranteedDrop.rare, TypeOfRarity.rare, powerLevel, ref restMax), TypeOfRarity.rare);
+                booster.AddRange(GetItemsByRarity(guar.rare, TypeOfRarity.rare, powerLevel, ref restMax), TypeOfRarity.rare);
             }
 
             if (guar.legendary != 0) {
-                booster.AddRange(GetItemsByRarity(mpDr.guaranteedDrop.legendary, TypeOfRarity.legendary, powerLevel, ref restMax), TypeOfRarity.legendary);
+                booster.AddRange(GetItemsByRarity(guar.legendary, TypeOfRarity.legendary, powerLevel, ref restMax), TypeOfRarity.legendary);
             }
 
             return booster;

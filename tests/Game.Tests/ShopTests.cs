@@ -55,13 +55,16 @@ namespace BAT.Tests
             var soft = Player.SoftCurrency;
 
             OpenShopItem("BoostersModule/Item0");
+            GameHost.Tap("ConfirmBoosterScreen/Root/NoButton");
+            GameHost.Tap("BoostersModule/Item0");
             GameHost.Tap("ConfirmBoosterScreen/Root/YesButton");
 
             GameHost.Restart(data);
             GameHost.Tap("CloseButton");
             GameHost.AssertScene("menuScene");
             Assert.True(Player.SoftCurrency < soft);
-            Assert.True(Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount) > cards);
+            // A second look at the pack still offers 2 cards and 3 drawn.
+            Assert.InRange(Player.EquipmentInventory.Equipments.Sum(e => e.Slot.amount), cards + 1, cards + 5);
         }
 
         [Fact]
