@@ -181,9 +181,7 @@ namespace BAT.Backend
             RequiredVersion = versionManager.version;
             var v1 = versionManager.version.Split('.');
             var v2 = Application.version.Split('.');
-            // Compares numeric parts left to right, but returns update only when a required part
-            // is greater; a smaller part does not stop the loop. E.g. required 1.5 vs build 2.0
-            // gives update, because 5 > 0 on the second part.
+            // Compares numeric parts left to right; the first part that differs decides.
             for (int i = 0; i < v1.Length; i++)
             {
                 var n1 = v1[i];
@@ -239,6 +237,11 @@ namespace BAT.Backend
 
                     return;
                 }
+
+                if (i1 < i2)
+                {
+                    break;
+                }
             }
 
             if (versionCallback != null)
@@ -287,6 +290,11 @@ namespace BAT.Backend
                 if (i1 > i2)
                 {
                     return VersionResult.update;
+                }
+
+                if (i1 < i2)
+                {
+                    break;
                 }
             }
 

@@ -104,7 +104,7 @@ namespace BAT.Tests
         }
 
         [Fact]
-        public void RequiredVersionAboveTheBuildShowsTheUpdateScreen()
+        public void RequiredVersionAboveTheBuildShowsTheUpdateScreenAndOneBelowPasses()
         {
             store.Put("Release/requiredVersion.json", "{\"version\":\"99.0.0\"}");
             try
@@ -113,6 +113,9 @@ namespace BAT.Tests
                 GameHost.Tap("CloseButton");
                 Assert.True(Engine.RunUntil(() => GuiRequiredUpdateScreen.Instance.IsActive, 30f));
                 Assert.False(GameManager.Instance.IsInited);
+
+                store.Put("Release/requiredVersion.json", "{\"version\":\"0.9.5\"}");
+                GameHost.StartToMenu();
             }
             finally
             {
