@@ -1013,10 +1013,9 @@ namespace BAT
 			sData.experience += amount;
 			ExperienceChanged?.Invoke(amount);
 
-			// Levels up at most once per call; OnNewLevel can give experience as a reward, which
-			// calls back here and may raise more levels one at a time. Nothing happens at the
-			// maximum level.
-			if (sData.experience >= _nextLevelExp && _currentLevel != Singleton<PlayerLevelsManager>.Instance.MaxLevel())
+			// Levels up while the experience reaches the next level; OnNewLevel can give experience
+			// as a reward, which calls back here. Nothing happens at the maximum level.
+			while (sData.experience >= _nextLevelExp && _currentLevel != Singleton<PlayerLevelsManager>.Instance.MaxLevel())
 			{
 				OnNewLevel();
 			}

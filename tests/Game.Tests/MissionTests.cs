@@ -129,6 +129,7 @@ namespace BAT.Tests
             int Sum(string type) => reward.items.Where(x => x.rewardType == type).Sum(x => x.quantity);
             Assert.True(Sum("soft") > 200 && Sum("exp") > 300 && Sum("equipment") > 0, "kills, the mission's own and the booster");
             Assert.Equal(exp + Sum("exp"), player.Experience);
+            Assert.Equal(PlayerLevelsManager.Instance.GetCurrentLevel(player.Experience), player.CurrentLevel);
             Assert.Equal(cards + Sum("equipment"), Cards(player));
             Assert.Equal(Mission.Instance.CalculateResult(), player.GetCompletedInfo("mission_1").result);
             GameHost.Tap("DoneButton");
