@@ -1006,6 +1006,8 @@ namespace BAT
 		private void OnPutOff(Equipment equipment, sActiveSlot slot)
 		{
 			PutOffEH?.Invoke(equipment, slot);
+
+			UpdateUserData();
 		}
 
 		public void AddExperience(int amount)

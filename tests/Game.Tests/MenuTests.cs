@@ -130,9 +130,7 @@ namespace BAT.Tests
             Assert.Equal("drum_shield", Slot3);
             Assert.Equal(TypeOfInfoAge.seenInfo, Shield.SlotAge);
             GameHost.Tap("CharacterToggle");
-            GameHost.Tap("ActiveSlots/Slot2");
             GameHost.Tap("TestEquipUI/Root/PutOffButton");
-            GameHost.Tap("CloseEquipListButton");
 
             Reopen(data);
             Assert.True(string.IsNullOrEmpty(Slot3));
