@@ -144,7 +144,7 @@ namespace BAT
 
 			Power.text = LocalizationManager.FormatFloat(_currentCharacter.Power);
 			Speed.text = _currentCharacter.initiative.ToString();
-			Toughness.text = LocalizationManager.FormatFloat(_currentCharacter.Power);
+			Toughness.text = LocalizationManager.FormatFloat(_currentCharacter.Toughness);
 
 			//we could extract sprites finding in List<CharSprites>
 			//in Start() but _currentSprites could become null then, until ShowScreen() is called

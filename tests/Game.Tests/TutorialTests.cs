@@ -89,6 +89,7 @@ namespace BAT.Tests
             GuiCharacterSelectionScreen.Instance.SelectedChanged += c => chosen = c.dataId;
 
             GameHost.Tap("SelectRightButton");
+            Assert.NotEqual(GuiCharacterSelectionScreen.Instance.Power.text, GuiCharacterSelectionScreen.Instance.Toughness.text);
             GameHost.Tap("ContinueButton");
             GameHost.Type("NameInput", "Ann");
             GameHost.Tap("ConfirmButton");
