@@ -384,6 +384,7 @@ namespace BAT
                 var progress = tutorial.Progress;
                 progress.isHardFinished = true;
                 progress.isCharacterSelected = true;
+                progress.isTutorialQuestCompleted = true;
                 tutorial.SetTutorialProgress(progress);
             }
 

@@ -48,6 +48,7 @@ namespace BAT.Tests
             GameHost.AssertScene("menuScene");
             Assert.Equal(balance, PlayerManager.Instance.GetCurrencyBalance("soft"));
             Assert.Null(GuiDailyRewardsScreen.Instance);
+            Assert.True(TutorialManager.Instance.IsTutorialQuestCompleted);
         }
 
         [Fact]
