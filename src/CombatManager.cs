@@ -472,9 +472,7 @@ namespace BAT
 		public void ResetBattle()
 		{
 			state = TypeOfActionState.None;
-			turnCharacters.Clear();
-			selectedTarget = previousTarget = null;
-			isCanceled = false;
+			attackResult = new TotalAttackResult();
 		}
 
 		private void InitSpawnEffects()

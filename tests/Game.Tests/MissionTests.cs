@@ -96,6 +96,9 @@ namespace BAT.Tests
             GameHost.StartToMenu();
             GameHost.Tap("CloseButton");
             var modules = new List<string>();
+            TotalAttackResult last = null;
+            GameManager.Instance.SceneLoadedEH += scene => CombatManager.Instance.AttackFinished += r => last = r;
+            GameManager.Instance.SceneLoadedEH += scene => CombatManager.Instance.BattleStarted += () => modules.Add("Opening" + last.charResults.Count);
             GameManager.Instance.SceneLoadedEH += scene => Mission.Instance.ModuleChanged += (m, part) =>
             {
                 modules.Add(part.GetType().Name);
@@ -109,9 +112,10 @@ namespace BAT.Tests
 
             PlayUntil(() => GuiWinScreen.Instance != null && GuiWinScreen.Instance.IsActive);
 
-            Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "BattlePart", "NarrationPart", "PlayerMovePart",
+            // Each battle opens with no action of its own yet.
+            Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "BattlePart", "Opening0", "NarrationPart", "PlayerMovePart",
                 "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "EnemyMovePart", "TransformationPart", "Out", "In", "BattlePart",
-                "DialogPart", "PlayerMovePart" }, modules);
+                "Opening0", "DialogPart", "PlayerMovePart" }, modules);
             Assert.Equal(TypeOfPartState.finished, Mission.Instance.State);
         }
 
