@@ -391,6 +391,7 @@ namespace BAT
                 var progress = tutorial.Progress;
                 progress.isHardFinished = true;
                 progress.isCharacterSelected = true;
+                progress.isTutorialQuestCompleted = true;
                 tutorial.SetTutorialProgress(progress);
             }
 

@@ -1006,6 +1006,8 @@ namespace BAT
 		private void OnPutOff(Equipment equipment, sActiveSlot slot)
 		{
 			PutOffEH?.Invoke(equipment, slot);
+
+			UpdateUserData();
 		}
 
 		public void AddExperience(int amount)
@@ -1013,10 +1015,9 @@ namespace BAT
 			sData.experience += amount;
 			ExperienceChanged?.Invoke(amount);
 
-			// Levels up at most once per call; OnNewLevel can give experience as a reward, which
-			// calls back here and may raise more levels one at a time. Nothing happens at the
-			// maximum level.
-			if (sData.experience >= _nextLevelExp && _currentLevel != Singleton<PlayerLevelsManager>.Instance.MaxLevel())
+			// Levels up while the experience reaches the next level; OnNewLevel can give experience
+			// as a reward, which calls back here. Nothing happens at the maximum level.
+			while (sData.experience >= _nextLevelExp && _currentLevel != Singleton<PlayerLevelsManager>.Instance.MaxLevel())
 			{
 				OnNewLevel();
 			}

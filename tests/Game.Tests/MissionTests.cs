@@ -79,6 +79,9 @@ namespace BAT.Tests
             GameHost.StartToMenu();
             GameHost.Tap("CloseButton");
             var modules = new List<string>();
+            TotalAttackResult last = null;
+            GameManager.Instance.SceneLoadedEH += scene => CombatManager.Instance.AttackFinished += r => last = r;
+            GameManager.Instance.SceneLoadedEH += scene => CombatManager.Instance.BattleStarted += () => modules.Add("Opening" + last.charResults.Count);
             GameManager.Instance.SceneLoadedEH += scene => Mission.Instance.ModuleChanged += (m, part) =>
             {
                 modules.Add(part.GetType().Name);
@@ -92,9 +95,10 @@ namespace BAT.Tests
 
             PlayUntil(() => GuiWinScreen.Instance != null && GuiWinScreen.Instance.IsActive);
 
-            Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "BattlePart", "NarrationPart", "PlayerMovePart",
+            // Each battle opens with no action of its own yet.
+            Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "BattlePart", "Opening0", "NarrationPart", "PlayerMovePart",
                 "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "EnemyMovePart", "TransformationPart", "Out", "In", "BattlePart",
-                "DialogPart", "PlayerMovePart" }, modules);
+                "Opening0", "DialogPart", "PlayerMovePart" }, modules);
             Assert.Equal(TypeOfPartState.finished, Mission.Instance.State);
         }
 
@@ -112,6 +116,7 @@ namespace BAT.Tests
             int Sum(string type) => reward.items.Where(x => x.rewardType == type).Sum(x => x.quantity);
             Assert.True(Sum("soft") > 200 && Sum("exp") > 300 && Sum("equipment") > 0, "kills, the mission's own and the booster");
             Assert.Equal(exp + Sum("exp"), player.Experience);
+            Assert.Equal(PlayerLevelsManager.Instance.GetCurrentLevel(player.Experience), player.CurrentLevel);
             Assert.Equal(cards + Sum("equipment"), Cards(player));
             Assert.Equal(Mission.Instance.CalculateResult(), player.GetCompletedInfo("mission_1").result);
             GameHost.Tap("DoneButton");
