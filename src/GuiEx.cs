@@ -108,7 +108,9 @@ namespace BAT
     {
         public static T GetItem<T>(this IList<T> items, T prefab, int index) where T : Component
         {
-            return items.GetItem(prefab, index, true);
+            T item = items.GetItem(prefab, index, true);
+            item.gameObject.SetActive(true);
+            return item;
         }
 
         public static T GetItem<T>(this IList<T> items, T prefab, int index, bool isActivate) 

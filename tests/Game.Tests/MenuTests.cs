@@ -1,4 +1,5 @@
 using System.Linq;
+using BAT.Host;
 using Xunit;
 
 namespace BAT.Tests
@@ -186,6 +187,10 @@ namespace BAT.Tests
             int hard = Hard;
             GameHost.Tap("AbilitiesToggle");
             GameHost.Tap("Main2");
+            GameHost.Tap("Main1");
+            // Sharp Strike again shows all three of its rows, after the popup showed fewer.
+            GameHost.Tap("Main2");
+            Assert.Equal(3, Commands.Find("GuiAbilityUpgradePopup").GetComponentsInChildren<GuiSkillEffect>().Length);
             GameHost.Tap("Main1");
             GameHost.Tap("GuiAbilityUpgradePopup/Content/UpgradeButton");
             Assert.Equal(0, Player.SpellPoints);
