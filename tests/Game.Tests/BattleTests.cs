@@ -141,8 +141,8 @@ namespace BAT.Tests
             Assert.True(Engine.RunUntil(() => results.Count == 4, 20f), Battle());
             Assert.True(bill.State.HasFlag(TypeOfStatusEffect.taunt));
             Assert.NotEmpty(Hero.activeModifiers.defenseBuffs);
-            // The burn ticks as the thug's turn starts, unless its first hit has killed it.
-            Assert.True(Engine.RunUntil(() => thug.CurrentHealth < burnt || burnt == 0, 20f), Battle());
+            // The burn ticks as the thug's turn starts.
+            Assert.True(Engine.RunUntil(() => thug.CurrentHealth < burnt, 20f), Battle());
         }
 
         [Fact]
