@@ -541,7 +541,6 @@ namespace BAT
                 {
                     foreach (var item in data.reward)
                     {
-                        if (item == null) continue;
                         if (item.rewardType == TypeOfReward.questItem.ToString() && mission.IsCompleted) continue;
                         reward.AddItem(item.rewardType, item.item, item.quantity);
                     }
@@ -561,8 +560,8 @@ namespace BAT
         }
 
         /// <summary>
-        /// Credits every entry of the reward to the player and saves once at the end. Empty
-        /// entries, unknown types and unknown items are skipped.
+        /// Credits every entry of the reward to the player and saves once at the end. Entries of
+        /// no quantity, unknown types and unknown items are skipped.
         /// </summary>
         public void RewardPlayer(sTotalReward reward, string itemId, string source)
         {
@@ -570,7 +569,7 @@ namespace BAT
             foreach (var item in reward.items)
             {
                 TypeOfReward type;
-                if (item == null || item.quantity == 0 || !item.rewardType.TryParseToEnum(out type, false))
+                if (item.quantity == 0 || !item.rewardType.TryParseToEnum(out type, false))
                 {
                     continue;
                 }
