@@ -43,7 +43,7 @@ namespace BAT.Tests
 
         public void Put(string key, string body)
         {
-            using (var s3 = new AmazonS3Client(new BasicAWSCredentials("local", "local"), new AmazonS3Config { ServiceURL = Endpoint, ForcePathStyle = true }))
+            using (var s3 = new AmazonS3Client(new BasicAWSCredentials("local", "local"), new AmazonS3Config { ServiceURL = Endpoint }))
             {
                 s3.PutObjectAsync(new PutObjectRequest { BucketName = "bat-content", Key = key, ContentBody = body }).Wait();
             }
