@@ -9,6 +9,11 @@ namespace BAT
         public TextMeshProUGUI LoadingText, NoConnection;
         public Image LoadingImage;
 
+        void Start()
+        {
+            GameManager.Instance.InitedEH += Instance_InitedEH;
+        }
+
         /// <summary>
         /// Unsubscribes itself so the handler runs only once.
         /// </summary>
