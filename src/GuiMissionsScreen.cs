@@ -43,8 +43,7 @@ namespace BAT
             var missions = MissionManager.Instance.GetAllMissions().Where(x => x.missionType != tutorialType).ToList();
             for (int i = 0; i < missions.Count; i++)
             {
-                var toggle = _toggles.GetItem(prefabToggle, i, true);
-                toggle.gameObject.SetActive(true);
+                var toggle = _toggles.GetItem(prefabToggle, i);
                 toggle.name = missions[i].missionId;
                 toggle.Click = OnMissionClick;
                 toggle.SetData(missions[i], QuestSpite, IsLocked(missions[i]));
