@@ -51,8 +51,11 @@ namespace BAT
         public void Hide()
         {
             gameObject.SetActive(false);
-            if (hideCallback != null)
-                hideCallback();
+            // The callback is let go before it runs, so it runs once, when its own text is hidden.
+            Action callback = hideCallback;
+            hideCallback = null;
+            if (callback != null)
+                callback();
         }
     }
 }

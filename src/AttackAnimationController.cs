@@ -475,7 +475,7 @@ namespace BAT
             float timeElapsed = (Time.time - effectTextStartTime) / ShowTextDuration * Singleton<TimeManager>.Instance.AnimationSpeed;
             if (timeElapsed > 1)
             {
-                // All pooled texts are hidden; Hide fires each text's callback, such as the
+                // All pooled texts are hidden; Hide fires each text's callback once, such as the
                 // AnimateDot finish.
                 isEffectTextStarted = false;
                 foreach (var et in effectTexts)

@@ -518,6 +518,8 @@ namespace BAT
 
 			if (ActionType == GameActionType.Consumable)
 			{
+				// A consumable is a free action: the step OnTurnFinishedState took is taken back.
+				currentIndex--;
 				OnCurrentChanged(CurrentCharacter);
 				BeginAtack();
 				return;

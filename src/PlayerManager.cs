@@ -739,14 +739,14 @@ namespace BAT
 					// has already gone up in memory.
 					var item = sData.completedMissions.FirstOrDefault(x => x.mId == missionId);
 
-					// An existing entry with a better result is not updated here; only the
-					// new-entry branch writes result.
+					// An existing entry with a better result takes the new result.
 					if (item != null)
 					{
 						if (item.result >= result)
 						{
 							return;
 						}
+						item.result = result;
 					}
 					else
 					{

@@ -320,6 +320,7 @@ namespace BAT.Challenges
 
             UnsubsctibeQuest(quest);
             DailyQuests.Remove(quest);
+            quest.State = TypeOfQuestState.declined;
 
             sPlayerQuests quests = PlayerManager.Instance.DailyQuestsData;
             quests.isDeclinedToday = true;

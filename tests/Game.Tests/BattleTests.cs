@@ -15,6 +15,9 @@ namespace BAT.Tests
 
         readonly List<TotalAttackResult> results = new List<TotalAttackResult>();
 
+        /// <summary>The battle's state each time a fighter is chosen.</summary>
+        readonly List<TypeOfActionState> chosen = new List<TypeOfActionState>();
+
         /// <summary>Up to the player's first turn; every finished action's result is kept.</summary>
         void StartBattle()
         {
@@ -24,6 +27,7 @@ namespace BAT.Tests
             GameHost.AssertScene("missionScene");
             Assert.True(Engine.RunUntil(() => PlayerTurn(Hero), 30f), Battle());
             Combat.AttackFinished += results.Add;
+            Combat.CurrentChanged += c => chosen.Add(Combat.State);
         }
 
         static BattleCharacter Hero => Character("hero_guitarist");
@@ -91,6 +95,10 @@ namespace BAT.Tests
             Assert.True(Engine.RunUntil(() => results.Count > 0, 10f), Battle());
             Assert.Equal(2, PlayerManager.Instance.ConsInventory.slots.First(x => x.itemId == "potion_heal").amount);
             Assert.True(Engine.RunUntil(() => PlayerTurn(Hero), 10f), Battle());
+            // The turn order goes on where it was: the singer is next after the hero.
+            GameHost.Tap("AttackButton");
+            Assert.True(Engine.RunUntil(() => PlayerTurn(Character("ted")), 20f), Battle());
+            Assert.Equal(2, results.Count);
         }
 
         [Fact]
@@ -124,25 +132,43 @@ namespace BAT.Tests
         public void BurnTicksWhenItsTargetsTurnStartsAndShieldTaunts()
         {
             StartBattle();
+            BattleCharacter shaman = Character("enemy_shaman");
             BattleCharacter thug = Character("enemy_thug");
+            BattleCharacter ted = Character("ted");
             BattleCharacter bill = Character("bill");
-            TapCell(thug);
+            TapCell(shaman);
             GameHost.Tap("SpellButton");
-            Assert.True(Engine.RunUntil(() => PlayerTurn(Character("ted")), 20f), Battle());
-            Assert.Contains(thug.activeModifiers.spellDamages, x => x.durationTurns > 0);
-            int burnt = thug.CurrentHealth;
+            Assert.True(Engine.RunUntil(() => PlayerTurn(ted), 20f), Battle());
+            Assert.Contains(shaman.activeModifiers.spellDamages, x => x.durationTurns > 0);
             GameHost.Tap("SpellButton");
             TapCell(Hero);
+            Assert.True(Engine.RunUntil(() => PlayerTurn(bill), 20f), Battle());
+            TapCell(thug);
+            GameHost.Tap("AttackButton");
+
+            // Next round the burn ticks as the shaman's turn starts and takes its last health, so Bill acts next.
+            Assert.True(Engine.RunUntil(() => PlayerTurn(Hero), 20f), Battle());
+            TapCell(thug);
+            GameHost.Tap("AttackButton");
+            Assert.True(Engine.RunUntil(() => PlayerTurn(ted), 20f), Battle());
+            shaman.CurrentHealth = 1;
+            TapCell(thug);
+            GameHost.Tap("AttackButton");
+            Assert.True(Engine.RunUntil(() => PlayerTurn(bill), 20f), Battle());
+            Assert.False(shaman.IsAlive, Battle());
 
             // The bassist's shield: defense for the party, taunt on himself.
-            Assert.True(Engine.RunUntil(() => PlayerTurn(bill), 20f), Battle());
             GameHost.Tap("SpellButton");
             TapCell(bill);
-            Assert.True(Engine.RunUntil(() => results.Count == 4, 20f), Battle());
-            Assert.True(bill.State.HasFlag(TypeOfStatusEffect.taunt));
+            Assert.True(Engine.RunUntil(() => bill.State.HasFlag(TypeOfStatusEffect.taunt), 20f), Battle());
             Assert.NotEmpty(Hero.activeModifiers.defenseBuffs);
-            // The burn ticks as the thug's turn starts.
-            Assert.True(Engine.RunUntil(() => thug.CurrentHealth < burnt, 20f), Battle());
+
+            // Played on to the end, a fighter is chosen only as a turn starts: no turn starts while
+            // another runs, so nobody acts twice.
+            EncounterPart battle = Mission.Instance.CurrentModule;
+            GameHost.Tap("AutoBattleToggle");
+            Assert.True(Engine.RunUntil(() => battle.State == TypeOfPartState.finished, 120f), Battle());
+            Assert.All(chosen, x => Assert.Equal(TypeOfActionState.TurnStart, x));
         }
 
         [Fact]

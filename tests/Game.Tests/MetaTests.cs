@@ -44,7 +44,8 @@ namespace BAT.Tests
         public void DailyQuestProgressesIsRewardedAndOneIsDeclined()
         {
             var data = GameHost.StartToMenu();
-            // A returning player whose quests today are to spend 10 energy and to upgrade an item.
+            // A returning player whose quests today are to use a consumable, to spend 10 energy and to upgrade an item.
+            Player.DailyQuestsData.currentQuests[0] = new sPlayerDailyQuest { dataId = "dq_use_consumables", questType = "useConsumable", neededAmount = 1, reward = 50 };
             Player.DailyQuestsData.currentQuests[1] = new sPlayerDailyQuest { dataId = "dq_spend_energy", questType = "spendEnergy", neededAmount = 10, reward = 50 };
             Player.DailyQuestsData.currentQuests[2] = new sPlayerDailyQuest { dataId = "dq_upgrade_equipment", questType = "upgradeEquipment", neededAmount = 1, reward = 50 };
             Player.UpdateDailyQuestsData();
@@ -57,8 +58,12 @@ namespace BAT.Tests
             GameHost.Tap("RewardButton");
             Assert.Equal(soft + 50, Player.SoftCurrency);
 
+            // The first row's quest is declined and no longer counts.
+            BaseQuest declined = DailyQuestsManager.Instance.DailyQuests[0];
             GameHost.Tap("DeclineButton");
             Assert.Null(Commands.Find("DeclineButton"));
+            Player.SubtractConsumable("potion_heal", 1, "mission_1");
+            Assert.Equal(TypeOfQuestState.declined, declined.State);
             Return(data);
             Assert.True(Player.DailyQuestsData.isDeclinedToday);
             Assert.DoesNotContain(DailyQuestsManager.Instance.DailyQuests, q => q.DataId == "dq_spend_energy");

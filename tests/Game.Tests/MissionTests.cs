@@ -110,6 +110,8 @@ namespace BAT.Tests
             int exp = player.Experience, cards = Cards(player);
             sTotalReward reward = null;
             GameManager.Instance.MissionFinished += (isWin, r) => reward = isWin ? r : null;
+            // An earlier win with one star, which the better result replaces.
+            player.AddCompletedMission("mission_1", 1, "quest");
 
             PlayUntil(() => GuiWinScreen.Instance.IsActive);
 
@@ -118,14 +120,15 @@ namespace BAT.Tests
             Assert.Equal(exp + Sum("exp"), player.Experience);
             Assert.Equal(PlayerLevelsManager.Instance.GetCurrentLevel(player.Experience), player.CurrentLevel);
             Assert.Equal(cards + Sum("equipment"), Cards(player));
-            Assert.Equal(Mission.Instance.CalculateResult(), player.GetCompletedInfo("mission_1").result);
+            int stars = Mission.Instance.CalculateResult();
+            Assert.True(stars > 1);
             GameHost.Tap("DoneButton");
             Assert.True(GuiNewLevelScreen.Instance.IsActive);
 
             GameHost.Restart(dataPath);
             GameHost.Tap("CloseButton");
             GameHost.AssertScene("menuScene");
-            Assert.True(PlayerManager.Instance.IsMissionCompleted("mission_1"));
+            Assert.Equal(stars, PlayerManager.Instance.GetCompletedInfo("mission_1").result);
         }
 
         /// <summary>Starts mission_1 with enemies far above the party (a mission with its own strength) until the party is wiped.</summary>
