@@ -94,7 +94,7 @@ namespace BAT
 			var random = Random.value;
 			AIManager.IsLOG = CurrentCharacter.Field == this.EnemyField;
 			
-			if (_tutorialTurn != null)
+			if (_tutorialTurn != null && !_isTutorialSequenceFinished)
 			{
 				return TutorialTurn();
 			}
@@ -113,7 +113,7 @@ namespace BAT
 			{
 				ActionType = GameActionType.MainAttack;
 				itemToUse = CurrentCharacter.AttackSpell;
-				selectedTarget = CurrentCharacter.AiTemplate.SelectMainAttackTarget(CurrentCharacter, this);
+				selectedTarget = CurrentCharacter.AiTemplate?.SelectMainAttackTarget(CurrentCharacter, this);
 				result = EndUseItem(itemToUse);
 			}
 
@@ -219,7 +219,7 @@ namespace BAT
 				return new TotalAttackResult();
 			}
 			
-			if (_tutorialTurn == null)
+			if (_tutorialTurn == null || _isTutorialSequenceFinished)
 			{
 				if (magicItem != current.AttackSpell)
 				{
@@ -640,7 +640,7 @@ namespace BAT
 			// Added even when the lookup failed, so a null entry can end up in turnCharacters.
 			turnCharacters.Add(tutorialCharacter);
 
-			if (!string.IsNullOrEmpty(_tutorialTurn.target))
+			if (!string.IsNullOrEmpty(_tutorialTurn.target) && tutorialCharacter != null)
 			{
 				BattleCharacter target = CombatCharacters.FirstOrDefault(x => x.IsAlive && x.DataId == _tutorialTurn.target);
 				if (target != null)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BAT.Backend;
 using BAT.Host;
 using BAT.Tutorial;
@@ -69,7 +70,11 @@ namespace BAT.Tests
             Assert.Equal("phase1End", tutorial.CurrentStep.StepId);
             // The scripted turn gives the shield its target, so Bill's turn ends.
             Assert.True(Engine.RunUntil(() => CombatManager.Instance.CurrentCharacter.DataId != "bill", 10f));
+            // Once the script has run out, the rats choose for themselves: their bite as a spell too.
+            var enemyActions = new List<GameActionType>();
+            CombatManager.Instance.AttackFinished += r => { if (CombatManager.Instance.IsEnemy) enemyActions.Add(r.AttackType); };
             FightToTheNextPhase();
+            Assert.Contains(GameActionType.Spell, enemyActions);
 
             Assert.Equal("characterSelection", tutorial.CurrentPhase.partType);
             Assert.Equal("mission_tutorial_2", MissionManager.Instance.SelectedMission.missionId);
