@@ -31,7 +31,7 @@ namespace BAT
             get { return teleportState; }
             set
             {
-                // This guard matters because Updated assigns the state every frame. Without it,
+                // This guard matters because Update assigns the state every frame. Without it,
                 // the sound and the state-change handler would repeat on every frame.
                 if(teleportState == value)
                     return;
@@ -191,7 +191,7 @@ namespace BAT
                         break;
                 }
 
-            teleportDuration = Singleton<TimeManager>.Instance.AnimationSpeed;
+            teleportDuration /= Singleton<TimeManager>.Instance.AnimationSpeed;
             State = TypeOfPartState.inProgress;
             Singleton<StatusEffectAnimationController>.Instance.HideActive();
 
@@ -223,7 +223,7 @@ namespace BAT
             charD.State = TypeOfPartState.inProgress;
         }
 
-        private void Updated()
+        private void Update()
         {
             if (State != TypeOfPartState.inProgress)
             {

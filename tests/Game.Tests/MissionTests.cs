@@ -89,16 +89,20 @@ namespace BAT.Tests
                 {
                     transformation.TransformationStateChanged += (t, state) => modules.Add(state.ToString());
                 }
+                if (part is TeleportPart teleport)
+                {
+                    teleport.TeleportStateChanged += (t, state) => modules.Add(state.ToString());
+                }
             };
             GameHost.Tap("mission_1");
             GameHost.Tap("PlayButton");
 
             PlayUntil(() => GuiWinScreen.Instance != null && GuiWinScreen.Instance.IsActive);
 
-            // Each battle opens with no action of its own yet.
-            Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "BattlePart", "Opening0", "NarrationPart", "PlayerMovePart",
-                "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "EnemyMovePart", "TransformationPart", "Out", "In", "BattlePart",
-                "Opening0", "DialogPart", "PlayerMovePart" }, modules);
+            // Each battle opens with no action of its own yet; each teleport goes in or out.
+            Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "In", "BattlePart", "Opening0", "NarrationPart", "PlayerMovePart", "Out",
+                "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "In", "EnemyMovePart", "In", "TransformationPart", "Out", "In", "BattlePart",
+                "Opening0", "DialogPart", "PlayerMovePart", "Out" }, modules);
             Assert.Equal(TypeOfPartState.finished, Mission.Instance.State);
         }
 
