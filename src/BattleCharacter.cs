@@ -576,8 +576,8 @@ namespace BAT {
 		private sMagicItem specialSpell;
 
 		/// <summary>
-		/// Resolved lazily from the AI template and then cached. A null result is not cached, so it
-		/// is looked up again next time.
+		/// Resolved lazily from the AI template and then cached; a fighter without a template has
+		/// none. A null result is not cached, so it is looked up again next time.
 		/// </summary>
 		public sMagicItem SpecialSpell {
 			get {
@@ -585,7 +585,7 @@ namespace BAT {
 					return specialSpell;
 				}
 
-				var spell = AiTemplate.GetSpell();
+				var spell = AiTemplate?.GetSpell();
 				if (spell == null) {
 					return null;
 				}
@@ -1037,6 +1037,7 @@ namespace BAT {
 			RemoveOldBuffs(activeModifiers.healthBuffs);
 			RemoveOldBuffs(activeModifiers.initiativeBuffs);
 			RemoveOldBuffs(activeModifiers.statusEffects);
+			RemoveOldBuffs(activeModifiers.attackBuffs);
 		}
 
 		private void RemoveOldBuffs<T>(List<T> buffs) where T : sBuff {
@@ -1168,10 +1169,10 @@ namespace BAT {
 
 
 			float multiplier = 1f;
-			if (hp.healthMax != 0) {
-				// The ratio is old max over new max. For example, old max 100, new max 200 and
-				// current 80 give 80 * 0.5 = 40.
-				multiplier = (float)Health.healthMax / (float)hp.healthMax;
+			if (Health.healthMax != 0) {
+				// The ratio is new max over old max. For example, old max 100, new max 200 and
+				// current 80 give 80 * 2 = 160.
+				multiplier = (float)hp.healthMax / (float)Health.healthMax;
 			}
 			// Health must be replaced before CurrentHealth is set below, so the setter clamps
 			// against the new maximum.

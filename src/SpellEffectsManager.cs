@@ -41,8 +41,7 @@ namespace BAT
 
         /// <summary>
         /// T must match the element type of the named list, or the cast throws. Priority is written
-        /// to the shared table entry before copying, so the stored entry keeps the last priority
-        /// set.
+        /// to the copy, so the shared table entry keeps its own.
         /// </summary>
         public T GetPart<T>(sMagicEffect data) where T : sLeveled
         {
@@ -55,11 +54,11 @@ namespace BAT
             }
             var v = field.GetValue(sData);
             var model = GetPart(data, ((List<T>)v));
+            // Returns a copy so callers can change it without touching the table.
+            model = SData.Copy(model);
             var p = model as sMagicPart;
             if (p != null)
                 p.priority = data.priority;
-            // Returns a copy so callers can change it without touching the table.
-            model = SData.Copy(model);
             return model;
         }
 

@@ -248,19 +248,20 @@ namespace BAT
                 {
                     return new sSpellDamage();
                 }
+                float damageModifier = damage.damageModifier;
                 if (self.State.HasFlag(TypeOfStatusEffect.weakness))
                 {
-                    damage.damageModifier *= GameConstsManager.Instance.WeaknessDamageModifier;
+                    damageModifier *= GameConstsManager.Instance.WeaknessDamageModifier;
                 }
                 if (self.State.HasFlag(TypeOfStatusEffect.enraged))
                 {
-                    damage.damageModifier *= GameConstsManager.Instance.EnragedDamageModifier;
+                    damageModifier *= GameConstsManager.Instance.EnragedDamageModifier;
                 }
-                if (damage.damageModifier > 0)
+                if (damageModifier > 0)
                 {
                     // Ceiling rounding applies per part. Example: 5 at a modifier of 1.1 gives 6.
-                    spellDamage.minDmg += Mathf.CeilToInt(damage.minDmg * damage.damageModifier);
-                    spellDamage.maxDmg += Mathf.CeilToInt(damage.maxDmg * damage.damageModifier);
+                    spellDamage.minDmg += Mathf.CeilToInt(damage.minDmg * damageModifier);
+                    spellDamage.maxDmg += Mathf.CeilToInt(damage.maxDmg * damageModifier);
                 }
             }
             else
@@ -272,18 +273,19 @@ namespace BAT
 
                 foreach (sSpellDamage damage in spellDamages)
                 {
+                    float damageModifier = damage.damageModifier;
                     if (self.State.HasFlag(TypeOfStatusEffect.weakness))
                     {
-                        damage.damageModifier *= GameConstsManager.Instance.WeaknessDamageModifier;
+                        damageModifier *= GameConstsManager.Instance.WeaknessDamageModifier;
                     }
                     if (self.State.HasFlag(TypeOfStatusEffect.enraged))
                     {
-                        damage.damageModifier *= GameConstsManager.Instance.EnragedDamageModifier;
+                        damageModifier *= GameConstsManager.Instance.EnragedDamageModifier;
                     }
-                    if (damage.damageModifier > 0)
+                    if (damageModifier > 0)
                     {
-                        spellDamage.minDmg += Mathf.CeilToInt(damage.minDmg * damage.damageModifier);
-                        spellDamage.maxDmg += Mathf.CeilToInt(damage.maxDmg * damage.damageModifier);
+                        spellDamage.minDmg += Mathf.CeilToInt(damage.minDmg * damageModifier);
+                        spellDamage.maxDmg += Mathf.CeilToInt(damage.maxDmg * damageModifier);
                     }
                 }
             }
@@ -850,8 +852,8 @@ namespace BAT
 
         /// <summary>
         /// Keeps one part per effectId in each list, and in _allEffects as well. A part with a
-        /// higher level replaces the existing one. A part with an equal or lower level is ignored,
-        /// so the first part added wins a tie.
+        /// higher level replaces the existing one, also as priority part. A part with an equal or
+        /// lower level is ignored, so the first part added wins a tie.
         /// </summary>
         private void AddMagicPart<T>(T part, List<T> parts) where T : sLeveled
         {
@@ -873,6 +875,8 @@ namespace BAT
                 }
                 parts.Remove(bestOne);
                 _allEffects.Remove(bestOne);
+                if (priorityPart == bestOne)
+                    priorityPart = null;
 
                 parts.Add(part);
                 _allEffects.Add(part);

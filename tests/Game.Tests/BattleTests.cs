@@ -126,6 +126,12 @@ namespace BAT.Tests
             // The shaman's support branch needs turn 1: on turn 0 its template leaves the basic attack.
             Assert.Equal(Character("enemy_shaman").AttackSpell, results[2].magicItem);
             Assert.All(results[2].mainTargets, x => Assert.Equal(Combat.PlayerField, x.Field));
+
+            // A weakened fighter's damage, as the templates' conditions read it, leaves his strike as it was.
+            Hero.State |= TypeOfStatusEffect.weakness;
+            float modifier = Hero.AttackSpell.SpellDamages[0].damageModifier;
+            Hero.AttackSpell.GetDamage(Hero);
+            Assert.Equal(modifier, Hero.AttackSpell.SpellDamages[0].damageModifier);
         }
 
         [Fact]
