@@ -431,13 +431,13 @@ namespace BAT
             if (isPositive || !isHitInited)
                 return;
             var time = Time.time;
-            // End time is divided by speed but progress below is not, so at speed 2 the curve
-            // covers only 0 to 0.5.
+            // End time is divided by speed and progress is multiplied by it, so the curve runs
+            // from 0 to 1 at any speed.
             var finishTime = hitInitTime + BlinkingTime / Singleton<TimeManager>.Instance.AnimationSpeed;
             float factor = 0;
             if (time > hitInitTime && time < finishTime)
             {
-                factor = (Time.time - hitInitTime) / BlinkingTime;
+                factor = (Time.time - hitInitTime) * Singleton<TimeManager>.Instance.AnimationSpeed / BlinkingTime;
                 factor = BlinkingCurve.Evaluate(factor);
 
                 foreach (var t in placers)
@@ -699,9 +699,7 @@ namespace BAT
                         }
                         else
                         {
-                            // Here a player ally cast uses an Enemy state name when there is no
-                            // horizontal offset.
-                            animationName = EnemyPLUS_FOUR;
+                            animationName = PlayerPLUS_ONE_V;
                         }
                     }
                     else

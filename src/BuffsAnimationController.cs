@@ -43,13 +43,15 @@ namespace BAT
 		}
 
 		/// <summary>
-		/// Walks backwards so RemoveAt does not shift entries not yet visited.
+		/// Walks backwards so RemoveAt does not shift entries not yet visited. The reclaimed
+		/// animations' entries go with them.
 		/// </summary>
 		private void RemoveOld()
 		{
 			for (int index = this.activeAnimations.Count - 1; index >= 0; index--)
 			{
 				BAT.BuffsBattleAnimation animation = this.activeAnimations[index];
+				animation.StateChanged -= this.OnAnimStateChanged;
 				if (animation.IsPositive)
 				{
 					this.PositivePool.ReturnToPool(animation);
@@ -61,6 +63,8 @@ namespace BAT
 
 				this.activeAnimations.RemoveAt(index);
 			}
+
+			this.animDatas.Clear();
 		}
 
 		public void Animate(BAT.TotalAttackResult result, System.Action animatedCallback)
@@ -113,6 +117,7 @@ namespace BAT
 
 				animation.CharacterId = character.InstanceId;
 				animation.StateChanged += this.OnAnimStateChanged;
+				this.activeAnimations.Add(animation);
 				switch (animation.Position)
 				{
 					case TypeOfStatusEffectPosition.body:
@@ -161,6 +166,7 @@ namespace BAT
 					BAT.BuffsBattleAnimation negativeAnimation = this.NegativePool.GetObject();
 					negativeAnimation.CharacterId = animData.charInstanceId;
 					negativeAnimation.StateChanged += this.OnAnimStateChanged;
+					this.activeAnimations.Add(negativeAnimation);
 					negativeAnimation.transform.position = animData.character.Transf.position;
 					negativeAnimation.ShowAnimation(animData.negative, animData.character.Renderer.sortingLayerName, animData.character.Renderer.sortingOrder);
 				}

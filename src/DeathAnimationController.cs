@@ -6,18 +6,18 @@ namespace BAT
 {
   public class DeathAnimationController : AutocachedBehaviour<SkeletonAnimation>
   {
-    public const string DEATH_IDLE = "death_intro";
-    public const string DEATH_INTRO = "death_idle";
+    public const string DEATH_IDLE = "death_idle";
+    public const string DEATH_INTRO = "death_intro";
 
     public bool IsIdleExists;
     private bool isInited;
 
     public void Show()
     {
-      Init();
       gameObject.SetActive(true);
       if (Cached.state == null)
         Cached.Initialize(true);
+      Init();
     }
 
     public void Hide()

@@ -220,8 +220,8 @@ namespace BAT
                     OnTextState("Dodge");
                     break;
                 case TypeOfAffection.affected:
-                    BattleCharacter_HealthChanged(Character, characterResult.ResultHealh,
-                        characterResult.DeltaHealth);
+                    BattleCharacter_HealthChanged(Character, characterResult.DeltaHealth,
+                        characterResult.ResultHealh);
                     break;
             }
         }

@@ -93,7 +93,7 @@ namespace BAT
         /// <summary>
         /// Reuses bars in list order and creates new ones only when the list runs short. Player
         /// fighters without a cell are skipped, while enemy entries are all passed on. Bars beyond
-        /// the current count keep their old fighter.
+        /// the current count are detached.
         /// </summary>
         private void Init()
         {
@@ -122,6 +122,11 @@ namespace BAT
 
                 healthBar.Init(iBattleCharact);
                 activeBarsCount++;
+            }
+
+            for (var i = activeBarsCount; i < _heathBars.Count; i++)
+            {
+                _heathBars[i].Init(null);
             }
         }
 

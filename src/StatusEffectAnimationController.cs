@@ -182,7 +182,7 @@ namespace BAT
             for (var i = animationsToShow.Count - 1; i >= 0; i--)
             {
                 var anim = animationsToShow[i];
-                if (anim.IsPermanent)
+                if (anim.IsPermanent && !activeAnimations.Contains(anim))
                 {
                     activeAnimations.Add(anim);
                 }
@@ -231,9 +231,10 @@ namespace BAT
             foreach (var character in characters)
             {
                 var activeAnimations = _activeAnimations.GetOrAddList(character);
-                for (int i = 0; i < character.activeModifiers.statusEffects.Count; i++)
+                // Walks a copy: removing an effect here, and UpdateParameters dropping the other
+                // expired ones, would otherwise skip their animations.
+                foreach (var statusEffect in character.activeModifiers.statusEffects.ToList())
                 {
-                    var statusEffect = character.activeModifiers.statusEffects[i];
                     var foundAnimation =
                         activeAnimations.FirstOrDefault(x => x.StatusEffect == statusEffect.effectName);
                     if (foundAnimation != null)
