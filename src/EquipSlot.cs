@@ -69,8 +69,14 @@ namespace BAT
         public void SetEquipment(sEquipment equipment, int amount)
         {
             // The amount is set before Equipment so CheckItem sees it; a zero amount is raised to
-            // 1.
+            // 1. The setter skips the same equipment, so CheckItem and StateChanged run here for it.
             if (equipment != null) slotData.amount = amount;
+            if (equipment == this.equipment)
+            {
+                CheckItem();
+                OnStateChanged();
+                return;
+            }
             Equipment = equipment;
         }
 

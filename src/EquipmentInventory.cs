@@ -94,8 +94,14 @@ namespace BAT
                     level = 1
                 };
 
-                // Unlike the constructor path, this lookup does not pass a level.
+                // Unlike the constructor path, this lookup does not pass a level. An id the
+                // ItemsManager cannot resolve adds nothing and returns null.
                 var equipData = Singleton<ItemsManager>.Instance.GetEquipment(dataId);
+                if (equipData == null)
+                {
+                    isNew = false;
+                    return null;
+                }
 
                 _slots.Add(slotData);
                 empty = new Equipment(equipData, slotData);

@@ -972,7 +972,7 @@ namespace BAT
 			// Convert.ChangeType; any other type goes through JSON.
 			if (IsSimpleType(type))
 			{
-				return (T) Convert.ChangeType(item.data, type);
+				return (T) Convert.ChangeType(item.data, type, System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return JsonUtility.FromJson<T>(item.data);
@@ -1451,9 +1451,8 @@ namespace BAT
 
 			if (item == null)
 			{
-				// A new entry starts at amount and then has amount added again below, so the first
-				// grant of an unknown currency is counted twice.
-				item = new CurrencyAmount {currencyId = currencyId, amount = amount};
+				// A new entry starts at zero and has amount added below.
+				item = new CurrencyAmount {currencyId = currencyId, amount = 0};
 				sData.currenciesBalance.Add(item);
 			}
 

@@ -34,13 +34,14 @@ namespace BAT
         }
 
         /// <summary>
-        /// Returns -1 once powerLevel is at or above the highest level name, and 0 with a logged
-        /// error when no entry matches. An empty table makes Max throw.
+        /// Returns the target of powerLevel, the level to unlock; -1 once powerLevel is above the
+        /// highest level name, and 0 with a logged error when no entry matches. An empty table
+        /// makes Max throw.
         /// </summary>
         public int PowerToUnlock(int powerLevel)
         {
             var maxLevel = sData.powerLevels.Max(x => x.name);
-            if (maxLevel <= powerLevel) // если максимальный уровень уже достигнут
+            if (maxLevel < powerLevel) // если максимальный уровень уже достигнут
                 return -1;
 
             var pwData = sData.powerLevels.FirstOrDefault(x => x.name == powerLevel);

@@ -192,13 +192,17 @@ namespace BAT.Challenges
             {
                 state = TypeOfAchState.progress;
             }
-            // Saved progress that already meets the target finishes at once, and Uninit runs here
-            // before OnInit has subscribed anything.
+            // Saved progress that already meets the target finishes at once. Only an achievement
+            // still in progress subscribes via OnInit: a finished or rewarded one never reaches
+            // Uninit again.
             if (state == TypeOfAchState.progress && progress.amount >= achData.amount)
             {
                 State = TypeOfAchState.finished;
             }
-            OnInit();
+            if (state == TypeOfAchState.progress)
+            {
+                OnInit();
+            }
         }
 
         public virtual void Uninit()

@@ -249,7 +249,7 @@ namespace BAT.Challenges
             }
             if (ach2.HardReward > 0)
             {
-                return 1;
+                return -1;
             }
             return ach1.SoftReward.CompareTo(ach2.SoftReward);
         }

@@ -120,24 +120,26 @@ namespace BAT.Challenges
         public List<BaseQuest> DailyQuests { get; private set; }
 
         /// <summary>
-        /// Resets the daily swap flag and fills currentQuests up to DAILY_COUNT, first from
-        /// never-played pool quests, then from played quests whose pause has run out.
+        /// Resets the daily swap flag, drops rewarded quests and fills currentQuests up to
+        /// DAILY_COUNT, first from never-played pool quests not already current, then from played
+        /// quests whose pause has run out.
         /// </summary>
         public void OnNewDay(sPlayerQuests questsData)
         {
             questsData.isDeclinedToday = false;
+            RemoveRewardedQuests(questsData);
 
-            var restQuestList = sData.quests.Where(x => !questsData.playedQuests.Exists(y => y.dataId == x.dataId)).ToList();
+            var restQuestList = sData.quests.Where(x => !questsData.playedQuests.Exists(y => y.dataId == x.dataId)
+                                                   && !questsData.currentQuests.Exists(z => z.dataId == x.dataId)).ToList();
             var rechargedQuestList = questsData.playedQuests.Where(IsRecharged).ToList();
 
             int currentQuestsCount = questsData.currentQuests.Count;
 
-            // i starts at the current count, so i == restQuestList.Count compares a slot index
-            // with the size of a list that shrinks each pass. Example: 0 current quests and 5
-            // unplayed ones give 3 picks from the unplayed list.
+            // Unplayed quests are picked while any are left, then recharged ones. Example: 0
+            // current quests and 5 unplayed ones give 3 picks from the unplayed list.
             for (int i = currentQuestsCount; i < DAILY_COUNT; i++)
             {
-                if (i == restQuestList.Count)
+                if (restQuestList.Count == 0)
                 {
                     if (rechargedQuestList.Count == 0)
                     {
@@ -203,8 +205,8 @@ namespace BAT.Challenges
             }
             else
             {
-                // On the same day only rewarded quests are purged. On a new day InitQuests purges
-                // them after the refill, so a refilled slot may be freed again until the next day.
+                // On the same day only rewarded quests are purged. On a new day OnNewDay purges
+                // them before the refill.
                 isChanged = RemoveRewardedQuests(questsData);
             }
             DailyQuests = InitQuests(questsData, currentTime);
@@ -221,15 +223,14 @@ namespace BAT.Challenges
         }
 
         /// <summary>
-        /// Polls once per second for the day rollover; only the day of the month is compared, which
-        /// is enough because nextDay is always the next day.
+        /// Polls once per second for the day rollover, also when the app slept past nextDay.
         /// </summary>
         private IEnumerator UpdateQuests()
         {
             while (true)
             {
                 DateTime currentT = BackendManager.Instance.CurrentServerTime;
-				if (currentT.Day == nextDay.Day)
+				if (currentT >= nextDay)
 				{
 					sPlayerQuests questData = PlayerManager.Instance.DailyQuestsData;
 					nextDay = BackendManager.Instance.NextServerDay;

@@ -117,6 +117,8 @@ namespace BAT.Tests
         public void EquipTakeOffAndSeenMarksAreSaved()
         {
             var data = GameHost.StartToMenu();
+            // An item the items config doesn't know is not added, so the screen's list still opens.
+            Player.AddEquipment("no_such_item");
             GameHost.Tap("CharacterToggle");
             GameHost.Tap("ActiveSlots/Slot2");
             Assert.NotEqual(TypeOfInfoAge.seenInfo, Shield.SlotAge);

@@ -1,5 +1,9 @@
+using System;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Assets.SimpleAndroidNotifications;
+using BAT.Backend;
 using BAT.Challenges;
 using BAT.Host;
 using BAT.LocalNotifications;
@@ -23,6 +27,13 @@ namespace BAT.Tests
 
         static string Text(string path) => Commands.Find(path)?.GetComponent<TMP_Text>()?.text;
 
+        /// <summary>The server clock runs the given days ahead, as after the app slept that long.</summary>
+        static void DaysLater(int days)
+        {
+            typeof(BackendManager).GetField("serverToLocal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(BackendManager.Instance, TimeSpan.FromDays(days));
+            Engine.Run(2f);
+        }
+
         [Fact]
         public void SettingsAreSavedAndTheIdCopied()
         {
@@ -38,6 +49,14 @@ namespace BAT.Tests
             Assert.False(Player.GetSetting("IsSound", true));
             Assert.True(Player.GetSetting("IsVibration", false));
             Assert.Equal(2f, TimeManager.Instance.AnimationSpeed);
+
+            // A decimal setting reads back the same where the decimal separator is a comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Player.SetSetting("Scale", 1.5f);
+            var scale = Player.GetSetting("Scale", 1f);
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal(1.5f, scale);
         }
 
         [Fact]
@@ -67,6 +86,21 @@ namespace BAT.Tests
             Return(data);
             Assert.True(Player.DailyQuestsData.isDeclinedToday);
             Assert.DoesNotContain(DailyQuestsManager.Instance.DailyQuests, q => q.DataId == "dq_spend_energy");
+
+            // Today's quests are rewarded and the app sleeps past midnight: three new ones come.
+            Player.DailyQuestsData.currentQuests.ForEach(q => q.state = "rewarded");
+            DaysLater(2);
+            Assert.Equal(3, DailyQuestsManager.Instance.DailyQuests.Count);
+            Assert.False(Player.DailyQuestsData.isDeclinedToday);
+
+            // A day on, with the other pool quests played that day, the two unrewarded stay and none is added, nor one twice.
+            var quests = Player.DailyQuestsData;
+            quests.currentQuests[0].state = "rewarded";
+            var pool = ((DailyQuestsManager.sDailyQuestsManager)DailyQuestsManager.Instance.SaveToConfig()).quests;
+            quests.playedQuests = pool.Where(q => !quests.currentQuests.Skip(1).Any(c => c.dataId == q.dataId))
+                .Select(q => new sPlayedQuest { dataId = q.dataId, finishTime = DateTime.UtcNow.AddDays(3).ToFileTimeUtc() }).ToList();
+            DaysLater(3);
+            Assert.Equal(2, DailyQuestsManager.Instance.DailyQuests.Count);
         }
 
         [Fact]
@@ -81,11 +115,19 @@ namespace BAT.Tests
             GameHost.Tap("AchievementsButton");
             GameHost.Tap("AchievementsToggle");
             Assert.False(GuiChallengesScreen.Instance.QuestsToggle.isOn);
+            // Of those in progress with no progress, the ones paying hard currency come last.
+            Assert.Equal(new[] { "ach_kill_boss", "ach_upgrade_3" }, AchievementsManager.Instance.Achievements.Skip(6).Select(a => a.DataId));
             GameHost.Tap("RewardButton");
 
             Return(data);
             Assert.Equal(hard + 5, Player.HardCurrency);
-            Assert.Equal(TypeOfAchState.rewarded, AchievementsManager.Instance.Achievements.Single(a => a.DataId == "ach_open_booster").State);
+            var booster = AchievementsManager.Instance.Achievements.Single(a => a.DataId == "ach_open_booster");
+            Assert.Equal(TypeOfAchState.rewarded, booster.State);
+            // A rewarded achievement counts no more boosters after a restart.
+            GameHost.Tap("ShopToggle");
+            GameHost.Tap("BoostersModule/Item0");
+            GameHost.Tap("ConfirmBoosterScreen/Root/YesButton");
+            Assert.Equal(1, booster.CurrentAmount);
         }
 
         [Fact]
@@ -148,6 +190,9 @@ namespace BAT.Tests
 
             GameHost.Tap("Add_soft");
             Assert.Equal(soft + 100, Player.SoftCurrency);
+            // A currency the profile has no entry for yet is credited once.
+            Player.AddCurrencyAmount("tokens", 100, "dev_cheat", "dev_cheat");
+            Assert.Equal(100, Player.GetCurrencyBalance("tokens"));
             GameHost.Tap("Add_exp");
             GameHost.Tap("UpTimeButton");
 
