@@ -548,11 +548,12 @@ namespace BAT.Backend
                         }
                     }
                 }
-                // A config missing from the listing is skipped but never leaves toload, so
-                // completion is not reported.
+                // A config missing from the listing keeps its bundled text and counts as done, so
+                // completion is still reported.
                 if (objv == null)
                 {
                     Debug.LogErrorFormat("No object withs name = {0} in Amazon folder = {1}", configName, configsVer);
+                    OnConfigDataLoaded(false, configName, null);
                     continue;
                 }
 
@@ -765,26 +766,30 @@ namespace BAT.Backend
 
         public void UpdateUserData(string key, string value, bool isPublic)
         {
-            _userDataUpdate.DataToUpdate.AddSafely(key, value);
-            _userDataUpdate.IsPublic = isPublic;
-            // While a send is in flight or sending is paused, values only accumulate and go out
-            // with the next send.
+            var update = isPublic ? _userDataUpdate : _privateDataUpdate;
+            update.DataToUpdate.AddSafely(key, value);
+            // While a send is in flight or sending is paused, values only accumulate, public and
+            // private apart, and go out with the next send.
             if (_isWaitCallback || IsPauseSending) return;
             _isWaitCallback = true;
-            var batch = _userDataUpdate.DataToUpdate;
-            _userDataUpdate.DataToUpdate = new Dictionary<string, string>();
+            var batch = update.DataToUpdate;
+            update.DataToUpdate = new Dictionary<string, string>();
             Provider.UpdateUserData(batch, isPublic);
         }
 
         public void UpdateUserData(Dictionary<string, string> data, bool isPublic)
         {
-            // Replaces any pending batch rather than merging with it.
-            _userDataUpdate.DataToUpdate = data;
-            _userDataUpdate.IsPublic = isPublic;
+            // Merges into the pending batch of the same visibility, the new values winning.
+            var update = isPublic ? _userDataUpdate : _privateDataUpdate;
+            foreach (var pair in data)
+            {
+                update.DataToUpdate.AddSafely(pair.Key, pair.Value);
+            }
             if (_isWaitCallback || IsPauseSending) return;
             _isWaitCallback = true;
-            _userDataUpdate.DataToUpdate = new Dictionary<string, string>();
-            Provider.UpdateUserData(data, isPublic);
+            var batch = update.DataToUpdate;
+            update.DataToUpdate = new Dictionary<string, string>();
+            Provider.UpdateUserData(batch, isPublic);
         }
 
         public void RemoveUserDataKeys(List<string> keys)
@@ -903,21 +908,26 @@ namespace BAT.Backend
 
         [SerializeField]
         private List<string> toload;
-        private readonly UserDataUpdate _userDataUpdate = new UserDataUpdate();
+        private readonly UserDataUpdate _userDataUpdate = new UserDataUpdate { IsPublic = true };
+        private readonly UserDataUpdate _privateDataUpdate = new UserDataUpdate();
 
 
         /// <summary>
-        /// After a send completes, values queued meanwhile are sent as one batch.
+        /// After a send completes, values queued meanwhile are sent as one batch for each
+        /// visibility, the private one after the public one.
         /// </summary>
         protected virtual void OnUserDataUpdateEH()
         {
             _isWaitCallback = false;
-            if (_userDataUpdate.DataToUpdate.Count != 0)
+            foreach (var update in new[] { _userDataUpdate, _privateDataUpdate })
             {
-                var dict = _userDataUpdate.DataToUpdate;
-                var isPublic = _userDataUpdate.IsPublic;
-                _userDataUpdate.DataToUpdate = new Dictionary<string, string>();
-                UpdateUserData(dict, isPublic);
+                if (update.DataToUpdate.Count != 0)
+                {
+                    var dict = update.DataToUpdate;
+                    var isPublic = update.IsPublic;
+                    update.DataToUpdate = new Dictionary<string, string>();
+                    UpdateUserData(dict, isPublic);
+                }
             }
 
             var handler = UserDataUpdateEH;
@@ -949,12 +959,15 @@ namespace BAT.Backend
             if (operation == TypeOfBackendOperation.UpdateUserData)
             {
                 _isWaitCallback = false;
-                if (_userDataUpdate.DataToUpdate.Count != 0)
+                foreach (var update in new[] { _userDataUpdate, _privateDataUpdate })
                 {
-                    var dict = _userDataUpdate.DataToUpdate;
-                    var isPublic = _userDataUpdate.IsPublic;
-                    _userDataUpdate.DataToUpdate = new Dictionary<string, string>();
-                    UpdateUserData(dict, isPublic);
+                    if (update.DataToUpdate.Count != 0)
+                    {
+                        var dict = update.DataToUpdate;
+                        var isPublic = update.IsPublic;
+                        update.DataToUpdate = new Dictionary<string, string>();
+                        UpdateUserData(dict, isPublic);
+                    }
                 }
             }
 

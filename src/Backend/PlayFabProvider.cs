@@ -71,7 +71,7 @@ namespace BAT.Backend
         /// </summary>
         public string GetTitleData(string key)
         {
-            if (loginResult == null || loginResult.InfoResultPayload == null ||
+            if (loginResult == null || loginResult.InfoResultPayload == null || loginResult.InfoResultPayload.TitleData == null ||
                 !loginResult.InfoResultPayload.TitleData.ContainsKey(key))
             {
                 return string.Empty;
@@ -384,11 +384,15 @@ namespace BAT.Backend
         }
 
         /// <summary>
-        /// AccountLinkingEH is never raised here, so success can only be seen in the log.
+        /// A successful link is logged and raised through AccountLinkingEH.
         /// </summary>
         private void OnLinkAccountOrDevice(PlayFabResultCommon result)
         {
             LogMessage("Successful account linking for request: " + result.Request.GetType().Name);
+            if (AccountLinkingEH != null)
+            {
+                AccountLinkingEH.Invoke();
+            }
         }
 
         public void GetServerTime()

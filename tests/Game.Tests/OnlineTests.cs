@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -49,6 +50,14 @@ namespace BAT.Tests
             }
         }
 
+        public void Delete(string key)
+        {
+            using (var s3 = new AmazonS3Client(new BasicAWSCredentials("local", "local"), new AmazonS3Config { ServiceURL = Endpoint }))
+            {
+                s3.DeleteObjectAsync(new DeleteObjectRequest { BucketName = "bat-content", Key = key }).Wait();
+            }
+        }
+
         private void Script(string name)
         {
             var dir = AppContext.BaseDirectory;
@@ -85,6 +94,9 @@ namespace BAT.Tests
         {
             var player = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Release/player.json"));
             store.Put("Release/player.json", player.Replace("\"amount\":1500", "\"amount\":1234"));
+            // A config the store lacks keeps the bundled one.
+            var boosters = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Release/boosters.json"));
+            store.Delete("Release/boosters.json");
             string dataPath;
             try
             {
@@ -94,7 +106,18 @@ namespace BAT.Tests
             finally
             {
                 store.Put("Release/player.json", player);
+                store.Put("Release/boosters.json", boosters);
             }
+
+            // Values saved while a save is on its way keep their own visibility, and a batch adds to them.
+            BackendManager.Instance.UpdateUserData("first", "1", true);
+            BackendManager.Instance.UpdateUserData("private", "2", false);
+            BackendManager.Instance.UpdateUserData("public", "3", true);
+            BackendManager.Instance.UpdateUserData(new Dictionary<string, string> { { "batch", "4" } }, true);
+            Engine.Run(1f);
+            var saved = JsonConvert.DeserializeObject<PlayFabLocalServer.Data>(File.ReadAllText(Path.Combine(dataPath, PlayFabLocalServer.FileName))).Accounts.Single().UserData;
+            Assert.Equal(UserDataPermission.Private, saved["private"].Permission);
+            Assert.Equal(UserDataPermission.Public, saved["public"].Permission);
 
             GameHost.Restart(dataPath);
             GameHost.Tap("CloseButton");
@@ -150,8 +173,11 @@ namespace BAT.Tests
             try
             {
                 var firstData = GameHost.StartToMenu();
+                int linked = 0;
+                BackendManager.Instance.AccountLinkingEH += () => linked++;
                 GameHost.Tap("SettingsButton");
                 GameHost.Tap("FacebookButton");
+                Assert.Equal(1, linked);
                 Assert.False(GuiConfirmPopup.Instance.ConfirmPopup.activeSelf);
                 var first = PlayerManager.Instance.PlayerId;
                 Assert.Equal(first, FacebookOwner(server));
@@ -175,6 +201,7 @@ namespace BAT.Tests
                 GameHost.Tap("SettingsButton");
                 GameHost.Tap("FacebookServerLogin");
                 GameHost.AssertScene("menuScene");
+                Assert.Equal(string.Empty, BackendManager.Instance.GetTitleData("configs" + GameManager.Instance.ConfigsVersion));
                 Assert.Equal("150", GameObject.Find("Currency_hard").GetComponent<UnityEngine.UI.Text>().text);
                 GameHost.Tap("Add_soft");
                 Assert.Contains("\"hard\",\"amount\":150", File.ReadAllText(Path.Combine(server, PlayFabLocalServer.FileName)).Replace("\\", ""));
