@@ -61,13 +61,15 @@ public abstract class AppFilesManager
 	}
 
 	/// <summary>
-	/// Deletes only a file at this path; a directory path makes File.Exists false, so nothing
-	/// happens.
+	/// Deletes the file or the folder, with all it holds, at this path.
 	/// </summary>
 	public static void DeleteFolder(string filePath)
 	{
 		if(File.Exists(filePath)){
 			File.Delete(filePath);
+		}
+		else if(Directory.Exists(filePath)){
+			Directory.Delete(filePath, true);
 		}
 	}
 }

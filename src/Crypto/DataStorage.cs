@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Random = UnityEngine.Random;
  
@@ -55,8 +56,8 @@ namespace BAT.Crypto
 
 			if (IsSimpleType(type))
 			{
-				// Parsing uses the current culture, while SetValue writes invariant text.
-				return (T)Convert.ChangeType(encryptedValue, type);
+				// Parsed as the invariant text SetValue writes.
+				return (T)Convert.ChangeType(encryptedValue, type, CultureInfo.InvariantCulture);
 			}
 
 			// JsonUtility cannot deserialize bare primitives or collections at top level, which is
