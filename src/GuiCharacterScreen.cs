@@ -315,7 +315,7 @@ namespace BAT {
       // become seenInfo and the menu marker is checked again.
       if (_selectedActiveSlot.NewMark.enabled) {
         if (_selectedActiveSlot.SlotId.Contains("4") || _selectedActiveSlot.SlotId.Contains("5") ||
-            _selectedActiveSlot.SlotId.Contains("5")) {
+            _selectedActiveSlot.SlotId.Contains("6")) {
           // These slot ids share one mark group, so active slots at indexes 3, 4 and 5 are cleared
           // together; the array must hold at least six slots.
           var mark = _guiActiveSlots[3].NewMark;
@@ -493,23 +493,23 @@ namespace BAT {
           _selectedActiveSlot.ConnectedGuiSlot != _selectedEquipSlot) {
         Equipment eqmt = _selectedEquipSlot.Equipment;
         Equipment oldEqmt = null;
-        // A new stat set is built only when the chosen active slot already holds an item; if that
-        // slot is empty, newChar stays equal to current and no gain is previewed.
+        // The item in the chosen active slot, if any, is swapped for the new one; an empty slot
+        // just adds the new one.
         if (_selectedActiveSlot.ConnectedGuiSlot != null) {
           oldEqmt = Inventory.Active.FirstOrDefault(x => x == _selectedActiveSlot.ConnectedGuiSlot.Equipment);
-          if (oldEqmt != null && oldEqmt != eqmt) {
-            newChar = SData.Copy(pm.MainCharacter);
-            // Swaps the old item's data for the new one in the list already used for current, so
-            // the preview is a fresh copy plus the edited list rather than a second addition on
-            // top of current.
-            equipsData.Remove(oldEqmt.EquipData);
-            equipsData.Add(eqmt.EquipData);
-            newChar.AddEquipsValues(equipsData);
-          } else if (oldEqmt == null) {
-            newChar = SData.Copy(pm.MainCharacter);
-            equipsData.Add(eqmt.EquipData);
-            newChar.AddEquipsValues(equipsData);
-          }
+        }
+        if (oldEqmt != null && oldEqmt != eqmt) {
+          newChar = SData.Copy(pm.MainCharacter);
+          // Swaps the old item's data for the new one in the list already used for current, so
+          // the preview is a fresh copy plus the edited list rather than a second addition on
+          // top of current.
+          equipsData.Remove(oldEqmt.EquipData);
+          equipsData.Add(eqmt.EquipData);
+          newChar.AddEquipsValues(equipsData);
+        } else if (oldEqmt == null) {
+          newChar = SData.Copy(pm.MainCharacter);
+          equipsData.Add(eqmt.EquipData);
+          newChar.AddEquipsValues(equipsData);
         }
       }
 

@@ -159,7 +159,7 @@ public class GuiNoEnergyScreen : GuiScreen<GuiNoEnergyScreen>
 		int currentLifeEnergy = Singleton<PlayerManager>.Instance.CurrentLifeEnergy;
 		int maxLifeEnergy = Singleton<PlayerManager>.Instance.MaxLifeEnergy;
 		int num = maxLifeEnergy - currentLifeEnergy;
-		if (num >= 0)
+		if (num > 0)
 		{
 			if (playerManager.CanAfford(RefillEnergy))
 			{

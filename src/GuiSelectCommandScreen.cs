@@ -621,11 +621,14 @@ namespace BAT
             foreach (sCharacterUsage item in playerCommand)
             {
                 // Only borrowed characters (friend or random, whose playerId differs from the
-                // local player) get their use counter raised; this runs after the energy check so
-                // a refused start changes no counters.
+                // local player) get their use counter raised, in the stored usage record that
+                // SetCommandData keeps for them (the copy has an empty playerId where the record
+                // may have none), and the command's copy takes it; this runs after the energy
+                // check so a refused start changes no counters.
                 if (item.playerId != PlayerManager.Instance.PlayerId)
                 {
-                    item.amount += 1;
+                    sCharacterUsage used = PlayerManager.Instance.UsedCharacters.First(x => x.charId == item.charId && (x.playerId ?? string.Empty) == (item.playerId ?? string.Empty));
+                    item.amount = ++used.amount;
                 }
             }
             PlayerManager.Instance.UpdateUserData();

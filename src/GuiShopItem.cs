@@ -75,6 +75,7 @@ namespace BAT
 
                 return;
             }
+            gameObject.SetActive(true);
 
             if (Title != null)
             {

@@ -382,15 +382,16 @@ namespace BAT
 			if (isMain)
 			{
 				// Main buttons lift the popup by 30% of the button's height.
-				pos += new Vector3(0f, targetTr.rect.height * 0.3f);
+				pos += new Vector3(0f, targetTr.rect.height * 0.3f * _canvasScale.y);
 			}
-			var size = new Vector3(rTransf.rect.width, rTransf.rect.height);
+			// The popup's size is in canvas units; the positions are in pixels.
+			var size = new Vector3(rTransf.rect.width * _canvasScale.x, rTransf.rect.height * _canvasScale.y);
 			var frontPivot = new Vector3(size.x * rTransf.pivot.x, size.y * rTransf.pivot.y);
 			var backPivot = size - frontPivot;
 			var frontMin = pos - frontPivot;
 			var backMax = _maxPosition - pos - backPivot;
-			// Only the horizontal position is clamped. For example, width 400 with pivot 0.5 at x
-			// 100 gives a left overhang of -100, which moves x to 200.
+			// Only the horizontal position is clamped. For example, 400 pixels wide with pivot 0.5
+			// at x 100 gives a left overhang of -100, which moves x to 200.
 			if (frontMin.x < 0)
 			{
 				pos.x -= frontMin.x;

@@ -53,6 +53,9 @@ namespace BAT.Tests
             // Held, the button shows its hint and does not attack.
             Assert.Null(Commands.Hold("AttackButton"));
             Assert.NotNull(Commands.Find("HintPopup"));
+            // Its 100 canvas units are 240 pixels on the 1920-pixel screen that the 800-unit canvas fills,
+            // so it is moved on screen from the button at x 0 by half of that.
+            Assert.Equal(120f, ((RectTransform)Commands.Find("HintPopup").transform.GetChild(0)).position.x, 3);
 
             TapCell(thug);
             GameHost.Tap("AttackButton");

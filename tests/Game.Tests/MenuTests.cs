@@ -88,6 +88,11 @@ namespace BAT.Tests
             GameHost.Tap("mission_1");
             GameHost.Tap("PlayButton");
             Assert.True(GuiNoEnergyScreen.Instance.IsActive);
+            // Refilled while the screen is open, the buy button takes nothing.
+            Player.AddLifeEnergy(Player.MaxLifeEnergy - 2, "test", "test");
+            GameHost.Tap("GuiNoEnergyScreen/Root/BuyButton");
+            Assert.Equal(hard, Hard);
+            Player.SubtractLifeEnergy(Player.CurrentLifeEnergy - 2);
 
             GameHost.Tap("GuiNoEnergyScreen/Root/BuyButton");
 
@@ -124,6 +129,8 @@ namespace BAT.Tests
             Assert.Equal(TypeOfInfoAge.seenInfo, Shield.SlotAge);
             GameHost.Tap("ActiveSlots/Slot2");
             GameHost.Tap("drum_shield");
+            // The empty slot's preview shows the shield's 8 defense on top of 15 as a gain.
+            Assert.Equal("<color=#00FF00FF>23</color>", GuiCharacterScreen.Instance.CharDefense.ParameterValue.text);
             GameHost.Tap("PutOnButton");
             Assert.Equal("drum_shield", Slot3);
 

@@ -71,6 +71,8 @@ namespace BAT.Tests
             Assert.Contains(player.MainCharacter.dataId, team);
             Assert.Contains(player.Command.Single(c => c.position == 1).charId, team);
             Assert.DoesNotContain("bill", team);
+            // The borrowed hero's stored use counter is raised.
+            Assert.Equal(1, player.UsedCharacters.Single(u => u.charId == player.Command.Single(c => c.position == 1).charId).amount);
         }
 
         [Fact]
