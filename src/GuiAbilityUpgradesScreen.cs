@@ -82,7 +82,7 @@ namespace BAT
             // Instantiate makes a copy, so setting saturation and color here leaves the serialized
             // active material unchanged while the inactive copy is greyed out.
             inactiveMaterial = Instantiate(ActiveMaterial);
-            inactiveMaterial.SetFloat("_Saturation", 0);
+            inactiveMaterial.SetFloat("_Saturation", InactiveSaturation);
             inactiveMaterial.color = InactiveColor;
         }
 

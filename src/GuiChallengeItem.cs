@@ -204,6 +204,7 @@ namespace BAT
                             {
                                 HardReward.gameObject.SetActive(false);
                             }
+                            Cached.sprite = FinishedSprite;
                             RewardButton.gameObject.SetActive(true);
                             rewardCallback = rewardButtonCallback;
                             ProgressImage.transform.parent.gameObject.SetActive(false);

@@ -71,19 +71,21 @@ namespace BAT
         }
 
         /// <summary>
-        /// The callback runs before Hide clears it, so it may call Show again and its new callback
-        /// is then dropped.
+        /// The popup is hidden before the callback runs, so the callback may call Show again for a
+        /// follow-up question.
         /// </summary>
         private void OnYesButton()
         {
-            popupCallback?.Invoke(true);
+            Action<bool> callback = popupCallback;
             Hide();
+            callback?.Invoke(true);
         }
 
         private void OnNoButton()
         {
-            popupCallback?.Invoke(false);
+            Action<bool> callback = popupCallback;
             Hide();
+            callback?.Invoke(false);
         }
 
         private void Hide()

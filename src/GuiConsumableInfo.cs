@@ -62,8 +62,7 @@ namespace BAT
             // The full text is looked up under the item id with "Full" appended.
             FullDescription.text = Singleton<LocalizationManager>.Instance.GetDescriptionTranslation(consumable.Slot.itemId + "Full");
 
-            // Without a catalog item the price fields keep whatever the previous Show left in
-            // them.
+            // Without a catalog item the price fields are cleared.
             if (consumable.CatalogSlotItem != null)
             {
                 var item = consumable.CatalogSlotItem;
@@ -71,6 +70,11 @@ namespace BAT
                 var price = item.price.FirstOrDefault();
                 PriceValue.text = price.amount.ToString();
                 PriceIcon.sprite = Singleton<ResourcesManager>.Instance.GetSprite(price.currencyId, null);
+            }
+            else
+            {
+                PriceValue.text = string.Empty;
+                PriceIcon.sprite = null;
             }
         }
         public void Hide()

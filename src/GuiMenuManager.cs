@@ -204,7 +204,7 @@ namespace BAT
         public void OnLoadingAnimationFinish()
         {
             GameManager.Instance.AllowLoad();
-            _loadingAnimator.enabled = true;
+            _loadingAnimator.enabled = false;
         }
 
         public void StartMission()

@@ -122,8 +122,10 @@ namespace BAT
 			{
 				narration.CurrentElementChanged -= OnElementChanged;
 				narration.StateChanged -= OnStateChanged;
-				// Clearing this makes Skip do nothing after the part has finished.
+				// Clearing this makes Skip do nothing after the part has finished, and a next part
+				// shows its first element at once.
 				narration = null;
+				current = null;
                 Hide();
 			}
 		}

@@ -9,6 +9,7 @@ namespace BAT
     public class GuiRawImageUrl : AutocachedBehaviour<RawImage>
     {
         private string url;
+        private Coroutine loading;
 
         public string Url
         {
@@ -27,8 +28,9 @@ namespace BAT
 
         private void OnUrlChanged()
         {
-            StopCoroutine(Cached.LoadFromUrl(url));
-            StartCoroutine(Cached.LoadFromUrl(url));
+            if (loading != null)
+                StopCoroutine(loading);
+            loading = StartCoroutine(Cached.LoadFromUrl(url));
         }
 
         public void OnDisable()

@@ -55,9 +55,9 @@ namespace BAT
             RectTransf.SetSizeWithCurrentAnchors (RectTransform.Axis.Vertical, height + Border.bottom + Border.top);
 
             // Shifts the centre by half of each border difference, so uneven borders stay on their
-            // own side. With left 10 and right 20 the frame moves 5 units to the right of the
-            // text's position.
-            transform.position = Text.transform.position + new Vector3 (0.5f * (Border.right - Border.left), 0.5f * (Border.top - Border.bottom));
+            // own side. With left 10 and right 20 the frame moves 5 of its own units (times its
+            // world scale, as the position is in world units) to the right of the text's position.
+            transform.position = Text.transform.position + new Vector3 (0.5f * (Border.right - Border.left) * transform.lossyScale.x, 0.5f * (Border.top - Border.bottom) * transform.lossyScale.y);
         }
     }
 }
