@@ -258,9 +258,10 @@ namespace BAT
                 if(clipData.Clip == null)
                 {
                     Debug.LogError(clipData.ClipId);
+                    continue;
                 }
 
-                // A null Clip is only logged above; this line then throws on it.
+                // An entry without a clip is logged and left out above, so Clip has a name here.
                 var cached = Cached.GetCacheData(clipData.Clip.name);
 
                 if (cached != null)
@@ -506,8 +507,8 @@ namespace BAT
         {
             Debug.Log("AUDIO DATA LOADED");
             loadingProgress = 1f;
-            // Saves the field directly, which can be null if Cached was never read.
-            SaveDataToPrefs(cached);
+            // Saved through Cached, which reads the stored index first if it was never read.
+            SaveDataToPrefs(Cached);
             IsAudioLoading = false;
 
             if(AudioDataLoaded != null)

@@ -182,9 +182,9 @@ namespace BAT
             if ( !Equals( cachedComponent, null ) )
                 return cachedComponent;
 
-            // GameObject.Find only sees active objects; if none has this name, the call throws
-            // instead of returning null.
-            cachedComponent = GameObject.Find( name ).GetComponentInChildren<T>();
+            // GameObject.Find only sees active objects; if none has this name, null is returned.
+            var found = GameObject.Find( name );
+            cachedComponent = found != null ? found.GetComponentInChildren<T>() : null;
             return cachedComponent;
         }
 

@@ -216,7 +216,7 @@ namespace BAT
 
 			int randomIndex = UnityEngine.Random.Range (0, clips.Length);
 
-            PlaySound(musicSource, clips[randomIndex], lowPitchRange, highPitchRange);
+            PlaySound(ambientSource, clips[randomIndex], lowPitchRange, highPitchRange);
 		}
 
 		public void PlayMusic(AudioClip clip)

@@ -122,7 +122,8 @@ namespace MelviZa {
             }
             for (var i = 0; i < count; i++)
             {
-                Release<T>(list[i], id);
+                if (list[i] != null)
+                    Release<T>(list[i], id);
             }
         }
         
@@ -153,7 +154,8 @@ namespace MelviZa {
         public          static T     Get<T>(string id, Transform parentTransform) where T: MonoBehaviour, IPoolable
         {
             var poolable = Get<T>(id);
-            poolable.transform.SetParent(parentTransform);
+            if (poolable != null)
+                poolable.transform.SetParent(parentTransform);
             return poolable;
         }
 

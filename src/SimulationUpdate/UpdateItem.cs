@@ -43,8 +43,8 @@ namespace SimulationUpdate
             // so a paused game delays firing.
             while (date.CompareTo(DateTime.UtcNow) >= 0 || Time.timeScale == 0) { yield return null; }
             invoke.function();
-            // Destroys only this component, after a random 0.1 to 2 s.
-            Destroy(this, UnityEngine.Random.Range(0.1f, 2f));
+            // Drops its entry from the updater, which destroys only this component.
+            invoke.Remove();
         }
     }
 

@@ -99,6 +99,7 @@ namespace SimulationUpdate
             if (instance != null && instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
             instance = this;
 			Init();

@@ -100,6 +100,8 @@ namespace BAT.Tests
                 "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "EnemyMovePart", "TransformationPart", "Out", "In", "BattlePart",
                 "Opening0", "DialogPart", "PlayerMovePart" }, modules);
             Assert.Equal(TypeOfPartState.finished, Mission.Instance.State);
+            // A zone with no prefab is only warned about.
+            Mission.Instance.ActivateZone("no_zone");
         }
 
         [Fact]

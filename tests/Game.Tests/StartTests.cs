@@ -31,6 +31,7 @@ namespace BAT.Tests
             GameHost.Tap("GuiDailyRewardsScreen/Root/CloseButton");
             int balance = PlayerManager.Instance.GetCurrencyBalance("soft");
             Assert.True(balance > 1500);
+            GameSoundManager.Instance.SaveAudioclip("click", AudioClip.Create("click", 4, 1, 44100, false), "v1");
 
             // Skip off: only the saved tutorial progress keeps the player out of the tutorial.
             GameHost.Restart(dataPath);
@@ -40,6 +41,7 @@ namespace BAT.Tests
             Assert.Equal(balance, PlayerManager.Instance.GetCurrencyBalance("soft"));
             Assert.Null(GuiDailyRewardsScreen.Instance);
             Assert.True(TutorialManager.Instance.IsTutorialQuestCompleted);
+            Assert.Contains(GameSoundManager.Instance.Cached.sounds, s => s.clipName == "click");
         }
 
         [Fact]
