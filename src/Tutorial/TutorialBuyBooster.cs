@@ -7,16 +7,21 @@ namespace BAT.Tutorial {
         {
             base.OnShow();
             // Only switching the toggle on finishes the step.
-            TargetToggle.onValueChanged.AddListener(isOn=>{
-                if(isOn)
-                {
-                    OnFinishButton();
-                }
-            });
+            TargetToggle.onValueChanged.AddListener(OnTargetToggle);
+        }
+
+        void OnTargetToggle(bool isOn)
+        {
+            if(isOn)
+            {
+                OnFinishButton();
+            }
         }
 
         protected override void OnFinishButton()
         {
+            // Removed on finishing, so a later switch does not finish the step again.
+            TargetToggle.onValueChanged.RemoveListener(OnTargetToggle);
             base.OnFinishButton();
             // The target page is set before opening the shop, so it opens on boosters.
             Singleton<GuiShop>.Instance.TargetPage = TypeOfShopItem.booster;

@@ -32,6 +32,7 @@ namespace BAT.Tutorial {
         {
             AnalyticsWrapper.TutorialEvent("select_player_character_confirm_btn", true);
             Singleton<GuiCharacterSelectionScreen>.Instance.ContinueButton.onClick.RemoveListener(OnFinishButton);
+            Singleton<GuiCharacterSelectionScreen>.Instance.SelectedChanged -= OnSelectedChanged;
             base.OnFinishButton();
         }
 

@@ -263,11 +263,15 @@ namespace BAT.Tutorial
 		}
 
 		/// <summary>
-		/// Clears only the flag; handlers added in SubscribeEvents stay attached.
+		/// Clears the flag and releases the handlers added in SubscribeEvents, so a later
+		/// SubscribeEvents adds them once.
 		/// </summary>
 		public void UnsubscribeEvents()
 		{
 			_isSubsribed = false;
+			GameManager.Instance.SceneLoadedEH -= OnSceneLoaded;
+			GameManager.Instance.StartSceneLoadingEH -= OnSceneLoading;
+			PlayerManager.Instance.CharacterChanged -= OnPlayerCharacterChanged;
 		}
 		#endregion
 

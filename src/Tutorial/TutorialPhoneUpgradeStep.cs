@@ -38,6 +38,7 @@ namespace BAT.Tutorial
             // EndStepOffset, e.g. 1.2s + 0.5s = 1.7s.
             if (PauseDurations.Count == 0)
             {
+                this.InvokeAction(HiglightButtons, duration, false);
                 this.InvokeAction(OnStepFinished, duration + EndStepOffset);
             }
             else
