@@ -106,6 +106,8 @@ namespace BAT.Tests
                 "RestZonePart", "ChangeLocationModule", "PlayerMovePart", "In", "EnemyMovePart", "In", "TransformationPart", "Out", "In", "BattlePart",
                 "Opening0", "DialogPart", "PlayerMovePart", "Out" }, modules);
             Assert.Equal(TypeOfPartState.finished, Mission.Instance.State);
+            // A zone with no prefab is only warned about.
+            Mission.Instance.ActivateZone("no_zone");
         }
 
         [Fact]
