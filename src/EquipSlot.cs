@@ -69,15 +69,11 @@ namespace BAT
         public void SetEquipment(sEquipment equipment, int amount)
         {
             // The amount is set before Equipment so CheckItem sees it; a zero amount is raised to
-            // 1. The setter skips the same equipment, so CheckItem and StateChanged run here for it.
+            // 1. Unlike the setter, the same equipment is normalised and raised again too.
             if (equipment != null) slotData.amount = amount;
-            if (equipment == this.equipment)
-            {
-                CheckItem();
-                OnStateChanged();
-                return;
-            }
-            Equipment = equipment;
+            this.equipment = equipment;
+            CheckItem();
+            OnStateChanged();
         }
 
         public bool Add(int amount)
