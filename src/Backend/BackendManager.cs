@@ -913,10 +913,10 @@ namespace BAT.Backend
 
 
         /// <summary>
-        /// After a send completes, values queued meanwhile are sent as one batch for each
+        /// Releases the pending flag; values queued meanwhile are sent as one batch for each
         /// visibility, the private one after the public one.
         /// </summary>
-        protected virtual void OnUserDataUpdateEH()
+        private void SendQueuedUserData()
         {
             _isWaitCallback = false;
             foreach (var update in new[] { _userDataUpdate, _privateDataUpdate })
@@ -929,6 +929,11 @@ namespace BAT.Backend
                     UpdateUserData(dict, isPublic);
                 }
             }
+        }
+
+        protected virtual void OnUserDataUpdateEH()
+        {
+            SendQueuedUserData();
 
             var handler = UserDataUpdateEH;
             if (handler != null) handler();
@@ -958,17 +963,7 @@ namespace BAT.Backend
             // queue does not stall.
             if (operation == TypeOfBackendOperation.UpdateUserData)
             {
-                _isWaitCallback = false;
-                foreach (var update in new[] { _userDataUpdate, _privateDataUpdate })
-                {
-                    if (update.DataToUpdate.Count != 0)
-                    {
-                        var dict = update.DataToUpdate;
-                        var isPublic = update.IsPublic;
-                        update.DataToUpdate = new Dictionary<string, string>();
-                        UpdateUserData(dict, isPublic);
-                    }
-                }
+                SendQueuedUserData();
             }
 
             Action<TypeOfBackendOperation, string, int> handler = ErrorEH;
