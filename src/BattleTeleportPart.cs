@@ -209,6 +209,12 @@ namespace BAT
 
         private void StartCharacterAnimation(CharAnimData charD)
         {
+            // Update may have started this fighter already, or the part may have finished.
+            if (State != TypeOfPartState.inProgress || charD.State != TypeOfPartState.idle)
+            {
+                return;
+            }
+
             charD.TeleportAnim.timeScale = Singleton<TimeManager>.Instance.AnimationSpeed;
 
             charD.TeleportAnim.gameObject.SetActive(true);

@@ -99,7 +99,19 @@ namespace BAT.Tests
             GameHost.Tap("mission_1");
             GameHost.Tap("PlayButton");
 
-            PlayUntil(() => GuiWinScreen.Instance != null && GuiWinScreen.Instance.IsActive);
+            // A teleport's late start after the part has finished is logged as an exception.
+            var console = Console.Out;
+            var log = new System.IO.StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                PlayUntil(() => GuiWinScreen.Instance != null && GuiWinScreen.Instance.IsActive);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("Exception", log.ToString());
 
             // Each battle opens with no action of its own yet; each teleport goes in or out.
             Assert.Equal(new[] { "TeleportPartSpecial", "DialogPart", "EnemyMovePart", "In", "BattlePart", "Opening0", "NarrationPart", "PlayerMovePart", "Out",
