@@ -31,7 +31,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Fills the null serialized fields of the game components on the object, as DESIGN.md describes.</summary>
+        /// <summary>Fills the null serialized fields of the game components on the object with blank placeholders.</summary>
         internal static void Fill(GameObject go)
         {
             List<Type> chain = new List<Type>();
