@@ -21,9 +21,8 @@ namespace UnityEngine
         /// A TextAsset from Assets/Resources/&lt;path&gt;.json|.txt|.bytes; a registered prefab (built once, inactive,
         /// outside any scene) or its component; other asset types as blank placeholders.
         /// </summary>
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path, Type type)
         {
-            Type type = systemTypeInstance;
             if (type == typeof(Object) || type == typeof(TextAsset))
             {
                 TextAsset text = Cached(path, typeof(TextAsset), () => ReadFile(path));
