@@ -42,8 +42,8 @@ namespace BAT.Host
                 {
                     Setup = go =>
                     {
-                        AttackAnimationController a = go.GetComponent<AttackAnimationController>();
-                        a.CharactersXCurve = a.CharactersYCurve = a.ScaleCurve = a.TextPosY = a.TextScale = a.TextAlpha = a.BlinkingCurve = new AnimationCurve();
+                        AttackAnimationController controller = go.GetComponent<AttackAnimationController>();
+                        controller.CharactersXCurve = controller.CharactersYCurve = controller.ScaleCurve = controller.TextPosY = controller.TextScale = controller.TextAlpha = controller.BlinkingCurve = new AnimationCurve();
                     }
                 }.Add(
                     new Recipe("Root"),

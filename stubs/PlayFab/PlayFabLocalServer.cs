@@ -56,12 +56,12 @@ namespace PlayFab
         {
             get
             {
-                var p = Path.Combine(Environment.GetEnvironmentVariable("BAT_PLAYFAB_DATA") ?? Application.persistentDataPath, FileName);
-                if (p != path)
+                var file = Path.Combine(Environment.GetEnvironmentVariable("BAT_PLAYFAB_DATA") ?? Application.persistentDataPath, FileName);
+                if (file != path)
                 {
-                    path = p;
+                    path = file;
                     current = null;
-                    data = File.Exists(p) ? JsonConvert.DeserializeObject<Data>(File.ReadAllText(p), settings) : new Data();
+                    data = File.Exists(file) ? JsonConvert.DeserializeObject<Data>(File.ReadAllText(file), settings) : new Data();
                 }
                 return data;
             }

@@ -80,8 +80,8 @@ namespace UnityEngine
                 object[] args = new object[m.GetParameters().Length];
                 if (args.Length == 1)
                 {
-                    System.Type p = m.GetParameters()[0].ParameterType;
-                    args[0] = p == typeof(string) ? "" : p.IsValueType ? System.Activator.CreateInstance(p) : null;
+                    System.Type parameterType = m.GetParameters()[0].ParameterType;
+                    args[0] = parameterType == typeof(string) ? "" : parameterType.IsValueType ? System.Activator.CreateInstance(parameterType) : null;
                 }
                 Messages.Call(c, m, args);
             }

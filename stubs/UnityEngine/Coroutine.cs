@@ -59,22 +59,22 @@ namespace UnityEngine
                     stack.Pop();
                     continue;
                 }
-                object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+                object yielded = top.Current;
+                if (yielded is IEnumerator nested && !(yielded is CustomYieldInstruction))
                 {
                     stack.Push(nested);
                     continue;
                 }
-                Wait(y);
+                Wait(yielded);
                 return;
             }
             done = true;
         }
 
-        private void Wait(object y)
+        private void Wait(object yielded)
         {
             readyFrame = Time.frameCount + (Engine.InFrame ? 1 : 0);
-            switch (y)
+            switch (yielded)
             {
                 case WaitForSeconds w:
                     float until = Time.time + w.seconds;

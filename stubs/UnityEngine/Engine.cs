@@ -81,9 +81,9 @@ namespace UnityEngine
                 DestroyPending();
                 while (deferred.Count > 0)
                 {
-                    Action a = deferred[0];
+                    Action action = deferred[0];
                     deferred.RemoveAt(0);
-                    a();
+                    action();
                     DestroyPending();
                 }
             }
