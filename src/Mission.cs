@@ -788,7 +788,7 @@ namespace BAT
             }
             else
             {
-                var newLevelActivated = true;
+                var noModuleStarted = true;
                 for (var i = index; i < _modules.Count; i++)
                 {
                     var module = _modules[i];
@@ -798,10 +798,10 @@ namespace BAT
 
                     CurrentModule = module;
                     module.StartPart();
-                    newLevelActivated = false;
+                    noModuleStarted = false;
                     break;
                 }
-                if (newLevelActivated)
+                if (noModuleStarted)
                 {
                     DestroyOld();
                     State = TypeOfPartState.finished;
@@ -962,7 +962,7 @@ namespace BAT
         #region DataAnal
 
         /// <summary>
-        /// Normalizes the module list in place so teleports pair up. "warning" means the party is
+        /// Normalizes the module list in place so teleports pair up. isPartyIn means the party is
         /// on the field, and each battle is preceded by a playerIn if the party is absent and by an
         /// enemyIn unless one is already pending. Extra playerIn and enemyIn entries are removed,
         /// an unmatched playerOut is removed, a rest zone or a zone change forces a playerOut (a
@@ -971,8 +971,8 @@ namespace BAT
         /// </summary>
         private static void AnalizeMission(sMission data)
         {
-            var twoWarnings = false;
-            var warning = false;
+            var isEnemyInPending = false;
+            var isPartyIn = false;
             var count = data.modules.Count;
 
             string zoneId = string.Format("{0}_{1}", data.location, data.locationIndex);
@@ -995,10 +995,10 @@ namespace BAT
                 switch (type)
                 {
                     case TypeOfMissionModule.battle:
-                        if (!warning)
+                        if (!isPartyIn)
                         {
 
-                            warning = true;
+                            isPartyIn = true;
 
                             var module = new sModuleInfo
                             {
@@ -1010,7 +1010,7 @@ namespace BAT
                             ++i;
                             ++count;
                         }
-                        if (!twoWarnings)
+                        if (!isEnemyInPending)
                         {
                             var module = new sModuleInfo
                             {
@@ -1020,10 +1020,10 @@ namespace BAT
                             ++i;
                             ++count;
                         }
-                        twoWarnings = false;
+                        isEnemyInPending = false;
                         break;
                     case TypeOfMissionModule.enemyIn:
-                        if (twoWarnings)
+                        if (isEnemyInPending)
                         {
                             data.modules.RemoveAt(i);
                             --i;
@@ -1031,7 +1031,7 @@ namespace BAT
                         }
                         else
                         {
-                            twoWarnings = true;
+                            isEnemyInPending = true;
                         }
                         break;
                     case TypeOfMissionModule.dialog:
@@ -1039,7 +1039,7 @@ namespace BAT
                     case TypeOfMissionModule.narration:
                         break;
                     case TypeOfMissionModule.playerIn:
-                        if (warning)
+                        if (isPartyIn)
                         {
                             data.modules.RemoveAt(i);
                             --i;
@@ -1047,31 +1047,31 @@ namespace BAT
                         }
                         else
                         {
-                            warning = true;
+                            isPartyIn = true;
                         }
                         break;
                     case TypeOfMissionModule.playerInSpecial:
-                        if (warning)
+                        if (isPartyIn)
                         {
                             data.modules.RemoveAt(i);
                             --i;
                             --count;
                         }
-                        else { warning = true; }
+                        else { isPartyIn = true; }
                         break;
                     case TypeOfMissionModule.playerOut:
-                        if (!warning)
+                        if (!isPartyIn)
                         {
                             data.modules.RemoveAt(i);
                             --i;
                             --count;
                         }
-                        else { warning = false; }
+                        else { isPartyIn = false; }
                         break;
                     case TypeOfMissionModule.restZone:
-                        if (warning)
+                        if (isPartyIn)
                         {
-                            warning = false;
+                            isPartyIn = false;
                             var module = new sModuleInfo
                             {
                                 moduleType = TypeOfMissionModule.playerOut.ToString()
@@ -1095,7 +1095,7 @@ namespace BAT
                         else
                         {
                             zoneId = moduleInfo.moduleId;
-                            if (warning)
+                            if (isPartyIn)
                             {
                                 var module = new sModuleInfo
                                 {
@@ -1125,7 +1125,7 @@ namespace BAT
                         throw new ArgumentOutOfRangeException();
                 }
             }
-            if (!warning)
+            if (!isPartyIn)
             {
                 return;
             }
