@@ -121,7 +121,7 @@ namespace BAT
         public List<sCharacter> GetRandomPlayerCharacters(int amount)
         {
             amount = Mathf.Clamp(amount, 0, sData.playerCharacters.Count);
-            List<sCharacter> resC = new List<sCharacter>();
+            List<sCharacter> characters = new List<sCharacter>();
             List<sCharacter> results = new List<sCharacter>(sData.playerCharacters);
 
             for (int i = 0; i < amount; i++)
@@ -129,10 +129,10 @@ namespace BAT
                 int ri = UnityEngine.Random.Range(0, results.Count);
                 sCharacter res = results[ri].Copy();
                 results.RemoveAt(ri);
-                resC.Add(res);
+                characters.Add(res);
             }
 
-            return resC;
+            return characters;
         }
 
         /// <summary>

@@ -38,9 +38,9 @@ namespace BAT
             /// Renders the whole line at a fixed alpha, used for history rows above the row being
             /// typed. Name rows are also resized to NameFontSize.
             /// </summary>
-            public string GetTextWithAlpha(float a)
+            public string GetTextWithAlpha(float alpha)
             {
-                var colorWithAlpha = LineColor.SetA(a);
+                var colorWithAlpha = LineColor.SetA(alpha);
                 var resText = LineText.ToStringColorize(colorWithAlpha);
                 if (!IsHead) return resText;
 

@@ -137,9 +137,9 @@ namespace BAT
             CurrentScreen = GuiBattleControlsScreen.Instance;
         }
 
-        protected virtual void OnDialogStarted(DialogPart obj)
+        protected virtual void OnDialogStarted(DialogPart dialog)
         {
-            GuiDialogPart.Instance.Dialog = obj;
+            GuiDialogPart.Instance.Dialog = dialog;
             CurrentScreen = GuiDialogPart.Instance;
         }
 

@@ -147,14 +147,14 @@ namespace BAT
 
             // For example, 3 slots at this level and 2 at the previous gives "+1"; a zero
             // difference adds no entry.
-            int sp = levelReward.equipSlots - prevLevelReward.equipSlots;
+            int equipSlots = levelReward.equipSlots - prevLevelReward.equipSlots;
             int energy = levelReward.maxLifeEnergy - prevLevelReward.maxLifeEnergy;
             int spellPoints = levelReward.spellPoints - prevLevelReward.spellPoints;
-            if (sp != 0)
+            if (equipSlots != 0)
             {
                 GuiWinLootItem guiItem = itemPrefab.GetInstanceSameParent<GuiWinLootItem>(true);
                 guiItem.Icon.sprite = SlotSprite;
-                guiItem.AmountText.text = string.Format("+{0}", sp);
+                guiItem.AmountText.text = string.Format("+{0}", equipSlots);
                 guiItems.Add(guiItem);
             }
             if (energy != 0)

@@ -52,9 +52,9 @@ namespace BAT
             TimeManager.Instance.SetPause();
             MusicToggle.isOn = SoundManager.Instance.IsMusicEnabled;
             SoundEffectsToggle.isOn = SoundManager.Instance.IsSoundsEnabled;
-            bool show = !TutorialManager.Instance.IsHardFinished;
+            bool isTutorial = !TutorialManager.Instance.IsHardFinished;
             // Main menu is offered only after the hard tutorial is finished.
-            MainMenuButton.gameObject.SetActive(!show);
+            MainMenuButton.gameObject.SetActive(!isTutorial);
             const float rwValue = 2f, tollerance = 0.1f;
             // The toggle reads as on when animation speed is within 0.1 of 2.
             AnimationsSpeedToggle.isOn = Mathf.Abs(TimeManager.Instance.AnimationSpeed - rwValue) <= tollerance;

@@ -474,14 +474,14 @@ namespace BAT
 			}
         }
 
-        GuiCharButton SetCharacterData(int ind, sCharacterUsage usage)
+        GuiCharButton SetCharacterData(int index, sCharacterUsage usage)
         {
-			GuiCharButton ibt = GetOrCreateCharButton(ind);
-			ibt.gameObject.SetActive(true);
-			ibt.SetCharUsageInfo(usage);
-			ibt.ButtonClick = OnPoolButtonClick;
-			ibt.LongClick = OnLongClick;
-			return ibt;
+			GuiCharButton charButton = GetOrCreateCharButton(index);
+			charButton.gameObject.SetActive(true);
+			charButton.SetCharUsageInfo(usage);
+			charButton.ButtonClick = OnPoolButtonClick;
+			charButton.LongClick = OnLongClick;
+			return charButton;
 		}
 
 
@@ -524,8 +524,8 @@ namespace BAT
             }
             
             // Clears the mirrored briefing slot holding the same hero so both views stay in step.
-            GuiCommandCharButton comButton = briefingCharacters.FirstOrDefault(x => x.CharacterId == button.CharacterId && x.PlayerId == button.PlayerId);
-            comButton.SetCharUsageInfo(null);
+            GuiCommandCharButton briefingButton = briefingCharacters.FirstOrDefault(x => x.CharacterId == button.CharacterId && x.PlayerId == button.PlayerId);
+            briefingButton.SetCharUsageInfo(null);
             button.SetCharUsageInfo(null);
         }
 

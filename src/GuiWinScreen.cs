@@ -42,11 +42,11 @@ namespace BAT {
 			// turns it back on.
 			DoneButton.interactable = false;
 
-			var gameManager = GuiMissionManager.Instance;
+			var guiManager = GuiMissionManager.Instance;
 			// Order matters: the new-level screen comes before tutorial handling and the return to
 			// the menu.
-			if(gameManager.IsNewLevel) {
-				gameManager.CurrentScreen = GuiNewLevelScreen.Instance;
+			if(guiManager.IsNewLevel) {
+				guiManager.CurrentScreen = GuiNewLevelScreen.Instance;
 				return;
 			}
 
@@ -69,11 +69,11 @@ namespace BAT {
 
 			var rand = UnityEngine.Random.value;
 			// Even chance between the two intro animations.
-			var isHandStep = rand > 0.5f;
-			var anchor = isHandStep ? TedAnimation : BillAnimation;
+			var isTed = rand > 0.5f;
+			var animationName = isTed ? TedAnimation : BillAnimation;
 
 			WinScreenAnimator.enabled = true;
-			WinScreenAnimator.Play(anchor);
+			WinScreenAnimator.Play(animationName);
 
 			// The win sound starts one second after the intro begins.
 			StartCoroutine(PlayExcellentSound(1f));

@@ -13,13 +13,13 @@ namespace BAT
             if (GameManager.Instance.IsInited && MissionManager.Instance.SelectedMission != null)
             {
 
-                sMission sMis = MissionManager.Instance.SelectedMission;
-                var missionId = sMis.location + "_" + sMis.locationIndex;
+                sMission mission = MissionManager.Instance.SelectedMission;
+                var spriteName = mission.location + "_" + mission.locationIndex;
 
-                Sprite resSprite = ContentLoader.Instance.Load<Sprite>(missionId, null);
+                Sprite resSprite = ContentLoader.Instance.Load<Sprite>(spriteName, null);
                 if (resSprite == null)
                 {
-                    resSprite = ContentLoader.Instance.Load<Sprite>(sMis.location + "_0", null);
+                    resSprite = ContentLoader.Instance.Load<Sprite>(mission.location + "_0", null);
                 }
                 image.sprite = resSprite;
             }
