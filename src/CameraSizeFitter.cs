@@ -52,9 +52,7 @@ namespace BAT
                     continue;
                 }
 
-                float rel2 = cRatio / rRatio;
-
-                cam.orthographicSize /= rel2;
+                cam.orthographicSize /= rel;
                 cam.gameObject.SetActive(false);
             }
         }

@@ -7,8 +7,7 @@ namespace BAT
 	{
 		void Awake()
 		{
-			var SpinReturnButton = GetComponent<Button>();
-			SpinReturnButton.onClick.AddListener(OnClick);
+			GetComponent<Button>().onClick.AddListener(OnClick);
 		}
 
 		/// <summary>

@@ -411,8 +411,7 @@ namespace BAT
             {
                 foreach (var equip in equipInventory.Active)
                 {
-                    var equip1 = equip;
-                    var activeSlot = equipInventory.ActiveSlots.FirstOrDefault(x => x.itemId == equip1.DataId);
+                    var activeSlot = equipInventory.ActiveSlots.FirstOrDefault(x => x.itemId == equip.DataId);
 
                     // Levels are summed for every active item, including those without a matching
                     // active slot, but the average below divides only by matched items, so it can
@@ -454,10 +453,9 @@ namespace BAT
                 if (equip == null) continue;
                 equips.Add(equip);
             }
-            var commandChars = session;
 
 
-            foreach (var command in commandChars)
+            foreach (var command in session)
             {
                 if (command == playerSession)
                     continue;
