@@ -36,10 +36,10 @@ namespace BAT.Crypto
         /// Only data produced by EncryptBytes with the same password decrypts; any other input
         /// makes the decryptor throw or yield garbage.
         /// </summary>
-        public static string DecryptString(byte[] cipherTextBytes, string Password)
+        public static string DecryptString(byte[] cipherTextBytes, string password)
         {
 
-            var keyGenerator = new Rfc2898DeriveBytes(Password, new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+            var keyGenerator = new Rfc2898DeriveBytes(password, new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
             var clearBytes = Decrypt(cipherTextBytes, keyGenerator.GetBytes(32), keyGenerator.GetBytes(16));
 
             return System.Text.Encoding.UTF8.GetString(clearBytes);

@@ -46,8 +46,8 @@ namespace BAT.Crypto
 		/// </summary>
 		public static T GetValue<T>(string key, T defaultValue = default(T))
 		{
-			string encryptedValue = PlayerPrefs.GetString(key, string.Empty);
-			if (string.IsNullOrEmpty(encryptedValue))
+			string storedValue = PlayerPrefs.GetString(key, string.Empty);
+			if (string.IsNullOrEmpty(storedValue))
 			{
 				return defaultValue;
 			}
@@ -57,12 +57,12 @@ namespace BAT.Crypto
 			if (IsSimpleType(type))
 			{
 				// Parsed as the invariant text SetValue writes.
-				return (T)Convert.ChangeType(encryptedValue, type, CultureInfo.InvariantCulture);
+				return (T)Convert.ChangeType(storedValue, type, CultureInfo.InvariantCulture);
 			}
 
 			// JsonUtility cannot deserialize bare primitives or collections at top level, which is
 			// why simple types go through Convert instead.
-			return JsonUtility.FromJson<T>(encryptedValue);
+			return JsonUtility.FromJson<T>(storedValue);
 			
 		}
 
@@ -70,11 +70,11 @@ namespace BAT.Crypto
 		{
 			var type = typeof(T);
 
-			string encryptedString = IsSimpleType(type)
+			string storedString = IsSimpleType(type)
 				? value.ToStringInvariant()
 				: JsonUtility.ToJson(value);
 
-			PlayerPrefs.SetString(key, encryptedString);
+			PlayerPrefs.SetString(key, storedString);
 			
 		}
 
