@@ -66,17 +66,17 @@ namespace BAT
             OnNewLevel(PlayerManager.Instance.CurrentLevel);
         }
 
-        private void OnCharacterChanged(string obj)
+        private void OnCharacterChanged(string characterId)
         {
-            GameAnalyticsSDK.GameAnalytics.SetCustomDimension03(obj);
+            GameAnalyticsSDK.GameAnalytics.SetCustomDimension03(characterId);
         }
 
         /// <summary>
         /// The dimension takes a string, so level 7 is sent as "7".
         /// </summary>
-        private void OnNewLevel(int obj)
+        private void OnNewLevel(int level)
         {
-            GameAnalyticsSDK.GameAnalytics.SetCustomDimension01(obj.ToString());
+            GameAnalyticsSDK.GameAnalytics.SetCustomDimension01(level.ToString());
             
         }
 

@@ -11,7 +11,7 @@ internal class AndroidBoard : IBoard {
 	/// Bound by its fully qualified Java name; renaming or dropping that class breaks every call
 	/// below at runtime.
 	/// </summary>
-	private AndroidJavaClass cb = new AndroidJavaClass("jp.ne.donuts.uniclipboard.Clipboard");
+	private AndroidJavaClass clipboard = new AndroidJavaClass("jp.ne.donuts.uniclipboard.Clipboard");
 
 	#endregion
 
@@ -21,11 +21,11 @@ internal class AndroidBoard : IBoard {
 		Debug.Log("Set Text At AndroidBoard: " + str);
 		// The Java method names are matched as strings, so they must stay in step with the Java
 		// side.
-		cb.CallStatic("setText", str);
+		clipboard.CallStatic("setText", str);
 	}
 
 	public string GetText() {
-		return cb.CallStatic<string>("getText");
+		return clipboard.CallStatic<string>("getText");
 	}
 
 	#endregion

@@ -93,19 +93,19 @@ namespace BAT
                 {
                     return 100;
                 }
-                float p = 0f;
-                if (Has(TypeOfLoadingProgress.Version)) p += 10f;
+                float percent = 0f;
+                if (Has(TypeOfLoadingProgress.Version)) percent += 10f;
                 if (Has(TypeOfLoadingProgress.Login))
                 {
-                    p += 20f;
-                    p += Has(TypeOfLoadingProgress.Configs) ? 50f : 0.5f * BackendManager.Instance.LoadingProgress;
+                    percent += 20f;
+                    percent += Has(TypeOfLoadingProgress.Configs) ? 50f : 0.5f * BackendManager.Instance.LoadingProgress;
                 }
                 if (Has(TypeOfLoadingProgress.Configs))
                 {
                     var sound = GameSoundManager.Instance;
-                    p += Has(TypeOfLoadingProgress.Audio) ? 20f : (sound != null ? 0.2f * sound.LoadingProgress : 0f);
+                    percent += Has(TypeOfLoadingProgress.Audio) ? 20f : (sound != null ? 0.2f * sound.LoadingProgress : 0f);
                 }
-                return Mathf.Clamp((int)p, 0, 100);
+                return Mathf.Clamp((int)percent, 0, 100);
             }
         }
 

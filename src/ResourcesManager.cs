@@ -92,10 +92,10 @@ namespace BAT
 
         public Sprite GetSprite(string dataId, string folderPrefix = null)
         {
-            var viewId = GetResourceData(dataId);
-            if (viewId == null)
+            var resourceData = GetResourceData(dataId);
+            if (resourceData == null)
                 return null;
-            return GetSpriteByViewId(viewId.viewId, folderPrefix);
+            return GetSpriteByViewId(resourceData.viewId, folderPrefix);
         }
 
         /// <summary>

@@ -444,12 +444,12 @@ namespace BAT.Backend
             /// </summary>
             public void AddOrReplace(sCachedData data)
             {
-                var cc =  files.FirstOrDefault(x => x.dataId == data.dataId);
-                if (cc != null)
+                var existing =  files.FirstOrDefault(x => x.dataId == data.dataId);
+                if (existing != null)
                 {
-                    cc.version = data.version;
-                    cc.path = data.path;
-                    cc.key = data.key;
+                    existing.version = data.version;
+                    existing.path = data.path;
+                    existing.key = data.key;
                 }
                 else
                 {
@@ -458,12 +458,12 @@ namespace BAT.Backend
             }
             public void AddOrReplace(string dataId, string version, string key, string path)
             {
-                var cc = files.FirstOrDefault(x => x.dataId == dataId);
-                if (cc != null)
+                var existing = files.FirstOrDefault(x => x.dataId == dataId);
+                if (existing != null)
                 {
-                    cc.version = version;
-                    cc.path = path;
-                    cc.key = key;
+                    existing.version = version;
+                    existing.path = path;
+                    existing.key = key;
                 }
                 else
                 {
@@ -527,7 +527,7 @@ namespace BAT.Backend
                     break;
                 }
 
-                S3ObjectVersion objv = null;
+                S3ObjectVersion latest = null;
 
                 // The listing can hold several versions of a key, so only the latest one that is
                 // not a delete marker is taken.
@@ -542,7 +542,7 @@ namespace BAT.Backend
                         {
                             if (!current.IsDeleteMarker)
                             {
-                                objv = current;
+                                latest = current;
                                 break;
                             }
                         }
@@ -550,14 +550,14 @@ namespace BAT.Backend
                 }
                 // A config missing from the listing keeps its bundled text and counts as done, so
                 // completion is still reported.
-                if (objv == null)
+                if (latest == null)
                 {
                     Debug.LogErrorFormat("No object withs name = {0} in Amazon folder = {1}", configName, configsVer);
                     OnConfigDataLoaded(false, configName, null);
                     continue;
                 }
 
-                var key = objv.Key;
+                var key = latest.Key;
                 Singleton<AmazonS3Manager>.Instance.GetObject(key, OnConfigLoaded);
             }
         }
@@ -711,10 +711,10 @@ namespace BAT.Backend
                     continue;
                 }
 
-                var f = www.bytes;
+                var bytes = www.bytes;
                 
                 // Reads only the bytes reported as downloaded.
-                using (var ms = new MemoryStream(f, 0, www.bytesDownloaded))
+                using (var ms = new MemoryStream(bytes, 0, www.bytesDownloaded))
                 {
                     using (var reader = new StreamReader(ms, System.Text.Encoding.UTF8))
                     {

@@ -299,12 +299,12 @@ namespace BAT.Backend
                         PlayFabClientAPI.LinkIOSDeviceID(req, OnLinkAccountOrDevice, OnLinkAccountError);
                         return;
                     }
-                    var req1 = new LinkCustomIDRequest
+                    var customIdRequest = new LinkCustomIDRequest
                     {
                         ForceLink = forceLink,
                         CustomId = tokenOrId
                     };
-                    PlayFabClientAPI.LinkCustomID(req1, OnLinkAccountOrDevice, OnLinkAccountError);
+                    PlayFabClientAPI.LinkCustomID(customIdRequest, OnLinkAccountOrDevice, OnLinkAccountError);
                     return;
                 case TypeOfAccount.GoolgeAccount:
                 {
