@@ -283,11 +283,11 @@ namespace BAT
         }
 
         public static void DesignEvent(string eventName, string subName1, string subName2, string subName3,
-                                       string sunName4, float eventValue = 0)
+                                       string subName4, float eventValue = 0)
         {
             // Builds a five-part id, "a:b:c:d:e". Parts must not contain ':' themselves, or the
             // hierarchy levels shift.
-            DesignEvent(String.Format("{0}:{1}:{2}:{3}:{4}", eventName, subName1, subName2, subName3, sunName4),
+            DesignEvent(String.Format("{0}:{1}:{2}:{3}:{4}", eventName, subName1, subName2, subName3, subName4),
                         eventValue);
         }
 

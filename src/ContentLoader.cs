@@ -207,8 +207,8 @@ namespace BAT
                 string achievementsProgressData = Singleton<BackendManager>.Instance.GetUserData("achievementsProgress");
                 if (!string.IsNullOrEmpty(achievementsProgressData))
                 {
-                    sAchProgressData achievementsProggress = JsonUtility.FromJson<sAchProgressData>(achievementsProgressData);
-                    Singleton<PlayerManager>.Instance.InitAchievements(achievementsProggress);
+                    sAchProgressData achievementsProgress = JsonUtility.FromJson<sAchProgressData>(achievementsProgressData);
+                    Singleton<PlayerManager>.Instance.InitAchievements(achievementsProgress);
                 }
                 else
                 {

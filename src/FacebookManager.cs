@@ -138,8 +138,8 @@ namespace BAT
             if (!IsNormalResult(result, "FRIENDS")) {
                 return;
             }
-            var freindsObjects = JsonUtility.FromJson<FFriends>(result.RawResult);
-            OnFreindsDataReceived(freindsObjects.data);
+            var friendsObjects = JsonUtility.FromJson<FFriends>(result.RawResult);
+            OnFreindsDataReceived(friendsObjects.data);
         }
 
         private void ProfilePhotoCallback(IGraphResult result)

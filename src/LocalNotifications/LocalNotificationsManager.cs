@@ -42,12 +42,12 @@ namespace BAT.LocalNotifications {
             get {
                 // Reading may add a new device entry with state none, but it is not saved. Saving
                 // happens only when the setter changes the value.
-                RegiserDevice();
+                RegisterDevice();
 
                 return _deviceState.state;
             }
             set {
-                RegiserDevice();
+                RegisterDevice();
                 // An unchanged value sends no analytics event and writes nothing to the backend.
                 if(_deviceState.state == value)
                     return;
@@ -66,7 +66,7 @@ namespace BAT.LocalNotifications {
         /// Binds once. Init should run before State is first used: Init replaces _sData, and an
         /// entry found earlier stays tied to the old data.
         /// </summary>
-        void RegiserDevice() {
+        void RegisterDevice() {
             if(_deviceState != null) {
                 return;
             }
