@@ -806,7 +806,7 @@ namespace BAT.Backend
         {
             // Services without a case pass an empty token; for Facebook when not yet logged in,
             // the login is started and an empty token is still passed.
-            string token = string.Empty; ;
+            string token = string.Empty;
             switch (account)
             {
                 case TypeOfAccount.DeviceId:

@@ -93,7 +93,7 @@ namespace BAT.Backend
         /// </summary>
         private GetPlayerCombinedInfoRequestParams GetCombinedParameters(bool requestTitleData)
         {
-            GetPlayerCombinedInfoRequestParams parmas = new GetPlayerCombinedInfoRequestParams
+            return new GetPlayerCombinedInfoRequestParams
             {
                 GetTitleData = requestTitleData,
                 GetUserAccountInfo = true,
@@ -101,7 +101,6 @@ namespace BAT.Backend
                 GetUserReadOnlyData = true,
                 TitleDataKeys = new List<string>() { "configs" + GameManager.Instance.ConfigsVersion }
             };
-            return parmas;
         }
 
         public void Login(TypeOfAccount loginType, string tokenOrId, string parameter = null)
