@@ -506,9 +506,9 @@ namespace BAT
 
 		private List<sFriendData> friendsData = new List<sFriendData>();
 
-		private void OnFriendsDataChanged(List<sFriendData> obj)
+		private void OnFriendsDataChanged(List<sFriendData> friends)
 		{
-			friendsData = obj;
+			friendsData = friends;
 		}
 
 		public void Init(object data)
@@ -1564,9 +1564,9 @@ namespace BAT
 			EquipSlotAdded?.Invoke(equipment);
 		}
 
-		protected virtual void OnConsumableSubsctructed(string arg1, int arg2)
+		protected virtual void OnConsumableSubsctructed(string itemId, int amount)
 		{
-			ConsumableSubtructed?.Invoke(arg1, arg2);
+			ConsumableSubtructed?.Invoke(itemId, amount);
 		}
 
 		protected virtual void OnBoosterOpened(BoosterConfigManager.Booster obj)

@@ -20,7 +20,7 @@ namespace BAT.Challenges
         /// An empty targetId counts a win in any mission; otherwise only the mission whose id
         /// string matches counts.
         /// </summary>
-        private void OnMissionFinished(bool isWin, sTotalReward arg2)
+        private void OnMissionFinished(bool isWin, sTotalReward reward)
         {
             if (!isWin)
             {

@@ -22,9 +22,9 @@ namespace BAT.Challenges
 		/// <summary>
 		/// An empty targetId counts every booster; otherwise only boosters whose dropType matches.
 		/// </summary>
-		private void OnBoosterOpened(BoosterConfigManager.Booster obj)
+		private void OnBoosterOpened(BoosterConfigManager.Booster booster)
 		{
-			if (string.IsNullOrEmpty(achData.targetId) || obj.dropType == achData.targetId)
+			if (string.IsNullOrEmpty(achData.targetId) || booster.dropType == achData.targetId)
 			{
 				CurrentAmount++;
 			}

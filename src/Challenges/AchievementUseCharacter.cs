@@ -16,7 +16,7 @@ namespace BAT.Challenges
             Singleton<GameManager>.Instance.MissionFinished += OnMissionFinished;
         }
 
-        void OnMissionFinished(bool isWin, sTotalReward arg2)
+        void OnMissionFinished(bool isWin, sTotalReward reward)
         {
             // Only wins count. With a targetId, that character must be in the player's Command
             // when the mission ends; an empty targetId counts every win.

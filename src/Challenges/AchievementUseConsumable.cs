@@ -17,13 +17,13 @@ namespace BAT.Challenges
             Singleton<PlayerManager>.Instance.ConsumableSubtructed += OnConsSubtr;
         }
 
-        void OnConsSubtr(string arg1, int arg2)
+        void OnConsSubtr(string itemId, int amount)
         {
             // Adds the quantity used, not one per use. An empty targetId counts every consumable
             // id.
-            if (string.IsNullOrEmpty(achData.targetId) || achData.targetId == arg1)
+            if (string.IsNullOrEmpty(achData.targetId) || achData.targetId == itemId)
             {
-                CurrentAmount += arg2;
+                CurrentAmount += amount;
             }
         }
 

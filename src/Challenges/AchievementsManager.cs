@@ -146,7 +146,7 @@ namespace BAT.Challenges
             achievement.Updated += OnAchievementUpdated;
         }
 
-        private void OnAchievementUpdated(AchievementBase obj)
+        private void OnAchievementUpdated(AchievementBase achievement)
         {
             Singleton<PlayerManager>.Instance.UpdateAchievementsData();
         }

@@ -453,13 +453,13 @@ namespace BAT.Challenges
             }
         }
 
-        protected virtual void OnQuestUpdated(BaseQuest obj)
+        protected virtual void OnQuestUpdated(BaseQuest quest)
         {
             PlayerManager.Instance.UpdateDailyQuestsData();
             var handler = QuestUpdated;
             if (handler != null)
             {
-                handler(obj);
+                handler(quest);
             }
         }
 

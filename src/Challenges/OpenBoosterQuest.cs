@@ -13,7 +13,7 @@ namespace BAT.Challenges
         /// <summary>
         /// Each opened booster counts once, whatever its kind.
         /// </summary>
-        void OnBoosterOpened(BoosterConfigManager.Booster obj)
+        void OnBoosterOpened(BoosterConfigManager.Booster booster)
         {
             CurrentAmount++;
         }

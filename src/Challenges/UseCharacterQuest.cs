@@ -11,10 +11,10 @@ namespace BAT.Challenges
         }
 
         /// <summary>
-        /// arg1 is the win flag. A win counts if the current squad includes the target character,
+        /// A win counts if the current squad includes the target character,
         /// or for any squad if no target is set.
         /// </summary>
-        void OnMissionFinished(bool arg1, sTotalReward arg2)
+        void OnMissionFinished(bool isWin, sTotalReward reward)
         {
             if (DailyQuestData == null)
             {
@@ -23,7 +23,7 @@ namespace BAT.Challenges
 
             if (string.IsNullOrEmpty(DailyQuestData.targetId) || PlayerManager.Instance.Command.Exists(x => x.charId == DailyQuestData.targetId))
             {
-                if (arg1) // only win
+                if (isWin) // only win
                 {
                     CurrentAmount++;
                 }

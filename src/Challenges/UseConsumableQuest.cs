@@ -11,11 +11,11 @@ namespace BAT.Challenges
         }
 
         /// <summary>
-        /// Adds arg2, the quantity used, regardless of which consumable arg1 names.
+        /// Adds amount, the quantity used, regardless of which consumable itemId names.
         /// </summary>
-        void OnConsSubtr(string arg1, int arg2)
+        void OnConsSubtr(string itemId, int amount)
         {
-            CurrentAmount += arg2;
+            CurrentAmount += amount;
         }
 
         public override void Uninit()

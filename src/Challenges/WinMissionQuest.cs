@@ -14,7 +14,7 @@ namespace BAT.Challenges
         /// targetId holds a mission type name here; an empty value accepts a win on any mission
         /// type.
         /// </summary>
-        void OnMissionFinished(bool isWin, sTotalReward arg2)
+        void OnMissionFinished(bool isWin, sTotalReward reward)
         {
             if (!isWin)
             {
