@@ -186,22 +186,22 @@ namespace BAT {
             return GetBooster(boosterData);
         }
 
-        public Booster GetBooster(sBooster mpDr) {
+        public Booster GetBooster(sBooster boosterData) {
             var powerLevel = PlayerManager.Instance.PowerLevel;
 
             var booster = new Booster();
             // A null config gives an empty booster: no dropType, and zero soft and hard.
-            if (mpDr == null) {
+            if (boosterData == null) {
                 return booster;
             }
 
-            booster.dropType = mpDr.boosterId;
-            Debug.Log(string.Format("BOOSTER: {0}", mpDr.boosterId));
+            booster.dropType = boosterData.boosterId;
+            Debug.Log(string.Format("BOOSTER: {0}", boosterData.boosterId));
             Debug.LogFormat("common: {0}, uncommon: {1}, rare: {2}, legendary: {3}", 
-                mpDr.guaranteedDrop.common, mpDr.guaranteedDrop.uncommon, mpDr.guaranteedDrop.rare, mpDr.guaranteedDrop.legendary);
+                boosterData.guaranteedDrop.common, boosterData.guaranteedDrop.uncommon, boosterData.guaranteedDrop.rare, boosterData.guaranteedDrop.legendary);
 
             sBoosterQuantity dr;
-            var guar = mpDr.guaranteedDrop + GetRandomLootQuantity(mpDr, powerLevel, out dr);
+            var guar = boosterData.guaranteedDrop + GetRandomLootQuantity(boosterData, powerLevel, out dr);
 
             booster.soft = dr.soft;
             booster.hard = dr.hard;
@@ -218,7 +218,7 @@ namespace BAT {
             if(guar.legendary != 0)
                 additional++;
 
-            var restMax = mpDr.maxTypes - additional;
+            var restMax = boosterData.maxTypes - additional;
             if (restMax < 0)
                 restMax = 0;
 

@@ -83,9 +83,9 @@ namespace BAT
         public Equipment AddEquipment(string dataId, int amount, out bool isNew)
         {
             // A matching entry means a duplicate, and the amount is added to the existing stack.
-            var empty = Equipments.FirstOrDefault(x => x.DataId == dataId);
+            var equipment = Equipments.FirstOrDefault(x => x.DataId == dataId);
 
-            if (empty == null)
+            if (equipment == null)
             {
                 var slotData = new sEquipSlot
                 {
@@ -104,17 +104,17 @@ namespace BAT
                 }
 
                 _slots.Add(slotData);
-                empty = new Equipment(equipData, slotData);
-                Equipments.Add(empty);
+                equipment = new Equipment(equipData, slotData);
+                Equipments.Add(equipment);
                 isNew = true;
             }
             else
             {
-                empty.Slot.amount += amount;
+                equipment.Slot.amount += amount;
                 isNew = false;
             }
 
-            return empty;
+            return equipment;
         }
 
 

@@ -111,7 +111,7 @@ namespace BAT.Challenges
             quest.StateChanged += OnQuestStateChanged;
         }
 
-        private void UnsubsctibeQuest(BaseQuest quest)
+        private void UnsubscribeQuest(BaseQuest quest)
         {
             quest.Updated -= OnQuestUpdated;
             quest.StateChanged -= OnQuestStateChanged;
@@ -250,10 +250,10 @@ namespace BAT.Challenges
             // An unparsable quest type yields null, and InitQuests skips it.
             if (!StringExt.TryParseToEnum(playerQuest.questType, out type, true)) return quest;
 
-            sDailyQuest sData = this.sData.quests.FirstOrDefault(x => x.dataId == playerQuest.dataId);
+            sDailyQuest dailyQuest = sData.quests.FirstOrDefault(x => x.dataId == playerQuest.dataId);
             // An id not found in the pool is accepted only if it matches the tutorial quest; any
             // other unknown id yields null.
-            if (sData == null)
+            if (dailyQuest == null)
             {
                 // its tutorial quest
                 var ttQuest = TutorialManager.Instance.GetTutorialQuest();
@@ -261,7 +261,7 @@ namespace BAT.Challenges
                 {
                     return null;
                 }
-                sData = ttQuest;
+                dailyQuest = ttQuest;
             }
 
             switch (type)
@@ -304,7 +304,7 @@ namespace BAT.Challenges
                 // A parsed type that has no case here throws instead of returning null.
                 default: throw new IndexOutOfRangeException(string.Format("TypeOfQuest: no quest type: {0}", type));
             }
-            quest.Init(sData, playerQuest);
+            quest.Init(dailyQuest, playerQuest);
             return quest;
         }
 
@@ -319,7 +319,7 @@ namespace BAT.Challenges
                 return;
             }
 
-            UnsubsctibeQuest(quest);
+            UnsubscribeQuest(quest);
             DailyQuests.Remove(quest);
             quest.State = TypeOfQuestState.declined;
 

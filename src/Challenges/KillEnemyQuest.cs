@@ -19,11 +19,11 @@ namespace BAT.Challenges
                 return;
             }
 
-            var misionData = GameManager.Instance.Mission.GetSData();
+            var missionData = GameManager.Instance.Mission.GetSData();
             int killEnemyCount = 0;
 
             // count of mobs
-            foreach (var module in misionData.modules)
+            foreach (var module in missionData.modules)
             {
                 if (module.moduleType != BAT.TypeOfMissionModule.battle.ToString())
                 {
