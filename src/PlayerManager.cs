@@ -871,7 +871,7 @@ namespace BAT
 			{
 				// Missing energy times seconds per unit. Example: max 10, now 7.25, cost 300 s
 				// gives 825 s.
-				var timeToFullF = (float) mle - now;
+				var timeToFullF = mle - now;
 				var seconds = Singleton<GameConstsManager>.Instance.LifeEnergySecondsCost;
 				var totalSeconds = timeToFullF * seconds;
 				var timeSpan = TimeSpan.FromSeconds(totalSeconds);

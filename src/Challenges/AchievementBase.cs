@@ -34,7 +34,7 @@ namespace BAT.Challenges
                 {
                     return 1;
                 }
-                return UnityEngine.Mathf.Clamp01((float)progress.amount / (float)achData.amount);
+                return UnityEngine.Mathf.Clamp01((float)progress.amount / achData.amount);
             }
         }
 
@@ -46,7 +46,7 @@ namespace BAT.Challenges
         {
             get
             {
-                return (float)progress.amount / (float)achData.amount;
+                return (float)progress.amount / achData.amount;
             }
         }
 

@@ -83,7 +83,7 @@ namespace BAT.Challenges
                 }
             }
             // Callers get null for an unknown id and must handle it.
-            Debug.LogErrorFormat("{0}, no achievement with id= \"{1}\"", ((IConfigManager)this).ConfigName, achId);
+            Debug.LogErrorFormat("{0}, no achievement with id= \"{1}\"", ConfigName, achId);
             return null;
         }
 
@@ -95,7 +95,7 @@ namespace BAT.Challenges
             if (!StringExt.TryParseToEnum(ach.achType, out achType, true))
             {
                 Debug.LogWarningFormat("{0} Wrong achType = \"{1}\" for achId = \"{2}\"",
-                    ((IConfigManager) this).ConfigName, ach.achType, ach.achId);
+                    ConfigName, ach.achType, ach.achId);
                 return;
             }
             AchievementBase achievement = null;
