@@ -152,9 +152,7 @@ namespace BAT
 		{
 			get
 			{
-				var f = CurrentLifeEnergyF;
-
-				return Mathf.FloorToInt(f);
+				return Mathf.FloorToInt(CurrentLifeEnergyF);
 			}
 		}
 
@@ -218,8 +216,7 @@ namespace BAT
 
 		public void SetMainCharacter(string characterId)
 		{
-			var c = Singleton<CharacterManager>.Instance.GetNormalized(characterId, CurrentLevel);
-			mainCharacter = c;
+			mainCharacter = Singleton<CharacterManager>.Instance.GetNormalized(characterId, CurrentLevel);
 			sData.characterId = characterId;
 			Upgrades.ChangeCharacter(characterId);
 
@@ -874,9 +871,7 @@ namespace BAT
 				var timeToFullF = mle - now;
 				var seconds = Singleton<GameConstsManager>.Instance.LifeEnergySecondsCost;
 				var totalSeconds = timeToFullF * seconds;
-				var timeSpan = TimeSpan.FromSeconds(totalSeconds);
-
-				return timeSpan;
+				return TimeSpan.FromSeconds(totalSeconds);
 			}
 
 			return new TimeSpan();
@@ -1467,9 +1462,7 @@ namespace BAT
 
 		public List<sMagicEffect> GetAppliedEffects()
 		{
-			var effects = Singleton<UpgradesManager>.Instance.GetAppliedEffects(sData.appliedUpgrades);
-
-			return effects;
+			return Singleton<UpgradesManager>.Instance.GetAppliedEffects(sData.appliedUpgrades);
 		}
 
 		private void OnBalanceChanged(CurrencyAmount currencyAmount)

@@ -139,8 +139,7 @@ namespace BAT {
                 level = upgrades.Special2.Level
             };
             list.Add(up);
-            var skUp = new SkillUpgrades(characterId, list);
-            return skUp;
+            return new SkillUpgrades(characterId, list);
         }
 
         // получить список всех возможных улучшений

@@ -381,7 +381,7 @@ namespace BAT.Challenges
         private sPlayerDailyQuest GetPlayerQuestData(sDailyQuest questData)
         {
             int playerLevel = PlayerManager.Instance.CurrentLevel;
-            var quest = new sPlayerDailyQuest()
+            return new sPlayerDailyQuest()
             {
                 dataId = questData.dataId,
                 questType = questData.questType,
@@ -390,7 +390,6 @@ namespace BAT.Challenges
                 reward = (questData.reward * questData.playerLevelRewardScaler * playerLevel).Round(questData.rewardRoundValue),
                 state = TypeOfQuestState.progress.ToString(),
             };
-            return quest;
         }
 
         /// <summary>
