@@ -152,9 +152,7 @@ namespace BAT
 		{
 			get
 			{
-				var f = CurrentLifeEnergyF;
-
-				return Mathf.FloorToInt(f);
+				return Mathf.FloorToInt(CurrentLifeEnergyF);
 			}
 		}
 
@@ -218,8 +216,7 @@ namespace BAT
 
 		public void SetMainCharacter(string characterId)
 		{
-			var c = Singleton<CharacterManager>.Instance.GetNormalized(characterId, CurrentLevel);
-			mainCharacter = c;
+			mainCharacter = Singleton<CharacterManager>.Instance.GetNormalized(characterId, CurrentLevel);
 			sData.characterId = characterId;
 			Upgrades.ChangeCharacter(characterId);
 
@@ -506,9 +503,9 @@ namespace BAT
 
 		private List<sFriendData> friendsData = new List<sFriendData>();
 
-		private void OnFriendsDataChanged(List<sFriendData> obj)
+		private void OnFriendsDataChanged(List<sFriendData> friends)
 		{
-			friendsData = obj;
+			friendsData = friends;
 		}
 
 		public void Init(object data)
@@ -871,12 +868,10 @@ namespace BAT
 			{
 				// Missing energy times seconds per unit. Example: max 10, now 7.25, cost 300 s
 				// gives 825 s.
-				var timeToFullF = (float) mle - now;
+				var timeToFullF = mle - now;
 				var seconds = Singleton<GameConstsManager>.Instance.LifeEnergySecondsCost;
 				var totalSeconds = timeToFullF * seconds;
-				var timeSpan = TimeSpan.FromSeconds(totalSeconds);
-
-				return timeSpan;
+				return TimeSpan.FromSeconds(totalSeconds);
 			}
 
 			return new TimeSpan();
@@ -1467,9 +1462,7 @@ namespace BAT
 
 		public List<sMagicEffect> GetAppliedEffects()
 		{
-			var effects = Singleton<UpgradesManager>.Instance.GetAppliedEffects(sData.appliedUpgrades);
-
-			return effects;
+			return Singleton<UpgradesManager>.Instance.GetAppliedEffects(sData.appliedUpgrades);
 		}
 
 		private void OnBalanceChanged(CurrencyAmount currencyAmount)
@@ -1564,9 +1557,9 @@ namespace BAT
 			EquipSlotAdded?.Invoke(equipment);
 		}
 
-		protected virtual void OnConsumableSubsctructed(string arg1, int arg2)
+		protected virtual void OnConsumableSubsctructed(string itemId, int amount)
 		{
-			ConsumableSubtructed?.Invoke(arg1, arg2);
+			ConsumableSubtructed?.Invoke(itemId, amount);
 		}
 
 		protected virtual void OnBoosterOpened(BoosterConfigManager.Booster obj)
