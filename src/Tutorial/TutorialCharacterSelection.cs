@@ -7,7 +7,7 @@ namespace BAT.Tutorial {
         public GameObject Blocker;
         public float ShowTutorialMarkDelay = 10;
 
-        int _ind;
+        int _selectedChangeCount;
         bool _selectedChanged;
 
         protected override void OnShow()
@@ -40,8 +40,8 @@ namespace BAT.Tutorial {
         {
             // The first change event is skipped. The second counts as the player's own pick; the
             // handler then unsubscribes and hides the mark and the blocker.
-            _ind++;
-            if(_ind == 1)
+            _selectedChangeCount++;
+            if(_selectedChangeCount == 1)
             {
                 return;
             }

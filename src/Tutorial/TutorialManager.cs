@@ -213,11 +213,11 @@ namespace BAT.Tutorial
 			}
 		}
 
-		private void OnSceneLoaded(string obj)
+		private void OnSceneLoaded(string sceneName)
 		{
 			// Combat and mission events are only hooked in the mission scene and released on the
 			// next scene load.
-			if (obj == "missionScene")
+			if (sceneName == "missionScene")
 			{
 				isMissionSusbscribed = true;
 				CombatManager.Instance.TurnChanged += OnTurnChanged;

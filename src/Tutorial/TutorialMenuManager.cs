@@ -52,12 +52,12 @@ namespace BAT.Tutorial
 			GameManager.Instance.StartSceneLoadingEH -= OnSceneLoading;
 		}
 
-		private void OnStepChanged(TutoriaHardStep obj)
+		private void OnStepChanged(TutoriaHardStep step)
 		{
 			// The step passed here must not be null, since its data is read before any check.
-			string stepId = obj.StepData.dataId;
+			string stepId = step.StepData.dataId;
 
-			if (obj.State == TypeOfTutStepState.active)
+			if (step.State == TypeOfTutStepState.active)
 			{
 				TutorialScreen tutScreen = null;
 
@@ -90,7 +90,7 @@ namespace BAT.Tutorial
 					Debug.Log("No tutorial screen. StepId: " + stepId);
 				}
 			}
-			else if(obj.State == TypeOfTutStepState.finished)
+			else if(step.State == TypeOfTutStepState.finished)
 			{
 				if (_currentTutScreen != null && _currentTutScreen.IsActive && _currentTutScreen.StepId == stepId)
 				{

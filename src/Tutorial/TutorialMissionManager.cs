@@ -163,14 +163,14 @@ namespace BAT.Tutorial
             Singleton<TutorialManager>.Instance.FinishStep("phoneUpgrade");
         }
 
-        private void OnStepChanged(TutoriaHardStep obj)
+        private void OnStepChanged(TutoriaHardStep step)
         {
-            string stepId = obj.StepData.dataId;
+            string stepId = step.StepData.dataId;
 
             // The battle controls get every step update, active or finished.
-            Singleton<GuiBattleControlsScreen>.Instance.TutorialStep = obj;
+            Singleton<GuiBattleControlsScreen>.Instance.TutorialStep = step;
 
-            if (obj.State == TypeOfTutStepState.active)
+            if (step.State == TypeOfTutStepState.active)
             {
                 switch (stepId)
                 {
@@ -224,7 +224,7 @@ namespace BAT.Tutorial
                     Debug.Log($"No tutorial screen. StepId: {stepId}");
                 }
             }
-            else if (obj.State == TypeOfTutStepState.finished)
+            else if (step.State == TypeOfTutStepState.finished)
             {
                 switch (stepId)
                 {

@@ -12,11 +12,11 @@ namespace BAT.Tutorial
             // null is then passed on in the list.
             var player = Parent.PlayerField.BattleCommand.
                 FirstOrDefault(x => x.DataId == Singleton<PlayerManager>.Instance.MainCharacter.dataId);
-            var tmp = new List<BattleCharacter>();
-            tmp.Add(player);
+            var characters = new List<BattleCharacter>();
+            characters.Add(player);
             // Only the main character is initialised, so the teleport part handles just that one
             // character.
-            InitCharactersData(tmp);
+            InitCharactersData(characters);
             Debug.Log("Tutorial PlayerIn");
             base.StartPart();
         }

@@ -91,11 +91,11 @@ namespace BAT.Tutorial
         protected void CopyElements()
         {
             // Copies go under CopyParent, or under the screen itself when none is set.
-            Transform p = CopyParent == null ? transform : CopyParent;
+            Transform parent = CopyParent == null ? transform : CopyParent;
 
             foreach (GameObject el in ElementsToCopy)
             {
-                var copy = Instantiate(el, p, false);
+                var copy = Instantiate(el, parent, false);
                 // The copy is parented without keeping its world position, so its world position
                 // is then set to match the original. It sits exactly over the real control.
                 copy.transform.position = el.transform.position;
