@@ -78,7 +78,7 @@ namespace BAT
             Singleton<SoundManager>.Instance.IsMusicEnabled = Singleton<PlayerManager>.Instance.GetSetting<bool>("IsMusic", true);
         }
 
-        private void GameManager_Instance_SceneLoadedEH(string obj)
+        private void GameManager_Instance_SceneLoadedEH(string sceneName)
         {
             // Scenes without a SoundResources object keep the clip lists from the previous scene.
             soundResources = FindObjectOfType<SoundResources>();
@@ -96,7 +96,7 @@ namespace BAT
                 Singleton<SoundManager>.Instance.PlayMusic();
             }
 
-            if (obj == "missionScene")
+            if (sceneName == "missionScene")
             {
                 sMission mission = Singleton<MissionManager>.Instance.SelectedMission;                
                 // sData must already be set by Init; a mission scene loaded earlier throws here.
@@ -803,16 +803,16 @@ namespace BAT
 
             public void AddOrReplace(sCachedAudioData data)
             {
-                var vData = sounds.FirstOrDefault(x => x.clipName == data.clipName);
-                if (vData != null)
+                var existing = sounds.FirstOrDefault(x => x.clipName == data.clipName);
+                if (existing != null)
                 {
-                    vData.version = data.version;
-                    vData.Path = data.Path;
-                    vData.clipName = data.clipName;
-                    vData.channels = data.channels;
-                    vData.samples = data.samples;
-                    vData.frequency = data.frequency;
-                    vData.size = data.size;
+                    existing.version = data.version;
+                    existing.Path = data.Path;
+                    existing.clipName = data.clipName;
+                    existing.channels = data.channels;
+                    existing.samples = data.samples;
+                    existing.frequency = data.frequency;
+                    existing.size = data.size;
                 }
                 else
                 {
@@ -895,30 +895,30 @@ namespace BAT
                 Buffer.BlockCopy(sound, 0, data, 0, data.Length);
 
                 //запись
-                sCachedAudioData data1 = new sCachedAudioData();
-                data1.clipName = clipId;
-                data1.version = version;
-                data1.Path = GameConstsManager.CachePath + clipId + ".ad";
-                data1.channels = ac.channels;
-                data1.frequency = ac.frequency;
-                data1.samples = ac.samples;
+                sCachedAudioData cacheEntry = new sCachedAudioData();
+                cacheEntry.clipName = clipId;
+                cacheEntry.version = version;
+                cacheEntry.Path = GameConstsManager.CachePath + clipId + ".ad";
+                cacheEntry.channels = ac.channels;
+                cacheEntry.frequency = ac.frequency;
+                cacheEntry.samples = ac.samples;
 
                 if (!Directory.Exists(GameConstsManager.CachePath))
                 {
                     Directory.CreateDirectory(GameConstsManager.CachePath);
                 }
 
-                using (FileStream outfile = new FileStream(data1.Path, FileMode.Create))
+                using (FileStream outfile = new FileStream(cacheEntry.Path, FileMode.Create))
                 {
                     outfile.Write(data, 0, data.Length);
                 }
 
                 // Adds without checking names; callers remove an older entry first.
-                Cached.sounds.Add(data1);
+                Cached.sounds.Add(cacheEntry);
                 SaveDataToPrefs(Cached);
 
                 Debug.Log("Sound saved! Key: " + clipId);
-                return data1;
+                return cacheEntry;
             }
             catch (Exception e)
             {

@@ -56,22 +56,22 @@ public class SoundGuiScrollSeparator : MonoBehaviour
 
     private Transform FindNearest()
     {
-        Transform minTr = nearestConsumable;
+        Transform nearest = nearestConsumable;
 
         // Starts from the current item, so a tie in distance keeps the current one and plays no
         // sound.
-        float minVec = Vector2.Distance(transform.position, nearestConsumable.transform.position);
+        float minDistance = Vector2.Distance(transform.position, nearestConsumable.transform.position);
 
         for (int i = 0; i < inventory.Count; i++)
         {
-            float curVec = Vector2.Distance(transform.position, inventory[i].transform.position);
-            if (curVec < minVec)
+            float distance = Vector2.Distance(transform.position, inventory[i].transform.position);
+            if (distance < minDistance)
             {
-                minTr = inventory[i];
-                minVec = curVec;
+                nearest = inventory[i];
+                minDistance = distance;
             }
         }
 
-        return minTr;
+        return nearest;
     }
 }

@@ -19,9 +19,9 @@ namespace BAT
 
         public void OnToggleClick(bool isOn)
         {
-            string tstr = isOn ? OnClipId : OffClipId;
+            string clipId = isOn ? OnClipId : OffClipId;
             
-            Singleton<GameSoundManager>.Instance.PlayClip(tstr, TypeOfSound.ui);
+            Singleton<GameSoundManager>.Instance.PlayClip(clipId, TypeOfSound.ui);
         }
     }
 }

@@ -155,14 +155,14 @@ namespace BAT
             
             // Leaves out the current clip so the next track differs from it. If the list holds
             // only that clip, it is replayed.
-            AudioClip[] cl = musicClips.Where(x => x != musicSource.clip).ToArray();
-            if(cl.Length == 0)
+            AudioClip[] otherClips = musicClips.Where(x => x != musicSource.clip).ToArray();
+            if(otherClips.Length == 0)
             {
                 PlayMusic(musicSource.clip);
             }
             else
             {
-                RandomizeMusic(cl);
+                RandomizeMusic(otherClips);
             }
         }
 

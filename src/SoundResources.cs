@@ -70,10 +70,10 @@ namespace BAT
         AudioClip GetAudioClip(List<AudioClipData> clips, string clipId)
         {
             // If an id appears twice in one list, the first match wins. No match returns null.
-            AudioClipData tClip = clips.FirstOrDefault(x => x.ClipId == clipId);
-            if (tClip != null)
+            AudioClipData clipData = clips.FirstOrDefault(x => x.ClipId == clipId);
+            if (clipData != null)
             {
-                return tClip.Clip;
+                return clipData.Clip;
             }
 
             return null;
@@ -87,10 +87,10 @@ namespace BAT
         {
             foreach (var item in Singleton<GameSoundManager>.Instance.currentUI)
             {
-                AudioClipData nd = new AudioClipData();
-                nd.Clip = item.Clip;
-                nd.ClipId = item.ClipId;
-                UI.Add(nd);
+                AudioClipData copy = new AudioClipData();
+                copy.Clip = item.Clip;
+                copy.ClipId = item.ClipId;
+                UI.Add(copy);
             }
         }
     }
