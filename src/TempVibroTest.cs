@@ -33,8 +33,8 @@ namespace BAT
         void OnDurationChanged(string text)
         {
             durations.Clear();
-            string[] arr = text.Split(',');
-            foreach (var item in arr)
+            string[] values = text.Split(',');
+            foreach (var item in values)
             {
                 float val;
                 if (float.TryParse(item, out val))
@@ -47,8 +47,8 @@ namespace BAT
         void OnPauseChanged(string text)
         {
             pauses.Clear();
-            string[] arr = text.Split(',');
-            foreach (var item in arr)
+            string[] values = text.Split(',');
+            foreach (var item in values)
             {
                 float val;
                 if (float.TryParse(item, out val))
@@ -61,10 +61,10 @@ namespace BAT
 
         void OnClick()
         {
-            Vibr();
+            VibrateNext();
         }
 
-        void Vibr()
+        void VibrateNext()
         {
             if (durations.Count == 0)
             {
@@ -82,7 +82,7 @@ namespace BAT
             }
             float pause = pauses[0];
             pauses.RemoveAt(0);
-            this.InvokeAction(Vibr, pause);
+            this.InvokeAction(VibrateNext, pause);
         }
     }
 }

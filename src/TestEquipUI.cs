@@ -62,10 +62,10 @@ namespace BAT
 
 		private void OnAddButton()
 		{
-			List<sEquipment> ltItem = ItemsManager.Instance.GetAllItems();
-			for (int i = 0; i < ltItem.Count; i++)
+			List<sEquipment> items = ItemsManager.Instance.GetAllItems();
+			for (int i = 0; i < items.Count; i++)
 			{
-				sEquipment equip = ltItem[i];
+				sEquipment equip = items[i];
 
 				//給予玩家裝備
 				PlayerManager.Instance.AddEquipmentWithoutUpdate(equip.dataId, value);
