@@ -32,11 +32,11 @@ namespace BAT
             return Mathf.Clamp(Round(value, multiplier), min, max);
         }
 
-        public static int Random(int min, int max, int multipier)
+        public static int Random(int min, int max, int multiplier)
         {
             // The int overload excludes the max, so max + 1 makes max reachable.
             var amount = UnityEngine.Random.Range(min, max + 1);
-            return RoundAndClamp(amount, min, max, multipier);
+            return RoundAndClamp(amount, min, max, multiplier);
         }
     }
 }

@@ -223,15 +223,15 @@ namespace BAT
                 {
                     // Path depends on the enum names matching the Resources folder names.
                     var path = Path.Combine(soundType.ToString(), item.clipName);
-                    var resoureceClip = Singleton<ContentLoader>.Instance.Load<AudioClip>(path);
+                    var resourceClip = Singleton<ContentLoader>.Instance.Load<AudioClip>(path);
 
-                    if (resoureceClip == null)
+                    if (resourceClip == null)
                     {
                         Debug.Log("no sound in resources: " + path);
                         continue;
                     }
 
-                    sound.Clip = resoureceClip;
+                    sound.Clip = resourceClip;
                     sound.version = UNCACHED;
                 }
 
@@ -342,8 +342,8 @@ namespace BAT
 
             foreach (var serverData in s3Objs)
             {
-                var fileNameWithoutExtention = Path.GetFileNameWithoutExtension(serverData.Key);
-                if (string.IsNullOrEmpty(fileNameWithoutExtention))
+                var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(serverData.Key);
+                if (string.IsNullOrEmpty(fileNameWithoutExtension))
                 {
                     continue;
                 }
@@ -933,7 +933,7 @@ namespace BAT
         /// Editor helper that prints the current interface clips as gameSounds JSON.
         /// </summary>
         [ContextMenu("GetPermanentData")]
-        void TempGetPremanentData()
+        void TempGetPermanentData()
         {
             sGameSoundManager data = new sGameSoundManager();
 

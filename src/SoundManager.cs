@@ -37,7 +37,7 @@ namespace BAT
         private bool isSoundEnabled = true;
         private bool isMusicEnabled = true;
 
-        public event Action<AudioClip> MusicClipFihishedEH;
+        public event Action<AudioClip> MusicClipFinishedEH;
         public event Action<bool> IsMusicEnabledChangedEH;
         public event Action<bool> IsSoundEnabledChangedEH;
         public List<AudioClip> AmbientClips { get { return ambientClips; } }
@@ -271,9 +271,9 @@ namespace BAT
             {
                 return;
             }
-            if(MusicClipFihishedEH != null)
+            if(MusicClipFinishedEH != null)
             {
-                MusicClipFihishedEH(clip);
+                MusicClipFinishedEH(clip);
             }
             // With looping on, the next track comes from PlayMusic, which avoids repeating the
             // same clip when others exist.

@@ -129,13 +129,13 @@ namespace BAT.Tutorial
 
 		#region Подписка на евенты
 
-		private bool _isSubsribed;
+		private bool _isSubscribed;
 
 		private void SubscribeEvents()
 		{
-			if (_isSubsribed) return;
+			if (_isSubscribed) return;
 
-			_isSubsribed = true;
+			_isSubscribed = true;
 			GameManager.Instance.SceneLoadedEH += OnSceneLoaded;
 			GameManager.Instance.StartSceneLoadingEH += OnSceneLoading;
 			// Before a character is chosen there is no player id to substitute, so substitution
@@ -195,15 +195,15 @@ namespace BAT.Tutorial
 			}
 		}
 
-		private bool isMissionSusbscribed;
+		private bool isMissionSubscribed;
 
 		private void OnSceneLoading(string obj)
 		{
 			// The flag keeps a scene change that was not preceded by a mission scene from
 			// unsubscribing handlers that were never added.
-			if (isMissionSusbscribed)
+			if (isMissionSubscribed)
 			{
-				isMissionSusbscribed = false;
+				isMissionSubscribed = false;
 				CombatManager.Instance.TurnChanged -= OnTurnChanged;
 				CombatManager.Instance.CurrentChanged -= OnCurrentBattleCharacterChanged;
 				CombatManager.Instance.StateChanged -= OnCombatManagerStateChanged;
@@ -219,7 +219,7 @@ namespace BAT.Tutorial
 			// next scene load.
 			if (sceneName == "missionScene")
 			{
-				isMissionSusbscribed = true;
+				isMissionSubscribed = true;
 				CombatManager.Instance.TurnChanged += OnTurnChanged;
 				CombatManager.Instance.CurrentChanged += OnCurrentBattleCharacterChanged;
 				CombatManager.Instance.StateChanged += OnCombatManagerStateChanged;
@@ -268,7 +268,7 @@ namespace BAT.Tutorial
 		/// </summary>
 		public void UnsubscribeEvents()
 		{
-			_isSubsribed = false;
+			_isSubscribed = false;
 			GameManager.Instance.SceneLoadedEH -= OnSceneLoaded;
 			GameManager.Instance.StartSceneLoadingEH -= OnSceneLoading;
 			PlayerManager.Instance.CharacterChanged -= OnPlayerCharacterChanged;

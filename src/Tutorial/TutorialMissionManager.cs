@@ -148,8 +148,8 @@ namespace BAT.Tutorial
 
         private void OnPhoneUpgrade()
         {
-            TutorialPhoneUpgradeStep phoneUpgrdeScreen = Singleton<ContentLoader>.Instance.Load<TutorialPhoneUpgradeStep>(PHONE_UPGRADE, null);
-            _phoneUpgrade = Instantiate(phoneUpgrdeScreen);
+            TutorialPhoneUpgradeStep phoneUpgradeScreen = Singleton<ContentLoader>.Instance.Load<TutorialPhoneUpgradeStep>(PHONE_UPGRADE, null);
+            _phoneUpgrade = Instantiate(phoneUpgradeScreen);
 
             // Play stays paused until the "phoneUpgrade" step finishes. The step's own finish
             // callback ends it, not a hint screen.

@@ -33,17 +33,17 @@ namespace BAT.Tutorial
             float duration = VibroDurations[0];
             VibroDurations.RemoveAt(0);
             this.Vibrate(duration);
-            HiglightButtons(true);
+            HighlightButtons(true);
             // With no pause left, this vibration is the last one: finish after it plus
             // EndStepOffset, e.g. 1.2s + 0.5s = 1.7s.
             if (PauseDurations.Count == 0)
             {
-                this.InvokeAction(HiglightButtons, duration, false);
+                this.InvokeAction(HighlightButtons, duration, false);
                 this.InvokeAction(OnStepFinished, duration + EndStepOffset);
             }
             else
             {
-                this.InvokeAction(HiglightButtons, duration, false);
+                this.InvokeAction(HighlightButtons, duration, false);
                 float pauseTime = PauseDurations[0];
                 PauseDurations.RemoveAt(0);
                 // Recurses after the pause, so the pair of lists is walked in lockstep until one
@@ -52,7 +52,7 @@ namespace BAT.Tutorial
             }
         }
 
-        void HiglightButtons(bool isHighlighted)
+        void HighlightButtons(bool isHighlighted)
         {
             string animationName = isHighlighted ? "Pressed" : "Normal";
             foreach (var animator in buttonAnimators)
