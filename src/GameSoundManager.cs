@@ -78,7 +78,7 @@ namespace BAT
             Singleton<SoundManager>.Instance.IsMusicEnabled = Singleton<PlayerManager>.Instance.GetSetting<bool>("IsMusic", true);
         }
 
-        private void GameManager_Instance_SceneLoadedEH(string obj)
+        private void GameManager_Instance_SceneLoadedEH(string sceneName)
         {
             // Scenes without a SoundResources object keep the clip lists from the previous scene.
             soundResources = FindObjectOfType<SoundResources>();
@@ -96,7 +96,7 @@ namespace BAT
                 Singleton<SoundManager>.Instance.PlayMusic();
             }
 
-            if (obj == "missionScene")
+            if (sceneName == "missionScene")
             {
                 sMission mission = Singleton<MissionManager>.Instance.SelectedMission;                
                 // sData must already be set by Init; a mission scene loaded earlier throws here.
@@ -223,15 +223,15 @@ namespace BAT
                 {
                     // Path depends on the enum names matching the Resources folder names.
                     var path = Path.Combine(soundType.ToString(), item.clipName);
-                    var resoureceClip = Singleton<ContentLoader>.Instance.Load<AudioClip>(path);
+                    var resourceClip = Singleton<ContentLoader>.Instance.Load<AudioClip>(path);
 
-                    if (resoureceClip == null)
+                    if (resourceClip == null)
                     {
                         Debug.Log("no sound in resources: " + path);
                         continue;
                     }
 
-                    sound.Clip = resoureceClip;
+                    sound.Clip = resourceClip;
                     sound.version = UNCACHED;
                 }
 
@@ -342,8 +342,8 @@ namespace BAT
 
             foreach (var serverData in s3Objs)
             {
-                var fileNameWithoutExtention = Path.GetFileNameWithoutExtension(serverData.Key);
-                if (string.IsNullOrEmpty(fileNameWithoutExtention))
+                var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(serverData.Key);
+                if (string.IsNullOrEmpty(fileNameWithoutExtension))
                 {
                     continue;
                 }
@@ -803,16 +803,16 @@ namespace BAT
 
             public void AddOrReplace(sCachedAudioData data)
             {
-                var vData = sounds.FirstOrDefault(x => x.clipName == data.clipName);
-                if (vData != null)
+                var existing = sounds.FirstOrDefault(x => x.clipName == data.clipName);
+                if (existing != null)
                 {
-                    vData.version = data.version;
-                    vData.Path = data.Path;
-                    vData.clipName = data.clipName;
-                    vData.channels = data.channels;
-                    vData.samples = data.samples;
-                    vData.frequency = data.frequency;
-                    vData.size = data.size;
+                    existing.version = data.version;
+                    existing.Path = data.Path;
+                    existing.clipName = data.clipName;
+                    existing.channels = data.channels;
+                    existing.samples = data.samples;
+                    existing.frequency = data.frequency;
+                    existing.size = data.size;
                 }
                 else
                 {
@@ -895,30 +895,30 @@ namespace BAT
                 Buffer.BlockCopy(sound, 0, data, 0, data.Length);
 
                 //запись
-                sCachedAudioData data1 = new sCachedAudioData();
-                data1.clipName = clipId;
-                data1.version = version;
-                data1.Path = GameConstsManager.CachePath + clipId + ".ad";
-                data1.channels = ac.channels;
-                data1.frequency = ac.frequency;
-                data1.samples = ac.samples;
+                sCachedAudioData cacheEntry = new sCachedAudioData();
+                cacheEntry.clipName = clipId;
+                cacheEntry.version = version;
+                cacheEntry.Path = GameConstsManager.CachePath + clipId + ".ad";
+                cacheEntry.channels = ac.channels;
+                cacheEntry.frequency = ac.frequency;
+                cacheEntry.samples = ac.samples;
 
                 if (!Directory.Exists(GameConstsManager.CachePath))
                 {
                     Directory.CreateDirectory(GameConstsManager.CachePath);
                 }
 
-                using (FileStream outfile = new FileStream(data1.Path, FileMode.Create))
+                using (FileStream outfile = new FileStream(cacheEntry.Path, FileMode.Create))
                 {
                     outfile.Write(data, 0, data.Length);
                 }
 
                 // Adds without checking names; callers remove an older entry first.
-                Cached.sounds.Add(data1);
+                Cached.sounds.Add(cacheEntry);
                 SaveDataToPrefs(Cached);
 
                 Debug.Log("Sound saved! Key: " + clipId);
-                return data1;
+                return cacheEntry;
             }
             catch (Exception e)
             {
@@ -933,7 +933,7 @@ namespace BAT
         /// Editor helper that prints the current interface clips as gameSounds JSON.
         /// </summary>
         [ContextMenu("GetPermanentData")]
-        void TempGetPremanentData()
+        void TempGetPermanentData()
         {
             sGameSoundManager data = new sGameSoundManager();
 
