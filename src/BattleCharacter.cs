@@ -867,8 +867,8 @@ namespace BAT {
 			}
 			else if (buffInstance is sAttackBuff) {
 				typeOfBuff = TypeOfBuff.attack;
-				var initBuff = buffInstance as sAttackBuff;
-				activeModifiers.attackBuffs.Add(initBuff);
+				var attackBuff = buffInstance as sAttackBuff;
+				activeModifiers.attackBuffs.Add(attackBuff);
 			}
 			else if (buffInstance is sStatusEffect) {
 				typeOfBuff = TypeOfBuff.statusEffect;

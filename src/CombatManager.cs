@@ -1534,8 +1534,8 @@ namespace BAT
 				return null;
 			}
 
-			int num = Random.Range(0, eligibles.Count);
-			return eligibles[num];
+			int index = Random.Range(0, eligibles.Count);
+			return eligibles[index];
 		}
 
 		/// <summary>
@@ -1557,7 +1557,7 @@ namespace BAT
 				
 				return null;
 			}
-			TypeOfTarget target2 = this.itemToUse.PriorityTarget;
+			TypeOfTarget priorityTarget = this.itemToUse.PriorityTarget;
 			Vector3 position = this.inputPosition;
 			Vector3 point = Camera.main.ScreenToWorldPoint(position);
 			Ray ray = new Ray(point, Camera.main.transform.forward);
@@ -1594,8 +1594,8 @@ namespace BAT
 				return null;
 			}
 
-			bool flag = target2 == TypeOfTarget.allEnemies || target2 == TypeOfTarget.enemy;
-			if (flag)
+			bool targetsEnemies = priorityTarget == TypeOfTarget.allEnemies || priorityTarget == TypeOfTarget.enemy;
+			if (targetsEnemies)
 			{
 				if (component.Field == EnemyField)
 				{

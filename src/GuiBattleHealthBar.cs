@@ -195,14 +195,14 @@ namespace BAT
         /// After an attack the bar moves and then shows the result; a fighter absent from the
         /// result has its text and thinking icon hidden.
         /// </summary>
-        private void OnAttackFinished(TotalAttackResult obj)
+        private void OnAttackFinished(TotalAttackResult result)
         {
             if (_character == null || !gameObject.activeSelf)
                 return;
 
             UpdatePosition();
 
-            var characterResult = obj.GetCharactResult(_character);
+            var characterResult = result.GetCharactResult(_character);
             if (characterResult == null)
             {
                 DamageText.enabled = false;
@@ -271,9 +271,9 @@ namespace BAT
         /// Resets text and coroutines, then refreshes health. HealthBar.IsEnemy is set only for a
         /// living fighter.
         /// </summary>
-        private void OnCharacterChanged(BattleCharacter obj)
+        private void OnCharacterChanged(BattleCharacter character)
         {
-            if (obj != null && obj.IsAlive)
+            if (character != null && character.IsAlive)
                 Activate(true);
             else
                 Activate(false);
@@ -285,9 +285,9 @@ namespace BAT
             DamageTextBG.enabled = false;
             ThinkingImage.enabled = false;
 
-            if (obj != null)
+            if (character != null)
             {
-                BattleCharacter_HealthChanged(obj, 0, 0);
+                BattleCharacter_HealthChanged(character, 0, 0);
 
                 var anyAlive = _character != null && _character.IsAlive;
 

@@ -47,9 +47,9 @@ namespace BAT
 
             // Takes the most recently returned instance. An empty or missing list returns null, so
             // the caller creates a new instance.
-            var obj = list.Last();
-            list.Remove(obj);
-            return obj;
+            var animation = list.Last();
+            list.Remove(animation);
+            return animation;
         }
 
         public StatusEffectAnimation GetObject(string statusEffect)

@@ -462,9 +462,9 @@ namespace BAT
                 accuracy += GameConstsManager.Instance.BlindedAccuracy;
             }
 
-            float crit2 = UnityEngine.Random.value;
+            float critRoll = UnityEngine.Random.value;
 
-            bool isCrit = crit2 < criticalTotal.critHitChance;
+            bool isCrit = critRoll < criticalTotal.critHitChance;
             // Critical hits are disabled until the hard tutorial is finished.
             if (!TutorialManager.Instance.IsHardFinished)
                 isCrit = false;
@@ -799,10 +799,10 @@ namespace BAT
                     // resets the target's dodge streak.
                     if (!target.State.HasFlag(TypeOfStatusEffect.stunned) && ProvideDamage && TutorialManager.Instance.IsHardFinished)
                     {
-                        float dam = target.DodgeChance - accuracy;
+                        float dodgeChance = target.DodgeChance - accuracy;
                         float rnd = UnityEngine.Random.value;
 
-                        if (rnd < dam)
+                        if (rnd < dodgeChance)
                         {
                             charResult.Affection = TypeOfAffection.dodge;
                             // The dodge streak only grows for targets that are not on the player's
@@ -825,13 +825,13 @@ namespace BAT
                         return;
                     }
 
-                    float res = UnityEngine.Random.value;
+                    float resistRoll = UnityEngine.Random.value;
                     // A value of 2 can never be below resist, because Random.value is at most 1,
                     // so resist cannot trigger during the tutorial.
                     if (!TutorialManager.Instance.IsHardFinished)
-                        res = 2;
+                        resistRoll = 2;
 
-                    if (res < target.Defense.resist)
+                    if (resistRoll < target.Defense.resist)
                     {
                         charResult.Affection = TypeOfAffection.resisted;
                         // A resisted target still takes positive buffs and single-turn damage

@@ -56,9 +56,9 @@ namespace BAT.AI
                             partObj = newBranch;
                         break;
                     case TypeOfAITemplatePart.spell:
-                        var newSpellCharce = new AISpell();
-                        if (newSpellCharce.Init(part, dictionary))
-                            partObj = newSpellCharce;
+                        var newSpell = new AISpell();
+                        if (newSpell.Init(part, dictionary))
+                            partObj = newSpell;
                         break;
                     // Target parts are ignored here; basic attack targets come only from
                     // mainAttackTargets below.
@@ -209,12 +209,12 @@ namespace BAT.AI
             // The roll is inclusive of both 0 and sumWeight (int Range excludes the upper bound,
             // hence the +1). For weights 3 and 2 (sum 5), rolls 0..3 pick the first and 4..5 the
             // second.
-            var props = UnityEngine.Random.Range(0, sumWeight + 1);
+            var roll = UnityEngine.Random.Range(0, sumWeight + 1);
             for (int i = 0; i < _selectedTargets.Count; i++)
             {
                 var selectedTarget = _selectedTargets[i];
                 myweight += selectedTarget.Weight;
-                if (props <= myweight)
+                if (roll <= myweight)
                 {
                     return selectedTarget.Target;
                 }
@@ -240,15 +240,15 @@ namespace BAT.AI
             // weighing 2 and 3 and MainAttackWeight 5, the sum is 10: rolls 0..2 go to the first
             // part, 3..5 to the second, and 6..10 fall through to null.
             var sumWeight = _selectedSpells.Sum(x => x.Weight) + MainAttackWeight;
-            var props = UnityEngine.Random.Range(0, sumWeight + 1);
+            var roll = UnityEngine.Random.Range(0, sumWeight + 1);
             // A roll of 0 gets a separate uniform draw. Each suitable part and the basic attack
             // have an equal chance, so weight-0 parts can still be picked.
-            if (props == 0)
+            if (roll == 0)
             {
-                var props2 = UnityEngine.Random.Range(0, _selectedSpells.Count + 1);
-                // props2 equal to the count stands for the basic attack; any lower value picks a
+                var pick = UnityEngine.Random.Range(0, _selectedSpells.Count + 1);
+                // pick equal to the count stands for the basic attack; any lower value picks a
                 // random part.
-                if (props2 == _selectedSpells.Count) return null;
+                if (pick == _selectedSpells.Count) return null;
                 var part = _selectedSpells.Random();
                 var spell = part.MakeAIChose();
                 return spell;
@@ -259,7 +259,7 @@ namespace BAT.AI
             {
                 var selectedSpell = _selectedSpells[i];
                 myweight += selectedSpell.Weight;
-                if (props <= myweight)
+                if (roll <= myweight)
                 {
                     var spell = selectedSpell.MakeAIChose();
                     return spell;

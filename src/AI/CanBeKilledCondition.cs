@@ -43,10 +43,9 @@ namespace BAT.AI
 
         private static bool IsCanBeKilled(BattleCharacter target, BattleCharacter self, sMagicItem spell)
         {
-            // The name says damage, but the value is the health left after the hit, so 0 or less
-            // means a kill.
-            var dmg = CalculateHealthOfTarget(target, self, spell);
-            return dmg <= 0;
+            // The health left after the hit, so 0 or less means a kill.
+            var healthLeft = CalculateHealthOfTarget(target, self, spell);
+            return healthLeft <= 0;
         }
     }
 }

@@ -48,10 +48,10 @@ namespace BAT.AI
 
         private bool IsSubtractPercentOfHealth(BattleCharacter target, BattleCharacter self, sMagicItem spell)
         {
-            var healthCont = CalculateHealthOfTarget(target, self, spell);
+            var healthLeft = CalculateHealthOfTarget(target, self, spell);
             // The share is taken against healthMax, not current health. Example: 30 damage on 120
             // max health gives 0.25, which passes Value 0.2.
-            var needPercentOfHealth = healthCont / (float)target.Health.healthMax;
+            var needPercentOfHealth = healthLeft / (float)target.Health.healthMax;
             return needPercentOfHealth >= Value;
         }
     }
