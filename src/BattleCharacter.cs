@@ -784,8 +784,8 @@ namespace BAT {
 				// defence as a percentage. For example, dmg 20, apCoeff 0.25 and defence 40 give 5
 				// + 20 * 0.75 * 60 / 100 = 14.
 				float apCoeff = ((buff as sSpellDamage).ApCoef);
-				float physical_damage = (float)dmg * apCoeff;
-				float magic_damage = (float)dmg * (1f - apCoeff) * (100 - defense) / 100f;
+				float physical_damage = dmg * apCoeff;
+				float magic_damage = dmg * (1f - apCoeff) * (100 - defense) / 100f;
 				int amount = Mathf.RoundToInt(magic_damage + physical_damage);
 				// A hit that lands always costs at least 1 health.
 				if (amount == 0) {
@@ -1172,13 +1172,13 @@ namespace BAT {
 			if (Health.healthMax != 0) {
 				// The ratio is new max over old max. For example, old max 100, new max 200 and
 				// current 80 give 80 * 2 = 160.
-				multiplier = (float)hp.healthMax / (float)Health.healthMax;
+				multiplier = (float)hp.healthMax / Health.healthMax;
 			}
 			// Health must be replaced before CurrentHealth is set below, so the setter clamps
 			// against the new maximum.
 			Health = hp;
 
-			int newCurrentHealth = Mathf.CeilToInt((float)CurrentHealth * multiplier);
+			int newCurrentHealth = Mathf.CeilToInt(CurrentHealth * multiplier);
 			// Healing and damage over time are applied only while StartOfTurn is running. Every
 			// other UpdateParameters call only rescales.
 			if (isNewTurn) {
