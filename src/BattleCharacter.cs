@@ -738,9 +738,8 @@ namespace BAT {
 			}
 
 			defense = Mathf.Clamp(defense, 0, GameConstsManager.Instance.MaxDefence);
-			var resultDefAsInt = Mathf.CeilToInt(defense);
 
-			return resultDefAsInt;
+			return Mathf.CeilToInt(defense);
 		}
 
 		/// <summary>

@@ -1549,10 +1549,8 @@ namespace BAT
 			{
 				if (!string.IsNullOrEmpty(_tutorialTurn.target))
 				{
-					BattleCharacter target = CombatCharacters.FirstOrDefault(
+					return CombatCharacters.FirstOrDefault(
 						x => x.IsAlive && x.DataId == _tutorialTurn.target);
-					
-					return target;
 				}
 				
 				return null;

@@ -85,8 +85,7 @@ namespace BAT
         // по всем effectov находит первый effect с нужным уровнем и возвращает его
         public T GetPart<T>(sMagicEffect data, List<T> effects) where T : sLeveled
         {
-            var effect = effects.FirstOrDefault(x => x.level == data.level && x.effectId == data.effectId);
-            return effect;
+            return effects.FirstOrDefault(x => x.level == data.level && x.effectId == data.effectId);
         }
     }
 }

@@ -250,8 +250,7 @@ namespace BAT.AI
                 // random part.
                 if (pick == _selectedSpells.Count) return null;
                 var part = _selectedSpells.Random();
-                var spell = part.MakeAIChose();
-                return spell;
+                return part.MakeAIChose();
             }
 
             var myweight = 0;
@@ -261,8 +260,7 @@ namespace BAT.AI
                 myweight += selectedSpell.Weight;
                 if (roll <= myweight)
                 {
-                    var spell = selectedSpell.MakeAIChose();
-                    return spell;
+                    return selectedSpell.MakeAIChose();
                 }
             }
             return null;

@@ -59,8 +59,7 @@ namespace BAT.AI
 
         private static bool HasAllSameEffects(BattleCharacter target, sMagicItem spell)
         {
-            var hasAll = HasAllEffects(target, spell) == TypeOfEffectExistance.all;
-            return hasAll;
+            return HasAllEffects(target, spell) == TypeOfEffectExistance.all;
         }
 
         /// <summary>
