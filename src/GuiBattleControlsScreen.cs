@@ -123,7 +123,7 @@ namespace BAT
             }
 
             MenuButton.onClick.AddListener(OnMenuButtonClick);
-            // These subscriptions are never removed in the code shown.
+            // These subscriptions are never removed.
             Singleton<CombatManager>.Instance.StateChanged += OnActionStateChanged;
             Singleton<Mission>.Instance.ModuleChanged += OnModuleChanged;
         }
