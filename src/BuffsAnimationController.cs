@@ -83,8 +83,8 @@ namespace BAT
 
 				// Damage-over-time, status effects and the default buff type are never animated
 				// here.
-				System.Collections.Generic.List<BAT.AppliedEffect> positive = System.Linq.Enumerable.ToList<BAT.AppliedEffect>(System.Linq.Enumerable.Where<BAT.AppliedEffect>(charResult.BuffsApplied, (BAT.AppliedEffect x) => x.IsPositive && x.BuffType != BAT.AI.TypeOfBuff.dot && x.BuffType != default(BAT.AI.TypeOfBuff) && x.BuffType != BAT.AI.TypeOfBuff.statusEffect));
-				System.Collections.Generic.List<BAT.AppliedEffect> negative = System.Linq.Enumerable.ToList<BAT.AppliedEffect>(System.Linq.Enumerable.Where<BAT.AppliedEffect>(charResult.BuffsApplied, (BAT.AppliedEffect x) => !x.IsPositive && x.BuffType != BAT.AI.TypeOfBuff.dot && x.BuffType != default(BAT.AI.TypeOfBuff) && x.BuffType != BAT.AI.TypeOfBuff.statusEffect));
+				List<AppliedEffect> positive = charResult.BuffsApplied.Where(x => x.IsPositive && x.BuffType != AI.TypeOfBuff.dot && x.BuffType != AI.TypeOfBuff.none && x.BuffType != AI.TypeOfBuff.statusEffect).ToList();
+				List<AppliedEffect> negative = charResult.BuffsApplied.Where(x => !x.IsPositive && x.BuffType != AI.TypeOfBuff.dot && x.BuffType != AI.TypeOfBuff.none && x.BuffType != AI.TypeOfBuff.statusEffect).ToList();
 				if (positive.Count == 0 && negative.Count == 0)
 				{
 					continue;
@@ -153,7 +153,7 @@ namespace BAT
 			if (anim.IsPositive)
 			{
 				this.PositivePool.ReturnToPool(anim);
-				BAT.BuffsAnimationController.AnimData animData = System.Linq.Enumerable.FirstOrDefault<BAT.BuffsAnimationController.AnimData>(this.animDatas, (BAT.BuffsAnimationController.AnimData x) => x.charInstanceId == charInstanceId);
+				AnimData animData = this.animDatas.FirstOrDefault(x => x.charInstanceId == charInstanceId);
 				// Without negative effects the character is done; otherwise the negative animation
 				// is started at the character's transform position.
 				if (animData.negative.Count == 0)
@@ -176,7 +176,7 @@ namespace BAT
 				// A negative animation is always the last one for its character, so its entry is
 				// removed.
 				this.NegativePool.ReturnToPool(anim);
-				BAT.BuffsAnimationController.AnimData animData = System.Linq.Enumerable.FirstOrDefault<BAT.BuffsAnimationController.AnimData>(this.animDatas, (BAT.BuffsAnimationController.AnimData x) => x.charInstanceId == charInstanceId);
+				AnimData animData = this.animDatas.FirstOrDefault(x => x.charInstanceId == charInstanceId);
 				this.animDatas.Remove(animData);
 				this.CheckFinish();
 			}
