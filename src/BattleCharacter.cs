@@ -738,9 +738,8 @@ namespace BAT {
 			}
 
 			defense = Mathf.Clamp(defense, 0, GameConstsManager.Instance.MaxDefence);
-			var resultDefAsInt = Mathf.CeilToInt(defense);
 
-			return resultDefAsInt;
+			return Mathf.CeilToInt(defense);
 		}
 
 		/// <summary>
@@ -784,8 +783,8 @@ namespace BAT {
 				// defence as a percentage. For example, dmg 20, apCoeff 0.25 and defence 40 give 5
 				// + 20 * 0.75 * 60 / 100 = 14.
 				float apCoeff = ((buff as sSpellDamage).ApCoef);
-				float physical_damage = (float)dmg * apCoeff;
-				float magic_damage = (float)dmg * (1f - apCoeff) * (100 - defense) / 100f;
+				float physical_damage = dmg * apCoeff;
+				float magic_damage = dmg * (1f - apCoeff) * (100 - defense) / 100f;
 				int amount = Mathf.RoundToInt(magic_damage + physical_damage);
 				// A hit that lands always costs at least 1 health.
 				if (amount == 0) {
@@ -867,8 +866,8 @@ namespace BAT {
 			}
 			else if (buffInstance is sAttackBuff) {
 				typeOfBuff = TypeOfBuff.attack;
-				var initBuff = buffInstance as sAttackBuff;
-				activeModifiers.attackBuffs.Add(initBuff);
+				var attackBuff = buffInstance as sAttackBuff;
+				activeModifiers.attackBuffs.Add(attackBuff);
 			}
 			else if (buffInstance is sStatusEffect) {
 				typeOfBuff = TypeOfBuff.statusEffect;
@@ -1172,13 +1171,13 @@ namespace BAT {
 			if (Health.healthMax != 0) {
 				// The ratio is new max over old max. For example, old max 100, new max 200 and
 				// current 80 give 80 * 2 = 160.
-				multiplier = (float)hp.healthMax / (float)Health.healthMax;
+				multiplier = (float)hp.healthMax / Health.healthMax;
 			}
 			// Health must be replaced before CurrentHealth is set below, so the setter clamps
 			// against the new maximum.
 			Health = hp;
 
-			int newCurrentHealth = Mathf.CeilToInt((float)CurrentHealth * multiplier);
+			int newCurrentHealth = Mathf.CeilToInt(CurrentHealth * multiplier);
 			// Healing and damage over time are applied only while StartOfTurn is running. Every
 			// other UpdateParameters call only rescales.
 			if (isNewTurn) {
