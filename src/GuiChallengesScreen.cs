@@ -99,14 +99,14 @@ namespace BAT
 
         private void ShowAchievements()
         {
-            List<AchievementBase> achievenments = Singleton<AchievementsManager>.Instance.Achievements;
-            for (int i = 0; i < achievenments.Count; i++)
+            List<AchievementBase> achievements = Singleton<AchievementsManager>.Instance.Achievements;
+            for (int i = 0; i < achievements.Count; i++)
             {
-                var ach = achievenments[i];
+                var ach = achievements[i];
                 GuiChallengeItem guiItem = GetGuiItem(i);
                 guiItem.SetData(ach, OnRewardButtonClick, OnDeclineButtonClick);
             }
-            DeactivateExcessItems(achievenments.Count);
+            DeactivateExcessItems(achievements.Count);
             NextQuestsTimer.gameObject.SetActive(false);
         }
 

@@ -21,18 +21,18 @@ namespace BAT
             // Both subscriptions are dropped when a scene starts loading, so this HUD stops
             // reacting to balance changes from then on.
             Singleton<GameManager>.Instance.StartSceneLoadingEH += OnSceneLoading;
-            Singleton<PlayerManager>.Instance.BalanceChangedEH += PnBalanceChanged;
+            Singleton<PlayerManager>.Instance.BalanceChangedEH += OnBalanceChanged;
 
         }
 
         void OnSceneLoading(string obj)
         {
-            Singleton<PlayerManager>.Instance.BalanceChangedEH -= PnBalanceChanged;
+            Singleton<PlayerManager>.Instance.BalanceChangedEH -= OnBalanceChanged;
 
             Singleton<GameManager>.Instance.StartSceneLoadingEH -= OnSceneLoading;
         }
 
-        private void PnBalanceChanged(IWallet arg1, Backend.CurrencyAmount arg2)
+        private void OnBalanceChanged(IWallet arg1, Backend.CurrencyAmount arg2)
         {
             // Balance events for all currencies arrive here; only the configured currency updates
             // the text.

@@ -19,7 +19,7 @@ namespace BAT
 
 				GuiEquipSlot 				_guiSlot;
 				sEquipmentUpgrade			_upgrade;
-				Color						_postitiveColor;
+				Color						_positiveColor;
 				Color						_negativeColor;
 				GuiCharacterScreen			_parentScreen;
 
@@ -70,7 +70,7 @@ namespace BAT
 			EquipAnimation.AnimationState.Complete += OnEquipAnimationComplete;
 			// The equip effect plays the skeleton's first animation, whatever it is named.
 			_equipAnimName = EquipAnimation.Skeleton.Data.Animations.FirstOrDefault().name;
-			_postitiveColor = LocalizationManager.Instance.PositiveColor;
+			_positiveColor = LocalizationManager.Instance.PositiveColor;
 			_negativeColor = LocalizationManager.Instance.NegativeColor;
 		}
 
@@ -344,7 +344,7 @@ namespace BAT
 			if (value == 0)
 				return string.Empty;
 			if (value > 0)
-				return "(" + ("+" + value).ToStringColorize(_postitiveColor) + ")";
+				return "(" + ("+" + value).ToStringColorize(_positiveColor) + ")";
 			return $"({value.ToString().ToStringColorize(_negativeColor)})";
 		}
 	}

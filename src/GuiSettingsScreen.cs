@@ -84,7 +84,7 @@ namespace BAT
             OnStateChanged();
             
             // Subscribing on every show is harmless because the flag makes repeat calls no-ops.
-            Subsribe();
+            Subscribe();
         }
         protected override void OnHide()
         {
@@ -93,7 +93,7 @@ namespace BAT
             Unsubscribe();
         }
 
-        private void Subsribe()
+        private void Subscribe()
         {
             // The flag guards against adding the same handler twice, which would run
             // OnStateChanged twice per login.

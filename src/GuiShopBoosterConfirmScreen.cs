@@ -166,10 +166,10 @@ namespace BAT
 
             InitBoosterAnimations();
 
-            SetQuanity(CommonInfo, booster.commonCount);
-            SetQuanity(UncommonInfo, booster.uncommonCount);
-            SetQuanity(RareInfo, booster.rareCount);
-            SetQuanity(LegendaryInfo, booster.legendaryCount);
+            SetQuantity(CommonInfo, booster.commonCount);
+            SetQuantity(UncommonInfo, booster.uncommonCount);
+            SetQuantity(RareInfo, booster.rareCount);
+            SetQuantity(LegendaryInfo, booster.legendaryCount);
 
             TitleText.text = LocalizationManager.Instance.GetTranslation(item.ShopItem.dataId);
             if (item.CurrencyIcon != null)
@@ -186,7 +186,7 @@ namespace BAT
             InitBoosterAnimation(item.BoosterType);
         }
 
-        private void SetQuanity(GuiBoosterCradsInfo guiInfo, int cardsCount)
+        private void SetQuantity(GuiBoosterCradsInfo guiInfo, int cardsCount)
         {
             if (cardsCount <= 0)
             {

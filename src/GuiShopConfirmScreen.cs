@@ -48,7 +48,7 @@ namespace BAT
             TitleText.text = LocalizationManager.Instance.GetTranslation(item.ShopItem.dataId);
         }
 
-        private void SetQuanity(GuiBoosterCradsInfo guiInfo, int cardsCount)
+        private void SetQuantity(GuiBoosterCradsInfo guiInfo, int cardsCount)
         {
             if (cardsCount <= 0)
             {
