@@ -49,10 +49,10 @@ namespace BAT
 			{
 				return;
 			}
-			Sprite s = Singleton<ResourcesManager>.Instance.GetSpellSprite(Upgrade.DataId);
-			if(s != null)
+			Sprite sprite = Singleton<ResourcesManager>.Instance.GetSpellSprite(Upgrade.DataId);
+			if(sprite != null)
 			{
-				Icon.sprite = s;
+				Icon.sprite = sprite;
 			}
 			currentLevel = Upgrade.Level;
 			// The main upgrade counts one extra level in both numbers, e.g. level 2 of 5 shows

@@ -187,12 +187,12 @@ namespace BAT
 
 		private void OnDeclineButtonClick(GuiChallengeItem guiItem)
         {
-            BaseQuest q = guiItem.Challenge as BaseQuest;
-		    if (q == null)
+            BaseQuest quest = guiItem.Challenge as BaseQuest;
+		    if (quest == null)
 		    {
 		        return;
 		    }
-			Singleton<DailyQuestsManager>.Instance.Decline(q);
+			Singleton<DailyQuestsManager>.Instance.Decline(quest);
 			// Rebuilding the list removes the declined row and hides every decline button.
 			ShowQuests();
 		}

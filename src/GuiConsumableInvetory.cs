@@ -66,22 +66,22 @@ namespace BAT
             Show();
         }
 
-        private void Instance_ConsSlotAdded(sConsumableInventory arg1, sConsSlot arg2)
+        private void OnConsSlotAdded(sConsumableInventory changedInventory, sConsSlot slot)
         {
             // Events from other inventories and changes while inactive are ignored; OnEnable
             // rebuilds on the next show.
-            if (inventory != arg1) return;
+            if (inventory != changedInventory) return;
             if (!gameObject.activeSelf) return;
             Show();
         }
 
-        private void OnConsAmountChanged(sConsumableInventory arg1, sConsSlot arg2)
+        private void OnConsAmountChanged(sConsumableInventory changedInventory, sConsSlot slot)
         {
-            if (inventory != arg1) return;
+            if (inventory != changedInventory) return;
             if (!gameObject.activeSelf) return;
 
             // Assumes the slot already has a view; Show must have run since the slot was added.
-            var guiItem = guiItems.FirstOrDefault(x => x.Slot == arg2);
+            var guiItem = guiItems.FirstOrDefault(x => x.Slot == slot);
             guiItem.UpdateView();
         }
 

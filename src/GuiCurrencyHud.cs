@@ -32,14 +32,14 @@ namespace BAT
             Singleton<GameManager>.Instance.StartSceneLoadingEH -= OnSceneLoading;
         }
 
-        private void OnBalanceChanged(IWallet arg1, Backend.CurrencyAmount arg2)
+        private void OnBalanceChanged(IWallet wallet, Backend.CurrencyAmount currency)
         {
             // Balance events for all currencies arrive here; only the configured currency updates
             // the text.
-            if (arg2.currencyId != currencyId)
+            if (currency.currencyId != currencyId)
                 return;
 
-            UpdateValue(arg2.amount);
+            UpdateValue(currency.amount);
         }
 
         void OnEnable()

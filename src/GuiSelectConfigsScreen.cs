@@ -50,15 +50,15 @@ namespace BAT
 			Toggle selected = null;
 			for (int i = 0; i < values.Length; i++)
 			{
-				var v = values[i];
+				var version = values[i];
 				var toggle = originToggle.GetInstanceSameParent(true);
-				toggle.name = v.ToString();
+				toggle.name = version.ToString();
 				toggle.group = toggleGroup;
 				toggle.onValueChanged.AddListener(OnToggleClick);
 				var text = toggle.GetComponentInChildren<TextMeshProUGUI>(true);
 				text.text = toggle.name;
-				versionToggles.Add(toggle, v);
-				if (v == GameManager.Instance.ConfigsVersion)
+				versionToggles.Add(toggle, version);
+				if (version == GameManager.Instance.ConfigsVersion)
 					selected = toggle;
 			}
 

@@ -118,14 +118,14 @@ namespace BAT
             TargetPage = TypeOfShopItem.equipment;
         }
 
-        void MetaShopManager_Instance_DataUpdated(sShop obj)
+        void MetaShopManager_Instance_DataUpdated(sShop shopData)
         {
             if (!IsActive)
             {
                 return;
             }
 
-            Init(obj);
+            Init(shopData);
         }
 
         private void Init(sShop shopData)
