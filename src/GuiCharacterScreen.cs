@@ -526,9 +526,9 @@ namespace BAT {
       float criticalDamageDelta =
         newChar.critical.critHitDamage - current.critical.critHitDamage;
       int defenseDelta = newChar.Defense - current.Defense;
-      float resist = newChar.defense.resist - current.defense.resist;
-      float stunChance = newChar.attack.stunChance - current.attack.stunChance;
-      float dodgeChance = newChar.defense.dodgeChance - current.defense.dodgeChance;
+      float resistDelta = newChar.defense.resist - current.defense.resist;
+      float stunChanceDelta = newChar.attack.stunChance - current.attack.stunChance;
+      float dodgeChanceDelta = newChar.defense.dodgeChance - current.defense.dodgeChance;
 
 
       CharPower.text = LocalizationManager.FormatFloat(newChar.Power);
@@ -560,11 +560,11 @@ namespace BAT {
       CharAccuracy.UpdateView(accuracyDelta);
       CharCriticalChance.UpdateView(criticalChanceDelta);
       CharCriticalDamage.UpdateView(criticalDamageDelta);
-      CharStunChance.UpdateView(stunChance);
+      CharStunChance.UpdateView(stunChanceDelta);
       CharHealth.UpdateView(healthDelta);
       CharDefense.UpdateView(defenseDelta);
-      CharDodge.UpdateView(dodgeChance);
-      CharResist.UpdateView(resist);
+      CharDodge.UpdateView(dodgeChanceDelta);
+      CharResist.UpdateView(resistDelta);
     }
   }
 

@@ -32,11 +32,11 @@ namespace BAT
 
         private void UpdateLoadingText()
         {
-            var count = GameManager.Instance.LoadingProgress;
+            var progress = GameManager.Instance.LoadingProgress;
             // Example: progress 7 shows "07%". The value is assumed to be 0 to 100, since fill is
             // progress/100.
-            LoadingText.text = string.Format("{0:d2}%", count);
-            LoadingImage.fillAmount = count/100f;
+            LoadingText.text = string.Format("{0:d2}%", progress);
+            LoadingImage.fillAmount = progress/100f;
         }
     }
 }

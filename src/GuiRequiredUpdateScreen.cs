@@ -19,8 +19,8 @@ namespace BAT
 
 			// The first Button found under this screen, inactive ones included, becomes the store
 			// button.
-			var closeBtn = GetComponentInChildren<Button>(true);
-			closeBtn.onClick.AddListener(OnClick);
+			var storeButton = GetComponentInChildren<Button>(true);
+			storeButton.onClick.AddListener(OnClick);
 		}
 
 		protected override void OnShow()
