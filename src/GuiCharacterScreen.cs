@@ -295,8 +295,7 @@ namespace BAT {
           guiSlot.AmountImage.color = guiSlot.NormalProgressBar;
         }
 
-        float filamount = (float) currentCard / (float) upgradeToNextLevel.cardsRequired;
-        guiSlot.AmountImage.fillAmount = filamount;
+        guiSlot.AmountImage.fillAmount = (float) currentCard / upgradeToNextLevel.cardsRequired;
       } else {
         guiSlot.AmountText.text = guiSlot.Equipment.Slot.amount.ToString();
         guiSlot.UpgradeMarker.enabled = false;

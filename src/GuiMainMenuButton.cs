@@ -30,9 +30,7 @@ namespace BAT
                 }
             }
 
-            string scene = "menuScene";
-
-            GameManager.Instance.LoadScene(scene);
+            GameManager.Instance.LoadScene("menuScene");
         }
     } 
 }

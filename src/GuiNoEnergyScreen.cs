@@ -63,7 +63,7 @@ public class GuiNoEnergyScreen : GuiScreen<GuiNoEnergyScreen>
 		int maxLifeEnergy = Singleton<PlayerManager>.Instance.MaxLifeEnergy;
 		// The buy button is hidden when energy is already full.
 		bool active = currentLifeEnergy < maxLifeEnergy;
-		((Component)BuyButton).gameObject.SetActive(active);
+		BuyButton.gameObject.SetActive(active);
 		// Only the "hard" price is shown; with none, the price text reads 0.
 		CurrencyAmount currencyAmount = RefillEnergy.price.FirstOrDefault((CurrencyAmount x) => x.currencyId == "hard");
 		if (currencyAmount == null)
@@ -82,7 +82,7 @@ public class GuiNoEnergyScreen : GuiScreen<GuiNoEnergyScreen>
 	/// </summary>
 	private IEnumerator UpdateValue()
 	{
-		((Behaviour)Timer).enabled = true;
+		Timer.enabled = true;
 		TimerTitle.SetActive(true);
 		while (true)
 		{
@@ -90,7 +90,7 @@ public class GuiNoEnergyScreen : GuiScreen<GuiNoEnergyScreen>
 			int current = player.CurrentLifeEnergy;
 			int max = player.MaxLifeEnergy;
 			// A max of zero would make the fill ratio a division by zero.
-			EnergyValueImage.fillAmount = (float)current / (float)max;
+			EnergyValueImage.fillAmount = (float)current / max;
 			EnergyValueText.text = current.ToString();
 			if (current == max)
 			{
@@ -101,7 +101,7 @@ public class GuiNoEnergyScreen : GuiScreen<GuiNoEnergyScreen>
 			}
 			// Time left is the fraction to the next whole point times seconds per point; e.g. 4.25
 			// energy at 60 s per point gives 0.75 × 60 = 45 s, shown as 00:45.
-			float nextPoint = (float)(current + 1);
+			float nextPoint = current + 1;
 			float timeLeft = nextPoint - player.CurrentLifeEnergyF;
 			float speed = Singleton<GameConstsManager>.Instance.LifeEnergySecondsCost;
 			float timeForEnergyF = timeLeft * speed;

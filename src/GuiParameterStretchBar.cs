@@ -51,7 +51,7 @@ namespace BAT
             // 24 fixed steps over AnimationTime, then an exact set to the target to absorb
             // rounding and frame timing.
             int steps = 24;
-            float dt = AnimationTime / (float)steps;
+            float dt = AnimationTime / steps;
 
             for (int i = 0; i < steps; ++i)
             {
