@@ -125,7 +125,7 @@ namespace BAT
 		}
 
 		/// <summary>
-		/// This is probably called from an animation event; the isPlaying guard stops a second call
+		/// Called by the dragging animations' event; the isPlaying guard stops a second call
 		/// from moving the index twice.
 		/// </summary>
 		public void ListAnimationFinished()
