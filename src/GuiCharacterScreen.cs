@@ -295,8 +295,7 @@ namespace BAT {
           guiSlot.AmountImage.color = guiSlot.NormalProgressBar;
         }
 
-        float filamount = (float) currentCard / (float) upgradeToNextLevel.cardsRequired;
-        guiSlot.AmountImage.fillAmount = filamount;
+        guiSlot.AmountImage.fillAmount = (float) currentCard / upgradeToNextLevel.cardsRequired;
       } else {
         guiSlot.AmountText.text = guiSlot.Equipment.Slot.amount.ToString();
         guiSlot.UpgradeMarker.enabled = false;
@@ -526,9 +525,9 @@ namespace BAT {
       float criticalDamageDelta =
         newChar.critical.critHitDamage - current.critical.critHitDamage;
       int defenseDelta = newChar.Defense - current.Defense;
-      float resist = newChar.defense.resist - current.defense.resist;
-      float stunChance = newChar.attack.stunChance - current.attack.stunChance;
-      float dodgeChance = newChar.defense.dodgeChance - current.defense.dodgeChance;
+      float resistDelta = newChar.defense.resist - current.defense.resist;
+      float stunChanceDelta = newChar.attack.stunChance - current.attack.stunChance;
+      float dodgeChanceDelta = newChar.defense.dodgeChance - current.defense.dodgeChance;
 
 
       CharPower.text = LocalizationManager.FormatFloat(newChar.Power);
@@ -560,11 +559,11 @@ namespace BAT {
       CharAccuracy.UpdateView(accuracyDelta);
       CharCriticalChance.UpdateView(criticalChanceDelta);
       CharCriticalDamage.UpdateView(criticalDamageDelta);
-      CharStunChance.UpdateView(stunChance);
+      CharStunChance.UpdateView(stunChanceDelta);
       CharHealth.UpdateView(healthDelta);
       CharDefense.UpdateView(defenseDelta);
-      CharDodge.UpdateView(dodgeChance);
-      CharResist.UpdateView(resist);
+      CharDodge.UpdateView(dodgeChanceDelta);
+      CharResist.UpdateView(resistDelta);
     }
   }
 

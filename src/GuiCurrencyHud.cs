@@ -21,25 +21,25 @@ namespace BAT
             // Both subscriptions are dropped when a scene starts loading, so this HUD stops
             // reacting to balance changes from then on.
             Singleton<GameManager>.Instance.StartSceneLoadingEH += OnSceneLoading;
-            Singleton<PlayerManager>.Instance.BalanceChangedEH += PnBalanceChanged;
+            Singleton<PlayerManager>.Instance.BalanceChangedEH += OnBalanceChanged;
 
         }
 
         void OnSceneLoading(string obj)
         {
-            Singleton<PlayerManager>.Instance.BalanceChangedEH -= PnBalanceChanged;
+            Singleton<PlayerManager>.Instance.BalanceChangedEH -= OnBalanceChanged;
 
             Singleton<GameManager>.Instance.StartSceneLoadingEH -= OnSceneLoading;
         }
 
-        private void PnBalanceChanged(IWallet arg1, Backend.CurrencyAmount arg2)
+        private void OnBalanceChanged(IWallet wallet, Backend.CurrencyAmount currency)
         {
             // Balance events for all currencies arrive here; only the configured currency updates
             // the text.
-            if (arg2.currencyId != currencyId)
+            if (currency.currencyId != currencyId)
                 return;
 
-            UpdateValue(arg2.amount);
+            UpdateValue(currency.amount);
         }
 
         void OnEnable()
