@@ -9,7 +9,7 @@ namespace BAT
     /// </summary>
     public class AffectionText : AutocachedBehaviour<Transform, TMPro.TextMeshProUGUI>
     {
-        private Vector3 startPosion;
+        private Vector3 startPosition;
 
         private Action hideCallback;
 
@@ -27,10 +27,10 @@ namespace BAT
         {
             hideCallback = callback;
             // Anchor is fixed at Init, so the text stays put if the character moves afterwards.
-            startPosion = target.Head.position;
+            startPosition = target.Head.position;
             // Offset scales with the character's world scale, so bigger characters get a
             // proportionally lower start.
-            startPosion.y -= 0.35f * target.Transf.lossyScale.y;
+            startPosition.y -= 0.35f * target.Transf.lossyScale.y;
             Cached2.text = text;
             Cached2.color = color;
             gameObject.SetActive(true);
@@ -39,7 +39,7 @@ namespace BAT
 
         public void SetEffectTextPosition(float shift, float alpha, float scale)
         {
-            Vector3 pos = startPosion + new Vector3(0, shift, 0);
+            Vector3 pos = startPosition + new Vector3(0, shift, 0);
             // Anchor is in world space but this is a UI element, so it is projected to screen
             // pixels each frame.
             pos = cam.WorldToScreenPoint(pos);

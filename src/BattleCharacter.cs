@@ -235,8 +235,8 @@ namespace BAT {
 		/// </summary>
 		private void SetAnimation(string animName, bool isLoop) {
 			if (Animation.state != null) {
-				var spyneAnim = Animation.skeleton.Data.FindAnimation(animName);
-				if (spyneAnim != null) {
+				var spineAnimation = Animation.skeleton.Data.FindAnimation(animName);
+				if (spineAnimation != null) {
 					Animation.state.SetAnimation(0, animName, isLoop);
 				}
 				else {
@@ -343,7 +343,7 @@ namespace BAT {
 
 		public bool IsAlive => CurrentHealth > 0;
 
-		private int currentHealh;
+		private int currentHealth;
 
 		public TypeOfAI AIType;
 
@@ -352,25 +352,25 @@ namespace BAT {
 		/// again on a dead fighter does nothing.
 		/// </summary>
 		public int CurrentHealth {
-			get { return currentHealh; }
+			get { return currentHealth; }
 			set {
 				value = Mathf.Clamp(value, 0, Health.healthMax);
-				if (currentHealh == value) {
+				if (currentHealth == value) {
 					return;
 				}
 
-				int prevValue = currentHealh;
-				currentHealh = value;
+				int prevValue = currentHealth;
+				currentHealth = value;
 
-				OnCurrentHealthChanged(prevValue, currentHealh);
-				if (currentHealh == 0) {
+				OnCurrentHealthChanged(prevValue, currentHealth);
+				if (currentHealth == 0) {
 					OnKilled();
 				}
 			}
 		}
 
 		public float NormalizedHealth {
-			get { return Mathf.Clamp01((float)currentHealh / Health.healthMax); }
+			get { return Mathf.Clamp01((float)currentHealth / Health.healthMax); }
 		}
 
 		private int currentEnergy;
@@ -1064,9 +1064,9 @@ namespace BAT {
 		/// </summary>
 		private void OnDivineShield() {
 			var statusAsStr = TypeOfStatusEffect.divine.ToString();
-			var barrior = activeModifiers.statusEffects.FirstOrDefault(x => x.effectName == statusAsStr);
-			if (barrior != null) {
-				activeModifiers.statusEffects.Remove(barrior);
+			var barrier = activeModifiers.statusEffects.FirstOrDefault(x => x.effectName == statusAsStr);
+			if (barrier != null) {
+				activeModifiers.statusEffects.Remove(barrier);
 			}
 		}
 

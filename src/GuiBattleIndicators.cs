@@ -14,7 +14,7 @@ namespace BAT
     {
         private const string KeyIndicator = "CharIndicators";
         private bool _isSubscribed;
-        private List<GuiBattleHealthBar> _heathBars = new List<GuiBattleHealthBar>();
+        private List<GuiBattleHealthBar> _healthBars = new List<GuiBattleHealthBar>();
 
         private CombatManager Manager
         {
@@ -38,7 +38,7 @@ namespace BAT
 
         public GuiBattleHealthBar GetWithMarks()
         {
-            return _heathBars.FirstOrDefault(x => x.ActiveMarksCount() > 0);
+            return _healthBars.FirstOrDefault(x => x.ActiveMarksCount() > 0);
         }
 
         /// <summary>
@@ -70,10 +70,10 @@ namespace BAT
                     break;
                 // Marks are refreshed at the end of each turn only on bars that are visible.
                 case TypeOfActionState.TurnFinished:
-                    foreach (var heathBar in _heathBars)
+                    foreach (var healthBar in _healthBars)
                     {
-                        if (heathBar.gameObject.activeSelf)
-                            heathBar.SetStatusEffects();
+                        if (healthBar.gameObject.activeSelf)
+                            healthBar.SetStatusEffects();
                     }
 
                     break;
@@ -84,9 +84,9 @@ namespace BAT
 
         private void UninitIndicators()
         {
-            foreach (var heathBar in _heathBars)
+            foreach (var healthBar in _healthBars)
             {
-                heathBar.Init(null);
+                healthBar.Init(null);
             }
         }
 
@@ -105,9 +105,9 @@ namespace BAT
                 if (iBattleCharact == null || iBattleCharact.Cell == null)
                     continue;
 
-                var healthBar = activeBarsCount >= _heathBars.Count
+                var healthBar = activeBarsCount >= _healthBars.Count
                     ? CreateHealthBar()
-                    : _heathBars[activeBarsCount];
+                    : _healthBars[activeBarsCount];
 
                 healthBar.Init(iBattleCharact);
                 activeBarsCount++;
@@ -116,17 +116,17 @@ namespace BAT
 
             foreach (var iBattleCharact in Manager.EnemyField.BattleCommand)
             {
-                var healthBar = activeBarsCount >= _heathBars.Count
+                var healthBar = activeBarsCount >= _healthBars.Count
                     ? CreateHealthBar()
-                    : _heathBars[activeBarsCount];
+                    : _healthBars[activeBarsCount];
 
                 healthBar.Init(iBattleCharact);
                 activeBarsCount++;
             }
 
-            for (var i = activeBarsCount; i < _heathBars.Count; i++)
+            for (var i = activeBarsCount; i < _healthBars.Count; i++)
             {
-                _heathBars[i].Init(null);
+                _healthBars[i].Init(null);
             }
         }
 
@@ -136,7 +136,7 @@ namespace BAT
                 Singleton<GuiBattleIndicators>.Instance.transform);
             healthBar.transform.localScale = Vector3.one;
 
-            _heathBars.Add(healthBar);
+            _healthBars.Add(healthBar);
             return healthBar;
         }
 
@@ -145,20 +145,20 @@ namespace BAT
         /// </summary>
         public void ReleaseIndicators()
         {
-            foreach (var healthBar in _heathBars)
+            foreach (var healthBar in _healthBars)
             {
                 PoolObjects.Release(healthBar, KeyIndicator);
             }
 
-            _heathBars.Clear();
+            _healthBars.Clear();
         }
 
 
         public void HideIndicators()
         {
-            foreach (var heathBar in _heathBars)
+            foreach (var healthBar in _healthBars)
             {
-                heathBar.Activate(false);
+                healthBar.Activate(false);
             }
         }
     }
