@@ -29,15 +29,15 @@ namespace BAT.AI
             sData = data;
             // Maps spell type to the character's spell. When two spells share a type, the later
             // one in character.spells wins.
-            var dictionary = new Dictionary<string, sMagicItem>();
+            var spellsByType = new Dictionary<string, sMagicItem>();
             for (var i = 0; i < character.spells.Count; i++)
             {
                 var spellId = character.spells[i];
                 var spell = Singleton<SpellsManager>.Instance.GetSpell(spellId);
                 if (spell == null) continue;
 
-                if (dictionary.ContainsKey(spell.spellType)) dictionary[spell.spellType] = spell;
-                else dictionary.Add(spell.spellType, spell);
+                if (spellsByType.ContainsKey(spell.spellType)) spellsByType[spell.spellType] = spell;
+                else spellsByType.Add(spell.spellType, spell);
             }
             for (var i = 0; i < data.parts.Count; i++)
             {
@@ -52,12 +52,12 @@ namespace BAT.AI
                 {
                     case TypeOfAITemplatePart.branch:
                         var newBranch = new AIBranch();
-                        if (newBranch.Init(part, dictionary))
+                        if (newBranch.Init(part, spellsByType))
                             partObj = newBranch;
                         break;
                     case TypeOfAITemplatePart.spell:
                         var newSpell = new AISpell();
-                        if (newSpell.Init(part, dictionary))
+                        if (newSpell.Init(part, spellsByType))
                             partObj = newSpell;
                         break;
                     // Target parts are ignored here; basic attack targets come only from

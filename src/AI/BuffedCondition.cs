@@ -30,9 +30,9 @@ namespace BAT.AI
             // Loops backward so RemoveAt doesn't shift entries that haven't been checked yet.
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
-                var result = IsBuffed(charact, Value, true);
+                var result = IsBuffed(target, Value, true);
                 if (Statement != TypeOfStatement.equals) result = !result;
 
                 if (!result)
@@ -60,25 +60,25 @@ namespace BAT.AI
         /// Reports whether the character has at least one modifier of the given type with matching
         /// polarity. isPositive false means a debuff.
         /// </summary>
-        protected static bool IsBuffed(BattleCharacter charact, TypeOfBuff bType, bool isPositive)
+        protected static bool IsBuffed(BattleCharacter character, TypeOfBuff buffType, bool isPositive)
         {
-            switch (bType)
+            switch (buffType)
             {
                 case TypeOfBuff.critical:
                 {
-                    var buff = charact.activeModifiers.criticalBuffs
+                    var buff = character.activeModifiers.criticalBuffs
                         .FirstOrDefault(x => x.IsPositive() == isPositive);
                     return buff != null;
                 }
                 case TypeOfBuff.damage:
                 {
-                    var buff = charact.activeModifiers.damageBuffs
+                    var buff = character.activeModifiers.damageBuffs
                         .FirstOrDefault(x => x.IsPositive() == isPositive);
                     return buff != null;
                 }
                 case TypeOfBuff.defense:
                 {
-                    var buff = charact.activeModifiers.defenseBuffs
+                    var buff = character.activeModifiers.defenseBuffs
                         .FirstOrDefault(x => x.IsPositive() == isPositive);
                     return buff != null;
                 }
@@ -88,25 +88,25 @@ namespace BAT.AI
                 case TypeOfBuff.dot:
                 {
                     if (isPositive) return false;
-                    var buff = charact.activeModifiers.damageBuffs
+                    var buff = character.activeModifiers.damageBuffs
                         .FirstOrDefault(x => x.durationTurns > 1);
                     return buff != null;
                 }
                 case TypeOfBuff.health:
                 {
-                    var buff = charact.activeModifiers.healthBuffs
+                    var buff = character.activeModifiers.healthBuffs
                         .FirstOrDefault(x => x.IsPositive() == isPositive);
                     return buff != null;
                 }
                 case TypeOfBuff.initiative:
                 {
-                    var buff = charact.activeModifiers.initiativeBuffs
+                    var buff = character.activeModifiers.initiativeBuffs
                         .FirstOrDefault(x => x.IsPositive() == isPositive);
                     return buff != null;
                 }
                 case TypeOfBuff.attack:
                 {
-                    var buff = charact.activeModifiers.attackBuffs
+                    var buff = character.activeModifiers.attackBuffs
                         .FirstOrDefault(x => x.IsPositive() == isPositive);
                     return buff != null;
                 }
@@ -114,25 +114,25 @@ namespace BAT.AI
                 case TypeOfBuff.any:
                 {
                     var sum = false;
-                    sum |= charact.activeModifiers.criticalBuffs
+                    sum |= character.activeModifiers.criticalBuffs
                         .Any(x => x.IsPositive() == isPositive);
 
-                    sum |= charact.activeModifiers.damageBuffs
+                    sum |= character.activeModifiers.damageBuffs
                         .Any(x => x.IsPositive() == isPositive);
                     
-                    sum |= charact.activeModifiers.defenseBuffs
+                    sum |= character.activeModifiers.defenseBuffs
                         .Any(x => x.IsPositive() == isPositive);
 
-                    sum |= charact.activeModifiers.damageBuffs
+                    sum |= character.activeModifiers.damageBuffs
                         .Any(x => x.IsPositive() == isPositive);
 
-                    sum |= charact.activeModifiers.healthBuffs
+                    sum |= character.activeModifiers.healthBuffs
                         .Any(x => x.IsPositive() == isPositive);
 
-                    sum |= charact.activeModifiers.initiativeBuffs
+                    sum |= character.activeModifiers.initiativeBuffs
                         .Any(x => x.IsPositive() == isPositive);
 
-                    sum |= charact.activeModifiers.attackBuffs
+                    sum |= character.activeModifiers.attackBuffs
                         .Any(x => x.IsPositive() == isPositive);
 
                     return sum;

@@ -30,9 +30,9 @@ namespace BAT.AI
         {
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
-                var result = IsCanBeKilled(charact, self, spell);
+                var result = IsCanBeKilled(target, self, spell);
                 if (Statement != TypeOfStatement.equals) result = !result;
 
                 if (!result)

@@ -30,9 +30,9 @@ namespace BAT.AI
         {
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
-                var result = charact.CharacterClass == Value;
+                var result = target.CharacterClass == Value;
                 if (Statement != TypeOfStatement.equals) result = !result;
 
                 if (!result)

@@ -30,9 +30,9 @@ namespace BAT.AI
         {
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
-                var result = CheckFloatStatement(Statement, charact.Critical.critHitChance, Value);
+                var result = CheckFloatStatement(Statement, target.Critical.critHitChance, Value);
                 if (!result) targets.RemoveAt(i);
             }
         }

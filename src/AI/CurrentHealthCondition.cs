@@ -28,9 +28,9 @@ namespace BAT.AI
         {
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
-                var result = CheckIntStatement(Statement, charact.CurrentHealth, Value);
+                var result = CheckIntStatement(Statement, target.CurrentHealth, Value);
                 if (!result) 
                     targets.RemoveAt(i);
             }

@@ -16,10 +16,10 @@ namespace BAT.AI
         {
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
                 //isPositive == false
-                var result = IsBuffed(charact, Value, false);
+                var result = IsBuffed(target, Value, false);
                 if (Statement != TypeOfStatement.equals) result = !result;
 
                 if (!result)

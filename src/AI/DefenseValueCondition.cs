@@ -29,9 +29,9 @@ namespace BAT.AI
         {
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
-                var result = CheckIntStatement(Statement, charact.GetResultDefense(), Value);
+                var result = CheckIntStatement(Statement, target.GetResultDefense(), Value);
                 if (!result)
                     targets.RemoveAt(i);
             }

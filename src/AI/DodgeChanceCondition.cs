@@ -27,9 +27,9 @@ namespace BAT.AI
         {
             for (var i = targets.Count - 1; i >= 0; i--)
             {
-                var charact = targets[i];
+                var target = targets[i];
 
-                var result = CheckFloatStatement(Statement, charact.Defense.dodgeChance, Value);
+                var result = CheckFloatStatement(Statement, target.Defense.dodgeChance, Value);
                 if (!result)
                     targets.RemoveAt(i);
             }

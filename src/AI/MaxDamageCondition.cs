@@ -14,9 +14,9 @@ namespace BAT.AI
 
             foreach (var ch in targets)
             {
-                var sDmg = ch.AttackSpell.GetDamage(ch);
+                var damage = ch.AttackSpell.GetDamage(ch);
                 // The sum stands in for the average: a 4–10 hit scores 14.
-                var dmg = sDmg.minDmg + sDmg.maxDmg;
+                var dmg = damage.minDmg + damage.maxDmg;
 
                 // The first target always wins the first comparison, so ties keep the earliest
                 // one.

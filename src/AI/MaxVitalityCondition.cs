@@ -14,9 +14,9 @@ namespace BAT.AI
 
             foreach (var ch in targets)
             {
-                var d = ch.GetResultDefense();
+                var defense = ch.GetResultDefense();
                 // Example: 100 health, defense 50 and resist 0.2 give 100 * 1.5 * 1.2 = 180.
-                var value = ch.CurrentHealth * (d / 100f + 1f) * (ch.Defense.resist + 1f);
+                var value = ch.CurrentHealth * (defense / 100f + 1f) * (ch.Defense.resist + 1f);
                 if (best == null || value > maxValue)
                 {
                     best = ch;

@@ -15,8 +15,8 @@ namespace BAT.AI
 
             foreach (var ch in targets)
             {
-                var d = ch.GetResultDefense();
-                var value = ch.CurrentHealth * (d / 100f + 1f) * (ch.Defense.resist + 1f);
+                var defense = ch.GetResultDefense();
+                var value = ch.CurrentHealth * (defense / 100f + 1f) * (ch.Defense.resist + 1f);
                 // The best == null test seeds minValue, since its starting value of 0 would
                 // otherwise beat every positive score.
                 if (best == null || value < minValue)

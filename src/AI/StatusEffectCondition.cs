@@ -12,12 +12,12 @@ namespace BAT.AI
         {
             // The name is matched case-insensitively. An unknown name makes OnInit fail, and Value
             // is left unset.
-            if (!conditionData.value.TryParseToEnum<TypeOfStatusEffect>(out var tos, true))
+            if (!conditionData.value.TryParseToEnum<TypeOfStatusEffect>(out var effect, true))
             {
                 return false;
             }
 
-            Value = tos;
+            Value = effect;
             return true;
         }
 
