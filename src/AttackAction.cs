@@ -11,7 +11,7 @@ namespace BAT
         private bool isInited = false;
         private CharacterPlacer[] placers;
         private List<BattleCharacter> targets = new List<BattleCharacter>();
-        private AttackAnimationController contr;
+        private AttackAnimationController animationController;
 
         public BattleCharacter BCharacter
         {

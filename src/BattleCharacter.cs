@@ -180,12 +180,12 @@ namespace BAT {
 			WhiteSetter.SetWhite(0f);
 			Renderer.enabled = false;
 			DeathAnimation.gameObject.SetActive(true);
-			var skrend = DeathAnimation.GetComponent<Renderer>();
-			skrend.enabled = true;
+			var deathRenderer = DeathAnimation.GetComponent<Renderer>();
+			deathRenderer.enabled = true;
 			// The death animation takes the same sorting as the body, so it draws at the same
 			// depth.
-			skrend.sortingLayerName = Renderer.sortingLayerName;
-			skrend.sortingOrder = Renderer.sortingOrder;
+			deathRenderer.sortingLayerName = Renderer.sortingLayerName;
+			deathRenderer.sortingOrder = Renderer.sortingOrder;
 		}
 		
 		public void Hide() {
@@ -999,16 +999,16 @@ namespace BAT {
 		/// Adds the stun without refreshing State. The flag appears at the next UpdateParameters or
 		/// UpdateEffects call.
 		/// </summary>
-		public static void Stun(BattleCharacter character, CharacterAttackResult charactResult) {
-			var stunResult = new sStatusEffect()
+		public static void Stun(BattleCharacter character, CharacterAttackResult result) {
+			var stunEffect = new sStatusEffect()
 			{
 				effectName = TypeOfStatusEffect.stunned.ToString(),
 				durationTurns = GameConstsManager.Instance.StunTurns
 			};
 
-			character.activeModifiers.statusEffects.Add(stunResult);
+			character.activeModifiers.statusEffects.Add(stunEffect);
 
-			charactResult.AddBuff(stunResult, TypeOfBuff.statusEffect, false);
+			result.AddBuff(stunEffect, TypeOfBuff.statusEffect, false);
 		}
 
 		private void MakeTurn() {

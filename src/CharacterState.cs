@@ -45,11 +45,11 @@ namespace BAT
             _stunChance = character.Attack?.stunChance ?? 0;
             _energy = character.AiTemplate != null && character.SpecialSpell != null ? character.CurrentEnergy : 0;
 
-            var m = character.activeModifiers;
+            var modifiers = character.activeModifiers;
             _modifiers = string.Format(CultureInfo.InvariantCulture,
                 "dmg {0}, def {1}, crit {2}, hp {3}, init {4}, atk {5}, dot {6}, status {7}",
-                m.damageBuffs.Count, m.defenseBuffs.Count, m.criticalBuffs.Count, m.healthBuffs.Count,
-                m.initiativeBuffs.Count, m.attackBuffs.Count, m.spellDamages.Count, m.statusEffects.Count);
+                modifiers.damageBuffs.Count, modifiers.defenseBuffs.Count, modifiers.criticalBuffs.Count, modifiers.healthBuffs.Count,
+                modifiers.initiativeBuffs.Count, modifiers.attackBuffs.Count, modifiers.spellDamages.Count, modifiers.statusEffects.Count);
         }
 
         public override string ToString()

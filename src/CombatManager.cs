@@ -247,10 +247,10 @@ namespace BAT
 				attackData.DeadEnemy = enemyTarget;
 
 			TotalAttackResult result;
-			var curItem = _isTutorialSequenceFinished ? null : _tutorialTurn;
+			var tutorialTurn = _isTutorialSequenceFinished ? null : _tutorialTurn;
 			// The tutorial step is passed to Apply only while the scripted sequence is still
 			// running.
-			result = magicItem.Apply(attackData, curItem);
+			result = magicItem.Apply(attackData, tutorialTurn);
 
 			EquipmentOnStrikeEffects(attackData, result);
 
@@ -560,13 +560,13 @@ namespace BAT
 					currentIndex = 0;
 				}
 
-				var charact = CombatCharacters[currentIndex];
-				if (!turnCharacters.Contains(charact))
+				var character = CombatCharacters[currentIndex];
+				if (!turnCharacters.Contains(character))
 				{
-					turnCharacters.Add(charact);
-					if (charact.IsAlive)
+					turnCharacters.Add(character);
+					if (character.IsAlive)
 					{
-						OnCharacterSelected(charact);
+						OnCharacterSelected(character);
 						return;
 					}
 				}
@@ -611,10 +611,10 @@ namespace BAT
 						break;
 					}
 
-					BattleCharacter targetTmp = CombatCharacters.FirstOrDefault(
+					BattleCharacter actor = CombatCharacters.FirstOrDefault(
 						x => x.IsAlive && x.DataId == _tutorialTurn.characterId);
 
-					if (targetTmp == null)
+					if (actor == null)
 					{
 						continue;
 					}
@@ -686,11 +686,11 @@ namespace BAT
 		{
 			int health = character.CurrentHealth;
 			character.StartOfTurn();
-			int posHealth = character.CurrentHealth - health;
-			if (posHealth != 0)
+			int healthChange = character.CurrentHealth - health;
+			if (healthChange != 0)
 			{
 				dotCharacter = character;
-				AttackAnimationController.Instance.AnimateDot(character, posHealth, OnDotAnimated);
+				AttackAnimationController.Instance.AnimateDot(character, healthChange, OnDotAnimated);
 			}
 			else
 			{
@@ -810,11 +810,11 @@ namespace BAT
 		/// Orders characters by side only. Characters on the same side compare equal, so List.Sort
 		/// may reorder them.
 		/// </summary>
-		private int SortCharactersByCommand(BattleCharacter b1, BattleCharacter b2)
+		private int SortCharactersByCommand(BattleCharacter first, BattleCharacter second)
 		{
-			if (b1.Field == b2.Field)
+			if (first.Field == second.Field)
 				return 0;
-			if (b1.Field == PlayerField)
+			if (first.Field == PlayerField)
 				return -1;
 
 			return 1;
@@ -883,12 +883,12 @@ namespace BAT
 			if (!IsEnemy && previousTarget != null && previousTarget.IsAlive)
 			{
 				selectedTarget = previousTarget;
-				var hasTaunt =
+				var taunter =
 					EnemyField.BattleCommand.FirstOrDefault(x => x.State.HasFlag(TypeOfStatusEffect.taunt));
 
-				if (hasTaunt != null && hasTaunt != selectedTarget && !selectedTarget.State.HasFlag(TypeOfStatusEffect.taunt))
+				if (taunter != null && taunter != selectedTarget && !selectedTarget.State.HasFlag(TypeOfStatusEffect.taunt))
 				{
-					selectedTarget = hasTaunt;
+					selectedTarget = taunter;
 				}
 
 				if (isHighlight)
@@ -1117,7 +1117,7 @@ namespace BAT
 			System.GC.Collect();
 		}
 
-		private void OnKilled(BattleCharacter bCharact)
+		private void OnKilled(BattleCharacter character)
 		{
 			killed++;
 		}
@@ -1357,7 +1357,7 @@ namespace BAT
 				AttackFinished(attackResult);
 		}
 
-		private void OnRiposteStarted(BattleCharacter charact)
+		private void OnRiposteStarted(BattleCharacter character)
 		{
 		}
 
@@ -1565,29 +1565,29 @@ namespace BAT
 				return null;
 			}
 
-			BattleCharacter component = rayIntersection.collider.GetComponent<BattleCharacter>();
-			if (component == null)
+			BattleCharacter character = rayIntersection.collider.GetComponent<BattleCharacter>();
+			if (character == null)
 			{
-				BattlefieldCell component2 = rayIntersection.collider.GetComponent<BattlefieldCell>();
-				if (component2 != null)
+				BattlefieldCell cell = rayIntersection.collider.GetComponent<BattlefieldCell>();
+				if (cell != null)
 				{
-					component = component2.BCharacter;
+					character = cell.BCharacter;
 				}
 			}
 
-			if (component == null)
+			if (character == null)
 			{
 				return null;
 			}
 
 			if (this.itemToUse.PriorityPart is sRevival)
 			{
-				if (component.IsAlive)
+				if (character.IsAlive)
 				{
 					return null;
 				}
 			}
-			else if (!component.IsAlive)
+			else if (!character.IsAlive)
 			{
 				return null;
 			}
@@ -1595,28 +1595,28 @@ namespace BAT
 			bool targetsEnemies = priorityTarget == TypeOfTarget.allEnemies || priorityTarget == TypeOfTarget.enemy;
 			if (targetsEnemies)
 			{
-				if (component.Field == EnemyField)
+				if (character.Field == EnemyField)
 				{
 					if (this.itemToUse.PriorityPart is sRevival)
 					{
-						return component;
+						return character;
 					}
 
-					BattleCharacter battleCharacter = this.EnemyField.AliveCharacters.FirstOrDefault((BattleCharacter x) => x.State.HasFlag(TypeOfStatusEffect.taunt));
-					if (battleCharacter == null)
+					BattleCharacter taunter = this.EnemyField.AliveCharacters.FirstOrDefault((BattleCharacter x) => x.State.HasFlag(TypeOfStatusEffect.taunt));
+					if (taunter == null)
 					{
-						return component;
+						return character;
 					}
 
-					if (component.State.HasFlag(TypeOfStatusEffect.taunt))
+					if (character.State.HasFlag(TypeOfStatusEffect.taunt))
 					{
-						return component;
+						return character;
 					}
 				}
 			}
-			else if (component.Field == PlayerField)
+			else if (character.Field == PlayerField)
 			{
-				return component;
+				return character;
 			}
 
 			return null;

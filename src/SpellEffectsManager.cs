@@ -45,20 +45,20 @@ namespace BAT
         /// </summary>
         public T GetPart<T>(sMagicEffect data) where T : sLeveled
         {
-            var t = sData.GetType();
-            var field = t.GetField(data.effectType, flags);
+            var dataType = sData.GetType();
+            var field = dataType.GetField(data.effectType, flags);
             if (field == null)
             {
                 Debug.LogErrorFormat("{0}: No effect with effectType \"{1}\"", ConfigName, data.effectType);
                 return null;
             }
-            var v = field.GetValue(sData);
-            var model = GetPart(data, ((List<T>)v));
+            var value = field.GetValue(sData);
+            var model = GetPart(data, ((List<T>)value));
             // Returns a copy so callers can change it without touching the table.
             model = SData.Copy(model);
-            var p = model as sMagicPart;
-            if (p != null)
-                p.priority = data.priority;
+            var magicPart = model as sMagicPart;
+            if (magicPart != null)
+                magicPart.priority = data.priority;
             return model;
         }
 
@@ -68,15 +68,15 @@ namespace BAT
         /// </summary>
         public T GetPart<T>(string effectId, string effectType, int level) where T : sLeveled
         {
-            var t = sData.GetType();
-            var field = t.GetField(effectType, flags);
+            var dataType = sData.GetType();
+            var field = dataType.GetField(effectType, flags);
             if (field == null)
             {
                 Debug.LogErrorFormat("{0}: No effect with effectType \"{1}\"", ConfigName, effectType);
                 return null;
             }
-            var v = field.GetValue(sData);
-            var list = ((List<T>)v);
+            var value = field.GetValue(sData);
+            var list = ((List<T>)value);
             var model = list.FirstOrDefault(x => x.level == level && x.effectId == effectId);
             model = SData.Copy(model);
             return model;

@@ -23,8 +23,8 @@ namespace BAT
 
         public void SetData(object data)
         {
-            var d = data as sSpellsManager;
-            sData = SData.Copy(d);
+            var spellsData = data as sSpellsManager;
+            sData = SData.Copy(spellsData);
         }
 
         public string ConfigName => "spells";
@@ -32,14 +32,14 @@ namespace BAT
 
         public sMagicItem GetSpellWithoutInit(string dataId)
         {
-            var d = sData.spells.FirstOrDefault(x => x.dataId == dataId);
-            if (d == null)
+            var spell = sData.spells.FirstOrDefault(x => x.dataId == dataId);
+            if (spell == null)
             {
                 Debug.LogErrorFormat("{0}. No spell for id: {1}", ConfigName, dataId);
                 return null;
             }
-            d = SData.Copy(d);
-            return d;
+            spell = SData.Copy(spell);
+            return spell;
         }
 
         /// <summary>
@@ -47,9 +47,9 @@ namespace BAT
         /// </summary>
         public sMagicItem GetSpell(string dataId)
         {
-            sMagicItem d = GetSpellWithoutInit(dataId);
-            d.Init();
-            return d;
+            sMagicItem spell = GetSpellWithoutInit(dataId);
+            spell.Init();
+            return spell;
         }
 
         /// <summary>
@@ -58,16 +58,16 @@ namespace BAT
         /// </summary>
         public sMagicItem GetSpell(sCharacter character, string spellType)
         {
-            var d = sData.spells.FirstOrDefault(x => x.spellType == spellType && character.spells.Contains(x.dataId));
-            if (d == null)
+            var spell = sData.spells.FirstOrDefault(x => x.spellType == spellType && character.spells.Contains(x.dataId));
+            if (spell == null)
             {
                 Debug.LogWarningFormat("{0}: Character {1} has no spells type of {2} ", ConfigName, character.dataId, spellType);
                 return null;
             }
             // Init runs on the copy, so the shared table entry stays uninitialised.
-            d = SData.Copy(d);
-            d.Init();
-            return d;
+            spell = SData.Copy(spell);
+            spell.Init();
+            return spell;
         }
     }
 }

@@ -12,22 +12,22 @@ namespace BAT
         public float accuracy;
         public float stunChance;
 
-        public static sAttackMod operator +(sAttackMod arg1, sAttackMod arg2)
+        public static sAttackMod operator +(sAttackMod left, sAttackMod right)
         {
-            return Sum(arg1, arg2 == null ? 0f : arg2.accuracy, arg2 == null ? 0f : arg2.stunChance);
+            return Sum(left, right == null ? 0f : right.accuracy, right == null ? 0f : right.stunChance);
         }
 
-        public static sAttackMod operator +(sAttackMod arg1, sAttackBuff arg2)
+        public static sAttackMod operator +(sAttackMod left, sAttackBuff right)
         {
-            return Sum(arg1, arg2 == null ? 0f : arg2.accuracy, arg2 == null ? 0f : arg2.stunChance);
+            return Sum(left, right == null ? 0f : right.accuracy, right == null ? 0f : right.stunChance);
         }
 
-        private static sAttackMod Sum(sAttackMod arg1, float accuracy, float stunChance)
+        private static sAttackMod Sum(sAttackMod mod, float accuracy, float stunChance)
         {
             return new sAttackMod()
             {
-                accuracy = (arg1 == null ? 0f : arg1.accuracy) + accuracy,
-                stunChance = (arg1 == null ? 0f : arg1.stunChance) + stunChance
+                accuracy = (mod == null ? 0f : mod.accuracy) + accuracy,
+                stunChance = (mod == null ? 0f : mod.stunChance) + stunChance
             };
         }
     }

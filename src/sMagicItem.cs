@@ -27,7 +27,7 @@ namespace BAT
 
         private int _currentEnergy = 0;
 
-        private sAttackMod _aMod;
+        private sAttackMod _attackMod;
         private int _maxCooldown;
         private sMagicPart priorityPart = null;
 
@@ -73,8 +73,8 @@ namespace BAT
         {
             foreach (sMagicEffect data in activeEffects)
             {
-				sMagicEffect eff = effects.FirstOrDefault(x=>x.effectId == data.effectId);
-                if (eff != null)
+				sMagicEffect effect = effects.FirstOrDefault(x=>x.effectId == data.effectId);
+                if (effect != null)
                     AddMagicPart(data);
             }
         }
@@ -373,8 +373,8 @@ namespace BAT
             sCritical criticalTotal = new sCritical();
             criticalTotal += sender.Critical;
 
-            _aMod = new sAttackMod();
-            _aMod += attackData.Self.Attack;
+            _attackMod = new sAttackMod();
+            _attackMod += attackData.Self.Attack;
 
             // While silenced, casting the character's own attack spell uses only the first damage
             // part with priority above 0, scaled by the sender's damage, critical, weakness and
@@ -420,7 +420,7 @@ namespace BAT
                 // The armour-piercing coefficient is clamped to the range 0..1.
                 damage.ApCoef = Mathf.Clamp01(criticalTotal.apCoef);
 
-                AddBuff(damage, _aMod.accuracy, attackData, result);
+                AddBuff(damage, _attackMod.accuracy, attackData, result);
 
                 return result;
             }
@@ -452,11 +452,11 @@ namespace BAT
             {
                 if (!mod.IsRecharged())
                     continue;
-                _aMod += mod;
-                _aMod.CurrentEnergy = 0;
+                _attackMod += mod;
+                _attackMod.CurrentEnergy = 0;
             }
 
-            float accuracy = _aMod.accuracy;
+            float accuracy = _attackMod.accuracy;
             if (sender.State.HasFlag(TypeOfStatusEffect.blinded))
             {
                 accuracy += GameConstsManager.Instance.BlindedAccuracy;
@@ -540,11 +540,11 @@ namespace BAT
                 AddBuff(cBuff, accuracy, attackData, result);
             }
 
-            foreach (sAttackBuff cBuff in attackBuffs)
+            foreach (sAttackBuff attackBuff in attackBuffs)
             {
-                if (!cBuff.IsRecharged())
+                if (!attackBuff.IsRecharged())
                     continue;
-                AddBuff(cBuff, accuracy, attackData, result);
+                AddBuff(attackBuff, accuracy, attackData, result);
             }
 
             foreach (sHealthBuff hBuff in healthBuffs)
@@ -770,8 +770,8 @@ namespace BAT
                 if (charResult.Affection == TypeOfAffection.resisted && !buff.IsPositive())
                 {
 
-                    var d = buff as sSpellDamage;
-                    if (d == null || d.durationTurns > 1)
+                    var spellDamage = buff as sSpellDamage;
+                    if (spellDamage == null || spellDamage.durationTurns > 1)
                         return;
                 }
             }
@@ -800,9 +800,9 @@ namespace BAT
                     if (!target.State.HasFlag(TypeOfStatusEffect.stunned) && ProvideDamage && TutorialManager.Instance.IsHardFinished)
                     {
                         float dodgeChance = target.DodgeChance - accuracy;
-                        float rnd = UnityEngine.Random.value;
+                        float dodgeRoll = UnityEngine.Random.value;
 
-                        if (rnd < dodgeChance)
+                        if (dodgeRoll < dodgeChance)
                         {
                             charResult.Affection = TypeOfAffection.dodge;
                             // The dodge streak only grows for targets that are not on the player's
@@ -838,14 +838,14 @@ namespace BAT
                         // (durationTurns of 1 or less). All other negative parts stop here.
                         if (!buff.IsPositive())
                         {
-                            var d = buff as sSpellDamage;
-                            if (d == null || d.durationTurns > 1)
+                            var spellDamage = buff as sSpellDamage;
+                            if (spellDamage == null || spellDamage.durationTurns > 1)
                                 return;
                         }
                     }
                 }
             }
-            target.AddBuff(buff, charResult, self, _aMod);
+            target.AddBuff(buff, charResult, self, _attackMod);
         }
 
         #region Parts
@@ -906,9 +906,9 @@ namespace BAT
                 _maxCooldown = part.cooldown;
                 _currentEnergy = _maxCooldown;
 
-                foreach (sLeveled e in _allEffects)
+                foreach (sLeveled effect in _allEffects)
                 {
-                    e.CurrentEnergy = _maxCooldown;
+                    effect.CurrentEnergy = _maxCooldown;
                 }
             }
             else
