@@ -185,9 +185,9 @@ namespace BAT
                 color = HealColor;
             }
 
-            AffectionText e = effectTexts.Count == 0 ? CreateEffectText() : effectTexts[0];
-            e.Init(target, str, color, finishCallback);
-            e.SetEffectTextPosition(TextPosY.Evaluate(0), TextAlpha.Evaluate(0), TextScale.Evaluate(0));
+            AffectionText effectText = effectTexts.Count == 0 ? CreateEffectText() : effectTexts[0];
+            effectText.Init(target, str, color, finishCallback);
+            effectText.SetEffectTextPosition(TextPosY.Evaluate(0), TextAlpha.Evaluate(0), TextScale.Evaluate(0));
 
             for (int effectTextIndex = 1; effectTextIndex < effectTexts.Count; effectTextIndex++)
             {
@@ -252,10 +252,10 @@ namespace BAT
             int i = 0;
             for (int targetsIndex = 0; targetsIndex < placers.Length; targetsIndex++)
             {
-                CharacterPlacer t = placers[targetsIndex];
-                if (t.IsEmpty || !attackResult.mainTargets.Contains(t.TargetCharacter))
+                CharacterPlacer placer = placers[targetsIndex];
+                if (placer.IsEmpty || !attackResult.mainTargets.Contains(placer.TargetCharacter))
                     continue;
-                var target = t.TargetCharacter;
+                var target = placer.TargetCharacter;
 
                 // Pool grows lazily: index i equals Count only when every existing instance is
                 // already in use this hit.
@@ -277,7 +277,7 @@ namespace BAT
                         position = target.Transf;
                         break;
                 }
-                hitAnim.Play(hit, position, t.sortingLayerName, t.DrawOrder + shift);
+                hitAnim.Play(hit, position, placer.sortingLayerName, placer.DrawOrder + shift);
                 i++;
             }
 
@@ -364,20 +364,20 @@ namespace BAT
 
             target.CurrentHealth -= life;
 
-            AffectionText e = Instantiate(EffectTextPrefab);
-            e.transform.SetParent(EffectTextPrefab.transform.parent, false);
+            AffectionText effectText = Instantiate(EffectTextPrefab);
+            effectText.transform.SetParent(EffectTextPrefab.transform.parent, false);
             // Tap texts are kept apart from the pool and destroyed when the attack finishes.
-            tapEffectTexts.Add(e);
+            tapEffectTexts.Add(effectText);
 
-            e.Init(target, life.ToString(), color);
-            e.SetEffectTextPosition(TextPosY.Evaluate(0), TextAlpha.Evaluate(0), TextScale.Evaluate(0));
+            effectText.Init(target, life.ToString(), color);
+            effectText.SetEffectTextPosition(TextPosY.Evaluate(0), TextAlpha.Evaluate(0), TextScale.Evaluate(0));
 
             float angle = 1;
             float move = UnityEngine.Random.Range(1.0f, 5.0f);
             float alpha = 1;
             float scale = TextScale.Evaluate(angle);
 
-            e.SetEffectTextPosition(0, alpha, scale);
+            effectText.SetEffectTextPosition(0, alpha, scale);
         }
 
         private void SetAffectionText()
@@ -399,9 +399,9 @@ namespace BAT
                     continue;
 
                 // Reuses pooled texts in order and creates one only when the pool is exhausted.
-                AffectionText e = i == effectTexts.Count ? CreateEffectText() : effectTexts[i];
-                e.Init(target, str, color);
-                e.SetEffectTextPosition(TextPosY.Evaluate(0), TextAlpha.Evaluate(0), TextScale.Evaluate(0));
+                AffectionText effectText = i == effectTexts.Count ? CreateEffectText() : effectTexts[i];
+                effectText.Init(target, str, color);
+                effectText.SetEffectTextPosition(TextPosY.Evaluate(0), TextAlpha.Evaluate(0), TextScale.Evaluate(0));
                 i++;
             }
             for (int effectTextIndex = i; effectTextIndex < effectTexts.Count; effectTextIndex++)
@@ -412,10 +412,10 @@ namespace BAT
 
         private AffectionText CreateEffectText()
         {
-            AffectionText ct = Instantiate(EffectTextPrefab);
-            ct.transform.SetParent(EffectTextPrefab.transform.parent, false);
-            effectTexts.Add(ct);
-            return ct;
+            AffectionText effectText = Instantiate(EffectTextPrefab);
+            effectText.transform.SetParent(EffectTextPrefab.transform.parent, false);
+            effectTexts.Add(effectText);
+            return effectText;
         }
 
         private void Update()
@@ -440,14 +440,14 @@ namespace BAT
                 factor = (Time.time - hitInitTime) * Singleton<TimeManager>.Instance.AnimationSpeed / BlinkingTime;
                 factor = BlinkingCurve.Evaluate(factor);
 
-                foreach (var t in placers)
+                foreach (var placer in placers)
                 {
                     // The attacker and unaffected placers are skipped, so only hit characters
                     // flash white.
-                    if (t.IsEmpty || t.TargetCharacter == mainCharacter || !t.IsAffected)
+                    if (placer.IsEmpty || placer.TargetCharacter == mainCharacter || !placer.IsAffected)
                         continue;
 
-                    t.WhiteSetter.SetWhite(factor);
+                    placer.WhiteSetter.SetWhite(factor);
                 }
             }
             else if (time > finishTime)
@@ -455,12 +455,12 @@ namespace BAT
                 factor = 0;
                 isHitInited = false;
                 // Reset skips IsAffected, clearing white on every occupied non-attacker placer.
-                foreach (var t in placers)
+                foreach (var placer in placers)
                 {
-                    if (t.IsEmpty || t.TargetCharacter == mainCharacter)
+                    if (placer.IsEmpty || placer.TargetCharacter == mainCharacter)
                         continue;
 
-                    t.WhiteSetter.SetWhite(factor);
+                    placer.WhiteSetter.SetWhite(factor);
                 }
             }
         }
@@ -478,8 +478,8 @@ namespace BAT
                 // All pooled texts are hidden; Hide fires each text's callback once, such as the
                 // AnimateDot finish.
                 isEffectTextStarted = false;
-                foreach (var et in effectTexts)
-                    et.Hide();
+                foreach (var effectText in effectTexts)
+                    effectText.Hide();
             }
             else
             {
@@ -617,8 +617,8 @@ namespace BAT
         {
             isPositive = false;
             // With no target the self cast state is used and treated as positive, so no flash.
-            BattleCharacter tg = attackResult.mainTargets.FirstOrDefault();
-            if (tg == null)
+            BattleCharacter mainTarget = attackResult.mainTargets.FirstOrDefault();
+            if (mainTarget == null)
             {
                 Debug.LogWarningFormat("NO TARGET! Character: {0} Spell: {1}", mainCharacter.DataId, attackResult.magicItem.dataId);
                 animationName = Singleton<CombatManager>.Instance.IsEnemy ? EnemyONE : PlayerONE;
@@ -626,7 +626,7 @@ namespace BAT
             }
             else if (mainCharacter.Field == Singleton<CombatManager>.Instance.PlayerField)
             {
-                if (tg.Field == Singleton<CombatManager>.Instance.EnemyField)//Главный игрок vs Главный противник
+                if (mainTarget.Field == Singleton<CombatManager>.Instance.EnemyField)//Главный игрок vs Главный противник
                 {
                     // More than two targets use the FOUR layout.
                     if (attackResult.mainTargets.Count > 2)
@@ -664,7 +664,7 @@ namespace BAT
                     }
                     else if (attackResult.mainTargets.Count == 1)
                     {
-                        if (tg == mainCharacter)
+                        if (mainTarget == mainCharacter)
                         {
                             animationName = PlayerONE;
                         }
@@ -687,7 +687,7 @@ namespace BAT
                     }
                     else if (attackResult.mainTargets.Contains(mainCharacter))
                     {
-                        tg = attackResult.mainTargets.FirstOrDefault(x => x != mainCharacter);
+                        mainTarget = attackResult.mainTargets.FirstOrDefault(x => x != mainCharacter);
                         Point delta = attackResult.mainTargets[0].Cell.Position - mainCharacter.Cell.Position;
                         if (delta.X != 0 && delta.Y != 0)
                         {
@@ -712,7 +712,7 @@ namespace BAT
             }
             else
             {
-                if (tg.Field == Singleton<CombatManager>.Instance.EnemyField)//Главный противник (+) любой_союзник
+                if (mainTarget.Field == Singleton<CombatManager>.Instance.EnemyField)//Главный противник (+) любой_союзник
                 {
                     if (attackResult.mainTargets.Count > 2)
                     {
@@ -720,7 +720,7 @@ namespace BAT
                     }
                     else if (attackResult.mainTargets.Count == 1)
                     {
-                        if (tg == mainCharacter)
+                        if (mainTarget == mainCharacter)
                         {
                             animationName = EnemyONE;
                         }
@@ -792,12 +792,12 @@ namespace BAT
                 }
             }
 
-            int pos = GetPlacerOrder(mainCharacter, isPositive);
+            int placerOrder = GetPlacerOrder(mainCharacter, isPositive);
             // For hostile attacks the attacker always takes the placer with Order 0.
-            pos = isPositive ? pos : 0;
+            placerOrder = isPositive ? placerOrder : 0;
             // First throws if no placer has the order, so the scene must provide every order
             // GetPlacerOrder can return.
-            var placer = placers.First(x => x.Order == pos);
+            var placer = placers.First(x => x.Order == placerOrder);
             placer.SetTarget(mainCharacter);
 
             for (int targetsIndex = 0; targetsIndex < attackResult.mainTargets.Count; targetsIndex++)
@@ -805,9 +805,9 @@ namespace BAT
                 BattleCharacter target = attackResult.mainTargets[targetsIndex];
                 if (target == mainCharacter)
                     continue;
-                int ind = GetPlacerOrder(target, isPositive);
-                CharacterPlacer place = placers.First(x => x.Order == ind);
-                place.SetTarget(target);
+                int targetOrder = GetPlacerOrder(target, isPositive);
+                CharacterPlacer targetPlacer = placers.First(x => x.Order == targetOrder);
+                targetPlacer.SetTarget(target);
 
                 var charResult = attackResult.charResults.FirstOrDefault(x => x.Character == target);
                 // Targets without a result keep their previous IsAffected value.
@@ -815,7 +815,7 @@ namespace BAT
                     continue;
 
                 // Resisted targets count as affected only when health actually changed.
-                place.IsAffected = charResult.Affection == TypeOfAffection.affected
+                targetPlacer.IsAffected = charResult.Affection == TypeOfAffection.affected
                     || (charResult.Affection == TypeOfAffection.resisted && charResult.DeltaHealth != 0);
             }
         }
@@ -824,9 +824,9 @@ namespace BAT
         /// Maps cell numbers 0 to 3 to placer orders; friendly slots sit one lower to free slot 0
         /// for the caster. Other cells map to 5.
         /// </summary>
-        private int GetPlacerOrder(BattleCharacter bCharact, bool isPositive)
+        private int GetPlacerOrder(BattleCharacter character, bool isPositive)
         {
-            switch (bCharact.Cell.Number)
+            switch (character.Cell.Number)
             {
                 case 0: return isPositive ? 1 : 2;
                 case 1: return isPositive ? 0 : 1;

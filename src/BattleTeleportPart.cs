@@ -56,19 +56,19 @@ namespace BAT
                 case TypeOfTeleportState.Out:
                     for (int i = 0; i < charsData.Count; i++)
                     {
-                        var el = charsData[i];
+                        var charData = charsData[i];
                         // Each fighter gets its own start time, between now and now plus
                         // StartDelayRange seconds.
-                        el.startTime = currentTime + Random.Range(0f, StartDelayRange);
-                        el.State = TypeOfPartState.idle;
+                        charData.startTime = currentTime + Random.Range(0f, StartDelayRange);
+                        charData.State = TypeOfPartState.idle;
                     }
                     break;
                 case TypeOfTeleportState.In:
                     for (int i = 0; i < charsData.Count; i++)
                     {
-                        var el = charsData[i];
-                        el.startTime = currentTime + Random.Range(0f, StartDelayRange);
-                        el.State = TypeOfPartState.idle;
+                        var charData = charsData[i];
+                        charData.startTime = currentTime + Random.Range(0f, StartDelayRange);
+                        charData.State = TypeOfPartState.idle;
                     }
                     break;
             }
@@ -110,10 +110,10 @@ namespace BAT
         private List<CharAnimData> charsData = new List<CharAnimData>();
         private int _charactersCount = 0;
 
-        protected void InitCharactersData(List<BattleCharacter> bCharacts)
+        protected void InitCharactersData(List<BattleCharacter> characters)
         {
             _charactersCount = 0;
-            foreach (var battleCharacter in bCharacts)
+            foreach (var battleCharacter in characters)
             {
                 if (battleCharacter.IsAlive)
                 {
@@ -346,12 +346,12 @@ namespace BAT
                     float currentTime = Time.time;
                     for (int i = 0; i < charsData.Count; i++)
                     {
-                        var el = charsData[i];
+                        var charData = charsData[i];
                         // Delays are stored as offsets and become absolute times here, when the
                         // part enters inProgress. This is why InitCharactersData must run before
                         // State is set.
-                        el.startTime += currentTime;
-                        el.State = TypeOfPartState.idle;
+                        charData.startTime += currentTime;
+                        charData.State = TypeOfPartState.idle;
                     }
                     break;
                 case TypeOfPartState.finished:
@@ -373,19 +373,19 @@ namespace BAT
         private List<CharAnimationData> charsData = new List<CharAnimationData>();
         private float maxDelay;
 
-        protected void InitCharactersData(List<BattleCharacter> bCharacts)
+        protected void InitCharactersData(List<BattleCharacter> characters)
         {
-            for (int i = 0; i < bCharacts.Count; i++)
+            for (int i = 0; i < characters.Count; i++)
             {
-                BattleCharacter bCharact = bCharacts[i];
+                BattleCharacter character = characters[i];
 
-                if (bCharact.IsAlive)
+                if (character.IsAlive)
                 {
                     var newData = new CharAnimationData();
-                    newData.BCharacter = bCharact;
+                    newData.BCharacter = character;
 
                     // A fighter with no entry for its cell gets a straight walk-in with no delay.
-                    var charData = sData.positions.FirstOrDefault(x => x.position == bCharact.Cell.Number);
+                    var charData = sData.positions.FirstOrDefault(x => x.position == character.Cell.Number);
                     if (charData == null)
                     {
                         charData = new sPlayerInItem()
@@ -428,8 +428,8 @@ namespace BAT
 
                         var renderer = teleportSpine.GetComponent<Renderer>();
 
-                        renderer.sortingLayerName = bCharact.Renderer.sortingLayerName;
-                        renderer.sortingOrder = bCharact.Renderer.sortingOrder + 1;
+                        renderer.sortingLayerName = character.Renderer.sortingLayerName;
+                        renderer.sortingOrder = character.Renderer.sortingOrder + 1;
                     }
 
                     charsData.Add(newData);
@@ -437,7 +437,7 @@ namespace BAT
                 else
                 {
                     // Dead fighters are hidden for the whole entry.
-                    bCharact.Hide();
+                    character.Hide();
                 }
             }
         }

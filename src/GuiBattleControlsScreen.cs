@@ -499,8 +499,8 @@ namespace BAT
             CancelButton.gameObject.SetActive (true);
             AutoBattleToggle.interactable = false;
 
-            sConsumable sc = Singleton<ConsumablesManager>.Instance.GetConsumable (slot.Slot.itemId);
-            Singleton<CombatManager>.Instance.MakeConsumableTurn (sc);
+            sConsumable consumable = Singleton<ConsumablesManager>.Instance.GetConsumable (slot.Slot.itemId);
+            Singleton<CombatManager>.Instance.MakeConsumableTurn (consumable);
         }
 
         protected void OnCancelClick ()

@@ -34,7 +34,7 @@ namespace BAT
         /// Enum values are read once per bar so each refresh of the marks does not allocate a new
         /// array.
         /// </summary>
-        private Array stEffects = Enum.GetValues(typeof(TypeOfStatusEffect));
+        private Array statusEffectValues = Enum.GetValues(typeof(TypeOfStatusEffect));
 
         public BattleCharacter Character
         {
@@ -71,7 +71,7 @@ namespace BAT
             if (_character != null && _character.IsAlive)
             {
                 var effectMask = _character.State;
-                foreach (TypeOfStatusEffect value in stEffects)
+                foreach (TypeOfStatusEffect value in statusEffectValues)
                 {
                     if (!effectMask.HasFlag(value))
                         continue;
@@ -230,10 +230,10 @@ namespace BAT
         /// The thinking icon is shown only for this bar's own fighter on the enemy field while it
         /// is in the Thinking state; any other state change hides it.
         /// </summary>
-        private void OnEffectStateChanged(BattleCharacter bCharact, TypeOfActionState state)
+        private void OnEffectStateChanged(BattleCharacter character, TypeOfActionState state)
         {
-            if (state == TypeOfActionState.Thinking && Character == bCharact &&
-                bCharact.Field == Singleton<CombatManager>.Instance.EnemyField)
+            if (state == TypeOfActionState.Thinking && Character == character &&
+                character.Field == Singleton<CombatManager>.Instance.EnemyField)
                 ThinkingImage.enabled = true;
             else
                 ThinkingImage.enabled = false;
@@ -289,9 +289,9 @@ namespace BAT
             {
                 BattleCharacter_HealthChanged(character, 0, 0);
 
-                var anyAlive = _character != null && _character.IsAlive;
+                var isAlive = _character != null && _character.IsAlive;
 
-                if (anyAlive)
+                if (isAlive)
                 {
                     HealthBar.IsEnemy =
                         _character.Field == Singleton<CombatManager>.Instance.EnemyField;
@@ -318,10 +318,10 @@ namespace BAT
         /// plus sign in the heal colour, a negative one keeps its minus sign in the damage colour,
         /// and zero leaves the text unchanged.
         /// </summary>
-        private void BattleCharacter_HealthChanged(BattleCharacter bCharact, int dif, int newValue)
+        private void BattleCharacter_HealthChanged(BattleCharacter character, int dif, int newValue)
         {
-            var anyAlive = _character != null && _character.IsAlive;
-            if (!anyAlive)
+            var isAlive = _character != null && _character.IsAlive;
+            if (!isAlive)
             {
                 this.gameObject.SetActive(false);
                 return;

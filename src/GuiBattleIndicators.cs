@@ -100,27 +100,27 @@ namespace BAT
             Subscribe();
 
             var activeBarsCount = 0;
-            foreach (BattleCharacter iBattleCharact in Manager.PlayerField.BattleCommand)
+            foreach (BattleCharacter character in Manager.PlayerField.BattleCommand)
             {
-                if (iBattleCharact == null || iBattleCharact.Cell == null)
+                if (character == null || character.Cell == null)
                     continue;
 
                 var healthBar = activeBarsCount >= _healthBars.Count
                     ? CreateHealthBar()
                     : _healthBars[activeBarsCount];
 
-                healthBar.Init(iBattleCharact);
+                healthBar.Init(character);
                 activeBarsCount++;
             }
 
 
-            foreach (var iBattleCharact in Manager.EnemyField.BattleCommand)
+            foreach (var character in Manager.EnemyField.BattleCommand)
             {
                 var healthBar = activeBarsCount >= _healthBars.Count
                     ? CreateHealthBar()
                     : _healthBars[activeBarsCount];
 
-                healthBar.Init(iBattleCharact);
+                healthBar.Init(character);
                 activeBarsCount++;
             }
 

@@ -40,9 +40,9 @@ namespace BAT
             builder.AppendLine($"{LocalizationManager.Instance.GetTranslation(spell.PriorityTarget.ToString())}");
             builder.AppendLine($"{LocalizationManager.Instance.GetTranslation("EFFECTS")}: ");
             // One line per effect, keyed by effect id; no effects leaves just the header.
-            foreach (var e in spell.effects)
+            foreach (var effect in spell.effects)
             {
-                builder.AppendLine($"{LocalizationManager.Instance.GetTranslation(e.effectId)}");
+                builder.AppendLine($"{LocalizationManager.Instance.GetTranslation(effect.effectId)}");
             }
             Description.text = builder.ToString();
         }

@@ -95,16 +95,16 @@ namespace BAT
             ReturnToPool(animation);
         }
 
-        public void ReturnToPool(StatusEffectAnimation obj)
+        public void ReturnToPool(StatusEffectAnimation animation)
         {
-            // The pool key is obj.StatusEffect, so it must equal the name later passed to
+            // The pool key is animation.StatusEffect, so it must equal the name later passed to
             // GetObject for the instance to be reused.
-            pool.AddSafelyInList(obj.StatusEffect, obj);
-            obj.transform.SetParent(transform, false);
+            pool.AddSafelyInList(animation.StatusEffect, animation);
+            animation.transform.SetParent(transform, false);
 
-            obj.transform.SetParent(transform, false);
+            animation.transform.SetParent(transform, false);
 
-            obj.gameObject.SetActive(false);
+            animation.gameObject.SetActive(false);
         }
 
         public void HideActive()
@@ -160,16 +160,16 @@ namespace BAT
 
             for (int i = 0; i < character.activeModifiers.statusEffects.Count; i++)
             {
-                var se = character.activeModifiers.statusEffects[i];
-                if (se == null)
+                var statusEffect = character.activeModifiers.statusEffects[i];
+                if (statusEffect == null)
                 {
                     return;
                 }
 
-                var foundAnimation = activeAnimations.FirstOrDefault(x => x.StatusEffect == se.effectName);
+                var foundAnimation = activeAnimations.FirstOrDefault(x => x.StatusEffect == statusEffect.effectName);
                 if (foundAnimation == null)
                 {
-                    AddAnimation(character, animationsToShow, activeAnimations, se.effectName);
+                    AddAnimation(character, animationsToShow, activeAnimations, statusEffect.effectName);
                 }
             }
 
@@ -289,7 +289,7 @@ namespace BAT
         {
             _charactersLeft = 0;
             _activeCallback = callback;
-            var aliveChar = new List<BattleCharacter>();
+            var aliveCharacters = new List<BattleCharacter>();
 
             foreach (var character in characters)
             {
@@ -297,16 +297,16 @@ namespace BAT
                 {
                     continue;
                 }
-                aliveChar.Add(character);
+                aliveCharacters.Add(character);
                 UpdateAnimations(character);
             }
 
             // Set only after every queue is built and before any queue starts. This way a queue
             // that finishes synchronously cannot bring the count to zero early. For example, with
             // 3 alive fighters the callback fires after the third queue drains.
-            _charactersLeft = aliveChar.Count;
+            _charactersLeft = aliveCharacters.Count;
 
-            foreach (var character in aliveChar)
+            foreach (var character in aliveCharacters)
             {
                 ShowAnimations(character);
             }
