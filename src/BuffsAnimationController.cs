@@ -10,20 +10,18 @@ namespace BAT
 	/// </summary>
 	public class BuffsAnimationController : Singleton<BuffsAnimationController>
 	{
-		// Fields
-		public BAT.BuffsAnimationPool PositivePool;
-		public BAT.BuffsAnimationPool NegativePool;
-		private System.Action callback;
-		private readonly System.Collections.Generic.List<BAT.BuffsBattleAnimation> activeAnimations;
-		private System.Collections.Generic.List<BAT.BuffsAnimationController.AnimData> animDatas;
-		private readonly System.Collections.Generic.Dictionary<string, string> localizations;
+		public BuffsAnimationPool PositivePool;
+		public BuffsAnimationPool NegativePool;
+		private Action callback;
+		private readonly List<BuffsBattleAnimation> activeAnimations;
+		private List<AnimData> animDatas;
+		private readonly Dictionary<string, string> localizations;
 
-		// Methods
 		public BuffsAnimationController()
 		{
-			this.activeAnimations = new System.Collections.Generic.List<BuffsBattleAnimation>();
-			this.animDatas = new System.Collections.Generic.List<BAT.BuffsAnimationController.AnimData>();
-			this.localizations = new System.Collections.Generic.Dictionary<string, string>();
+			activeAnimations = new List<BuffsBattleAnimation>();
+			animDatas = new List<AnimData>();
+			localizations = new Dictionary<string, string>();
 		}
 
 		/// <summary>
@@ -32,13 +30,13 @@ namespace BAT
 		/// </summary>
 		public string GetTranslation(string key)
 		{
-			if (this.localizations.ContainsKey(key))
+			if (localizations.ContainsKey(key))
 			{
-				return this.localizations[key];
+				return localizations[key];
 			}
 
 			string translation = Singleton<LocalizationManager>.Instance.GetTranslation(key);
-			this.localizations.Add(key, translation);
+			localizations.Add(key, translation);
 			return translation;
 		}
 
@@ -48,33 +46,33 @@ namespace BAT
 		/// </summary>
 		private void RemoveOld()
 		{
-			for (int index = this.activeAnimations.Count - 1; index >= 0; index--)
+			for (int index = activeAnimations.Count - 1; index >= 0; index--)
 			{
-				BAT.BuffsBattleAnimation animation = this.activeAnimations[index];
-				animation.StateChanged -= this.OnAnimStateChanged;
+				BuffsBattleAnimation animation = activeAnimations[index];
+				animation.StateChanged -= OnAnimStateChanged;
 				if (animation.IsPositive)
 				{
-					this.PositivePool.ReturnToPool(animation);
+					PositivePool.ReturnToPool(animation);
 				}
 				else
 				{
-					this.NegativePool.ReturnToPool(animation);
+					NegativePool.ReturnToPool(animation);
 				}
 
-				this.activeAnimations.RemoveAt(index);
+				activeAnimations.RemoveAt(index);
 			}
 
-			this.animDatas.Clear();
+			animDatas.Clear();
 		}
 
-		public void Animate(BAT.TotalAttackResult result, System.Action animatedCallback)
+		public void Animate(TotalAttackResult result, Action animatedCallback)
 		{
 			// Replaced on every call, so only the latest caller is notified.
-			this.callback = animatedCallback;
-			this.RemoveOld();
+			callback = animatedCallback;
+			RemoveOld();
 			for (int index = 0; index < result.charResults.Count; index++)
 			{
-				BAT.CharacterAttackResult charResult = result.charResults[index];
+				CharacterAttackResult charResult = result.charResults[index];
 				// Characters at zero health or with no applied effects get no animation.
 				if (charResult.ResultHealh == 0 || charResult.BuffsApplied.Count == 0)
 				{
@@ -90,34 +88,34 @@ namespace BAT
 					continue;
 				}
 
-				BAT.BattleCharacter character = charResult.Character;
-				BAT.BuffsAnimationController.AnimData animData = new BAT.BuffsAnimationController.AnimData();
+				BattleCharacter character = charResult.Character;
+				AnimData animData = new AnimData();
 				animData.character = character;
 				animData.positive = positive;
 				animData.negative = negative;
 				// Finished animations find their entry by this id, so two results for the same
 				// character would share one lookup and the first match wins.
 				animData.charInstanceId = character.InstanceId;
-				this.animDatas.Add(animData);
+				animDatas.Add(animData);
 
-				System.Collections.Generic.List<BAT.AppliedEffect> effects;
-				BAT.BuffsBattleAnimation animation;
+				List<AppliedEffect> effects;
+				BuffsBattleAnimation animation;
 				// Positive effects play first; negatives start only when the positive animation
 				// finishes, unless there are no positives.
 				if (positive.Count != 0)
 				{
-					animation = this.PositivePool.GetObject();
+					animation = PositivePool.GetObject();
 					effects = positive;
 				}
 				else
 				{
-					animation = this.NegativePool.GetObject();
+					animation = NegativePool.GetObject();
 					effects = negative;
 				}
 
 				animation.CharacterId = character.InstanceId;
-				animation.StateChanged += this.OnAnimStateChanged;
-				this.activeAnimations.Add(animation);
+				animation.StateChanged += OnAnimStateChanged;
+				activeAnimations.Add(animation);
 				switch (animation.Position)
 				{
 					case TypeOfStatusEffectPosition.body:
@@ -135,38 +133,38 @@ namespace BAT
 			}
 
 			// Fires the callback at once when no character qualified.
-			this.CheckFinish();
+			CheckFinish();
 		}
 
-		private void OnAnimStateChanged(BAT.BuffsBattleAnimation anim, BAT.TypeOfPartState state)
+		private void OnAnimStateChanged(BuffsBattleAnimation anim, TypeOfPartState state)
 		{
-			if (state != BAT.TypeOfPartState.finished)
+			if (state != TypeOfPartState.finished)
 			{
 				return;
 			}
 
 			// Unsubscribed before returning to the pool so a reused instance does not call this
 			// handler twice.
-			anim.StateChanged -= this.OnAnimStateChanged;
-			this.activeAnimations.Remove(anim);
+			anim.StateChanged -= OnAnimStateChanged;
+			activeAnimations.Remove(anim);
 			string charInstanceId = anim.CharacterId;
 			if (anim.IsPositive)
 			{
-				this.PositivePool.ReturnToPool(anim);
-				AnimData animData = this.animDatas.FirstOrDefault(x => x.charInstanceId == charInstanceId);
+				PositivePool.ReturnToPool(anim);
+				AnimData animData = animDatas.FirstOrDefault(x => x.charInstanceId == charInstanceId);
 				// Without negative effects the character is done; otherwise the negative animation
 				// is started at the character's transform position.
 				if (animData.negative.Count == 0)
 				{
-					this.animDatas.Remove(animData);
-					this.CheckFinish();
+					animDatas.Remove(animData);
+					CheckFinish();
 				}
 				else
 				{
-					BAT.BuffsBattleAnimation negativeAnimation = this.NegativePool.GetObject();
+					BuffsBattleAnimation negativeAnimation = NegativePool.GetObject();
 					negativeAnimation.CharacterId = animData.charInstanceId;
-					negativeAnimation.StateChanged += this.OnAnimStateChanged;
-					this.activeAnimations.Add(negativeAnimation);
+					negativeAnimation.StateChanged += OnAnimStateChanged;
+					activeAnimations.Add(negativeAnimation);
 					negativeAnimation.transform.position = animData.character.Transf.position;
 					negativeAnimation.ShowAnimation(animData.negative, animData.character.Renderer.sortingLayerName, animData.character.Renderer.sortingOrder);
 				}
@@ -175,10 +173,10 @@ namespace BAT
 			{
 				// A negative animation is always the last one for its character, so its entry is
 				// removed.
-				this.NegativePool.ReturnToPool(anim);
-				AnimData animData = this.animDatas.FirstOrDefault(x => x.charInstanceId == charInstanceId);
-				this.animDatas.Remove(animData);
-				this.CheckFinish();
+				NegativePool.ReturnToPool(anim);
+				AnimData animData = animDatas.FirstOrDefault(x => x.charInstanceId == charInstanceId);
+				animDatas.Remove(animData);
+				CheckFinish();
 			}
 		}
 
@@ -186,18 +184,18 @@ namespace BAT
 		{
 			// Runs the callback whenever the pending list empties, including after the last
 			// finished animation.
-			if (this.animDatas.Count == 0 && this.callback != null)
+			if (animDatas.Count == 0 && callback != null)
 			{
-				this.callback();
+				callback();
 			}
 		}
 
 		private class AnimData
 		{
 			public string charInstanceId;
-			public BAT.BattleCharacter character;
-			public System.Collections.Generic.List<BAT.AppliedEffect> negative;
-			public System.Collections.Generic.List<BAT.AppliedEffect> positive;
+			public BattleCharacter character;
+			public List<AppliedEffect> negative;
+			public List<AppliedEffect> positive;
 		}
 	}
 }

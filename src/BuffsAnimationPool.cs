@@ -6,7 +6,6 @@ namespace BAT
 	/// </summary>
 	public class BuffsAnimationPool : SimplePool<BuffsBattleAnimation>
 	{
-		// Methods
 		public BuffsAnimationPool()
 		{
 		}
