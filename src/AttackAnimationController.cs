@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Spine.Unity;
 
 namespace BAT
 {
@@ -50,9 +51,9 @@ namespace BAT
             }
         }
 
-        public Spine.Unity.SkeletonDataAsset BuffData;
-        public Spine.Unity.SkeletonDataAsset DebuffData;
-        public Spine.Unity.SkeletonDataAsset HealData;
+        public SkeletonDataAsset BuffData;
+        public SkeletonDataAsset DebuffData;
+        public SkeletonDataAsset HealData;
 
         public AnimationCurve CharactersXCurve;
         public AnimationCurve CharactersYCurve;
@@ -219,7 +220,7 @@ namespace BAT
             //play hit animation
             bool isMainHit = attackResult.AttackType == GameActionType.MainAttack;
 
-            Spine.Unity.SkeletonDataAsset hit = isMainHit ? mainCharacterView.MainHit : mainCharacterView.SpecialHit;
+            SkeletonDataAsset hit = isMainHit ? mainCharacterView.MainHit : mainCharacterView.SpecialHit;
             if (hit == null && !isMainHit)
             {
                 switch (attackResult.SpellType)

@@ -1217,7 +1217,7 @@ namespace BAT {
 					continue;
 				}
 
-				if (System.Math.Abs(item.damageModifier) > 0.00001f) {
+				if (Math.Abs(item.damageModifier) > 0.00001f) {
 					multOfModifiers *= item.damageModifier;
 				}
 			}

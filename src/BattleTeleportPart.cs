@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Spine.Unity;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -82,7 +83,7 @@ namespace BAT
 
         public event Action<TeleportPart, TypeOfTeleportState> TeleportStateChanged;
 
-        public TypeOfTeleport TeleportType = TeleportPart.TypeOfTeleport.In;
+        public TypeOfTeleport TeleportType = TypeOfTeleport.In;
 
         public float StartDelayRange = 0.5f;
         public string TeleportSpineId = "teleport_rectangle";
@@ -99,7 +100,7 @@ namespace BAT
         public class CharAnimData
         {
             public BattleCharacter BCharacter;
-            public Spine.Unity.SkeletonAnimation TeleportAnim;
+            public SkeletonAnimation TeleportAnim;
 
             public float startTime;
             public TypeOfPartState State;
@@ -314,7 +315,7 @@ namespace BAT
         public class CharAnimationData
         {
             public BattleCharacter BCharacter;
-            public Spine.Unity.SkeletonAnimation TeleportAnim;
+            public SkeletonAnimation TeleportAnim;
             public float startTime;
             public TypeOfPartState State;
             public bool inPlayed;

@@ -24,15 +24,15 @@ namespace BAT
 
 		#region Events
 
-		public System.Action<BattleCharacter, Backend.TypeOfAccount> AffectedToCharacter;
+		public Action<BattleCharacter, Backend.TypeOfAccount> AffectedToCharacter;
 
 		public event TypedEventHandler<BattleCharacter> CurrentChanged;
-		public event System.Action BattleWin;
-		public event System.Action BattleLoose;
-		public event System.Action<int> TurnChanged;
-		public event System.Action BattleStarted;
-		public event System.Action PlayerCharactersDead;
-		public event System.Action<BattleCharacter, TypeOfActionState> StateChanged;
+		public event Action BattleWin;
+		public event Action BattleLoose;
+		public event Action<int> TurnChanged;
+		public event Action BattleStarted;
+		public event Action PlayerCharactersDead;
+		public event Action<BattleCharacter, TypeOfActionState> StateChanged;
 
 		#endregion
 
@@ -57,7 +57,7 @@ namespace BAT
 		private BattleCharacter previousTarget;
 
 		private int turn;
-		private Tutorial.sTutorialCombatTurn _tutorialTurn;
+		private sTutorialCombatTurn _tutorialTurn;
 
 		private BattleCharacter dotCharacter;
 
@@ -581,12 +581,12 @@ namespace BAT
 		/// </summary>
 		private bool TutorialSelectCurrentCharacter()
 		{
-			if (Tutorial.TutorialManager.Instance.IsHardFinished || _isTutorialSequenceFinished)
+			if (TutorialManager.Instance.IsHardFinished || _isTutorialSequenceFinished)
 			{
 				return false;
 			}
 			
-			List<Tutorial.sTutorialCombatTurn> tutorialSequence = Tutorial.TutorialManager.Instance.CurrentPhase.combatSequence;
+			List<sTutorialCombatTurn> tutorialSequence = TutorialManager.Instance.CurrentPhase.combatSequence;
 			if (_tutorialTurn == null)
 			{
 				_tutorialTurn = tutorialSequence.FirstOrDefault();
@@ -1114,7 +1114,7 @@ namespace BAT
 				return;
 
 			State = TypeOfActionState.Attack;
-			System.GC.Collect();
+			GC.Collect();
 		}
 
 		private void OnKilled(BattleCharacter character)
@@ -1203,7 +1203,7 @@ namespace BAT
 		{
 			if (IsEnemy || IsAutobattle)
 			{
-				var time = UnityEngine.Random.Range(MinThinkTime, MaxThinkTime);
+				var time = Random.Range(MinThinkTime, MaxThinkTime);
 				MonoExt.InvokeAction(this, OnEndThinking, time);
 			}
 		}
@@ -1302,7 +1302,7 @@ namespace BAT
 		/// Revived characters are marked as having acted, so they cannot take a turn later in the
 		/// same round.
 		/// </summary>
-		private void ReviveAnimations(List<BattleCharacter> characters, System.Action callback)
+		private void ReviveAnimations(List<BattleCharacter> characters, Action callback)
 		{
 			foreach (BattleCharacter character in characters)
 			{
@@ -1344,7 +1344,7 @@ namespace BAT
 			}
 		}
 
-		public event System.Action<TotalAttackResult> AttackFinished;
+		public event Action<TotalAttackResult> AttackFinished;
 
 		private void OnAttackFinished()
 		{

@@ -175,8 +175,8 @@ namespace BAT
             BattleCounter.text = string.Format("{0}\r\n{1}/{2}", Singleton<LocalizationManager>.Instance.GetTranslation("wave"), encounter, count);
         }
 
-        BAT.Tutorial.TutoriaHardStep _tutorialStep;
-        public BAT.Tutorial.TutoriaHardStep TutorialStep
+        TutoriaHardStep _tutorialStep;
+        public TutoriaHardStep TutorialStep
         {
             get
             {
