@@ -562,15 +562,13 @@ namespace BAT {
 		/// The modifiers are copied, so the snapshot is not changed by later buffs.
 		/// </summary>
 		public sCharacterProgress GetProgress() {
-			var progress = new sCharacterProgress()
+			return new sCharacterProgress()
 			{
 				characterId = sData.dataId,
 				activteModifiers = SData.Copy(activeModifiers),
 				currentHealth = CurrentHealth,
 				currentEnergy = CurrentEnergy
 			};
-
-			return progress;
 		}
 
 		private sMagicItem specialSpell;

@@ -1556,8 +1556,7 @@ namespace BAT
 				return null;
 			}
 			TypeOfTarget priorityTarget = this.itemToUse.PriorityTarget;
-			Vector3 position = this.inputPosition;
-			Vector3 point = Camera.main.ScreenToWorldPoint(position);
+			Vector3 point = Camera.main.ScreenToWorldPoint(inputPosition);
 			Ray ray = new Ray(point, Camera.main.transform.forward);
 			RaycastHit2D rayIntersection = Physics2D.GetRayIntersection(ray);
 			if (rayIntersection.collider == null)
@@ -1625,8 +1624,7 @@ namespace BAT
 
 		private BattleCharacter SelectCharacter()
 		{
-			Vector3 position = this.inputPosition;
-			var point = Camera.main.ScreenToWorldPoint(position);
+			var point = Camera.main.ScreenToWorldPoint(inputPosition);
 			var ray = new Ray(point, Camera.main.transform.forward);
 			var hit = Physics2D.GetRayIntersection(ray);
 			if (hit.collider == null)

@@ -53,7 +53,7 @@ namespace BAT
                 return null;
             }
             var value = field.GetValue(sData);
-            var model = GetPart(data, ((List<T>)value));
+            var model = GetPart(data, (List<T>)value);
             // Returns a copy so callers can change it without touching the table.
             model = SData.Copy(model);
             var magicPart = model as sMagicPart;
@@ -76,7 +76,7 @@ namespace BAT
                 return null;
             }
             var value = field.GetValue(sData);
-            var list = ((List<T>)value);
+            var list = (List<T>)value;
             var model = list.FirstOrDefault(x => x.level == level && x.effectId == effectId);
             model = SData.Copy(model);
             return model;

@@ -342,7 +342,7 @@ namespace BAT
                     string animationId;
                     if (buff.BuffType == AI.TypeOfBuff.dot)
                     {
-                        animationId = AI.TypeOfBuff.dot.ToString();;
+                        animationId = AI.TypeOfBuff.dot.ToString();
                     }
                     else if (buff.BuffType == AI.TypeOfBuff.statusEffect)
                     {
