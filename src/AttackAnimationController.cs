@@ -43,7 +43,7 @@ namespace BAT
                 return Singleton<CombatManager>.Instance.CurrentCharacter;
             }
         }
-        protected CombatManager cManager
+        protected CombatManager combatManager
         {
             get
             {

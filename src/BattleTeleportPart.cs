@@ -208,26 +208,26 @@ namespace BAT
             }
         }
 
-        private void StartCharacterAnimation(CharAnimData charD)
+        private void StartCharacterAnimation(CharAnimData charData)
         {
             // Update may have started this fighter already, or the part may have finished.
-            if (State != TypeOfPartState.inProgress || charD.State != TypeOfPartState.idle)
+            if (State != TypeOfPartState.inProgress || charData.State != TypeOfPartState.idle)
             {
                 return;
             }
 
-            charD.TeleportAnim.timeScale = Singleton<TimeManager>.Instance.AnimationSpeed;
+            charData.TeleportAnim.timeScale = Singleton<TimeManager>.Instance.AnimationSpeed;
 
-            charD.TeleportAnim.gameObject.SetActive(true);
-            charD.TeleportAnim.Initialize(true);
-            charD.TeleportAnim.state.SetAnimation(0, TeleportSpineId, false);
+            charData.TeleportAnim.gameObject.SetActive(true);
+            charData.TeleportAnim.Initialize(true);
+            charData.TeleportAnim.state.SetAnimation(0, TeleportSpineId, false);
 
             var animationName = TeleportType == TypeOfTeleport.Out ? teleportOutAnimState : teleportInAnimState;
-            charD.BCharacter.Animator.Play(animationName);
-            charD.BCharacter.Animator.enabled = true;
+            charData.BCharacter.Animator.Play(animationName);
+            charData.BCharacter.Animator.enabled = true;
 
-            charD.BCharacter.OnTeleportFinished();
-            charD.State = TypeOfPartState.inProgress;
+            charData.BCharacter.OnTeleportFinished();
+            charData.State = TypeOfPartState.inProgress;
         }
 
         private void Update()
@@ -272,36 +272,36 @@ namespace BAT
             }
         }
 
-        private void UpdateAnimation(CharAnimData charD, float currentTime, float duration, string animationName)
+        private void UpdateAnimation(CharAnimData charData, float currentTime, float duration, string animationName)
         {
-            if (currentTime < charD.startTime)
+            if (currentTime < charData.startTime)
             {
                 return;
             }
 
-            if (charD.State == TypeOfPartState.idle)
+            if (charData.State == TypeOfPartState.idle)
             {
-                charD.TeleportAnim.timeScale = Singleton<TimeManager>.Instance.AnimationSpeed;
+                charData.TeleportAnim.timeScale = Singleton<TimeManager>.Instance.AnimationSpeed;
 
 
-                charD.TeleportAnim.gameObject.SetActive(true);
-                charD.TeleportAnim.Initialize(true);
+                charData.TeleportAnim.gameObject.SetActive(true);
+                charData.TeleportAnim.Initialize(true);
                 
-                charD.TeleportAnim.state.SetAnimation(0, TeleportSpineId, false);
+                charData.TeleportAnim.state.SetAnimation(0, TeleportSpineId, false);
                 
               
-                charD.BCharacter.Animator.Play(animationName);
-                charD.BCharacter.Animator.enabled = true;
+                charData.BCharacter.Animator.Play(animationName);
+                charData.BCharacter.Animator.enabled = true;
 
-                charD.BCharacter.OnTeleportFinished();
-                charD.State = TypeOfPartState.inProgress;
+                charData.BCharacter.OnTeleportFinished();
+                charData.State = TypeOfPartState.inProgress;
             }
 
             // A fighter counts as finished once its duration has passed since its own staggered
             // start.
-            if (currentTime > charD.startTime + duration)
+            if (currentTime > charData.startTime + duration)
             {
-                charD.State = TypeOfPartState.finished;
+                charData.State = TypeOfPartState.finished;
             }
         }
     }
@@ -476,13 +476,13 @@ namespace BAT
 
             for (int i = 0; i < charsData.Count; i++)
             {
-                var charD = charsData[i];
-                if (!charD.isNeedAnimation)
+                var charData = charsData[i];
+                if (!charData.isNeedAnimation)
                 {
                     continue;
                 }
 
-                UpdateAnimation(charD, currentTime, teleportDuration, teleportInAnimState);
+                UpdateAnimation(charData, currentTime, teleportDuration, teleportInAnimState);
             }
 
             // For example, a maxDelay of 1.2 with a teleportDuration of 0.74 finishes the part
@@ -503,33 +503,33 @@ namespace BAT
             }
         }
 
-        private void UpdateAnimation(CharAnimationData charD, float currentTime, float duration, string animationName)
+        private void UpdateAnimation(CharAnimationData charData, float currentTime, float duration, string animationName)
         {
-            if (currentTime < charD.startTime)
+            if (currentTime < charData.startTime)
             {
                 return;
             }
 
-            if (charD.State == TypeOfPartState.idle)
+            if (charData.State == TypeOfPartState.idle)
             {
                 // The sound and the effect play only when a teleport effect was taken from the
                 // pool.
-                if (charD.TeleportAnim != null)
+                if (charData.TeleportAnim != null)
                 {
-                    charD.TeleportAnim.gameObject.SetActive(true);
-                    charD.TeleportAnim.Initialize(true);
-                    charD.TeleportAnim.state.SetAnimation(0, TeleportSpineId, false);
+                    charData.TeleportAnim.gameObject.SetActive(true);
+                    charData.TeleportAnim.Initialize(true);
+                    charData.TeleportAnim.state.SetAnimation(0, TeleportSpineId, false);
                     Singleton<GameSoundManager>.Instance.PlayClip(teleportInAnimState, TypeOfSound.sfx);
                 }
-                charD.BCharacter.Animator.Play(animationName);
-                charD.BCharacter.Animator.enabled = true;
-                charD.BCharacter.OnTeleportFinished();
-                charD.State = TypeOfPartState.inProgress;
+                charData.BCharacter.Animator.Play(animationName);
+                charData.BCharacter.Animator.enabled = true;
+                charData.BCharacter.OnTeleportFinished();
+                charData.State = TypeOfPartState.inProgress;
             }
 
-            if (currentTime > charD.startTime + duration)
+            if (currentTime > charData.startTime + duration)
             {
-                charD.State = TypeOfPartState.finished;
+                charData.State = TypeOfPartState.finished;
             }
         }
     }

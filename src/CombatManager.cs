@@ -902,34 +902,34 @@ namespace BAT
 
 			for (var i = 0; i < OpponentField.BattleCommand.Count; i++)
 			{
-				BattleCharacter c = OpponentField.BattleCommand[i];
-				if (!c.IsAlive) continue;
+				BattleCharacter candidate = OpponentField.BattleCommand[i];
+				if (!candidate.IsAlive) continue;
 
 				if (target == null)
 				{
 					characters.Clear();
-					characters.Add(c);
-					target = c;
+					characters.Add(candidate);
+					target = candidate;
 				}
-				else if (c.State.HasFlag(TypeOfStatusEffect.taunt) && !target.State.HasFlag(TypeOfStatusEffect.taunt))
+				else if (candidate.State.HasFlag(TypeOfStatusEffect.taunt) && !target.State.HasFlag(TypeOfStatusEffect.taunt))
 				{
-					target = c;
+					target = candidate;
 					characters.Clear();
-					characters.Add(c);
+					characters.Add(candidate);
 				}
-				else if (!c.State.HasFlag(TypeOfStatusEffect.taunt) && target.State.HasFlag(TypeOfStatusEffect.taunt))
+				else if (!candidate.State.HasFlag(TypeOfStatusEffect.taunt) && target.State.HasFlag(TypeOfStatusEffect.taunt))
 				{
 					continue;
 				}
-				else if (c.CurrentHealth < target.CurrentHealth)
+				else if (candidate.CurrentHealth < target.CurrentHealth)
 				{
 					characters.Clear();
-					characters.Add(c);
-					target = c;
+					characters.Add(candidate);
+					target = candidate;
 				}
-				else if (c.CurrentHealth == target.CurrentHealth)
+				else if (candidate.CurrentHealth == target.CurrentHealth)
 				{
-					characters.Add(c);
+					characters.Add(candidate);
 				}
 			}
 

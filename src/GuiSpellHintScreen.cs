@@ -157,8 +157,8 @@ namespace BAT
 				// only after the pruning.
 				for (int i = _skill.effects.Count - 1; i >= 0; i--)
 				{
-					var eff = _skill.effects[i];
-					if (eff.level == 0)
+					var effect = _skill.effects[i];
+					if (effect.level == 0)
 					{
 						_skill.effects.RemoveAt(i);
 					}

@@ -47,18 +47,18 @@ namespace BAT.AI
                 // warning.
                 if (!part.partType.TryParseToEnum<TypeOfAITemplatePart>(out var type, true)) continue;
 
-                IAITemplatePart partObj = null;
+                IAITemplatePart templatePart = null;
                 switch (type)
                 {
                     case TypeOfAITemplatePart.branch:
                         var newBranch = new AIBranch();
                         if (newBranch.Init(part, spellsByType))
-                            partObj = newBranch;
+                            templatePart = newBranch;
                         break;
                     case TypeOfAITemplatePart.spell:
                         var newSpell = new AISpell();
                         if (newSpell.Init(part, spellsByType))
-                            partObj = newSpell;
+                            templatePart = newSpell;
                         break;
                     // Target parts are ignored here; basic attack targets come only from
                     // mainAttackTargets below.
@@ -67,8 +67,8 @@ namespace BAT.AI
                 }
                 // A branch or spell whose Init returns false is dropped, so _parts holds only
                 // parts that initialised.
-                if(partObj != null)
-                    _parts.Add(partObj);
+                if(templatePart != null)
+                    _parts.Add(templatePart);
             }
 
             MainAttackWeight = data.mainAttackWeight;
@@ -205,7 +205,7 @@ namespace BAT.AI
             {
                 return _selectedTargets.Random().Target;
             }
-            var myweight = 0;
+            var weight = 0;
             // The roll is inclusive of both 0 and sumWeight (int Range excludes the upper bound,
             // hence the +1). For weights 3 and 2 (sum 5), rolls 0..3 pick the first and 4..5 the
             // second.
@@ -213,8 +213,8 @@ namespace BAT.AI
             for (int i = 0; i < _selectedTargets.Count; i++)
             {
                 var selectedTarget = _selectedTargets[i];
-                myweight += selectedTarget.Weight;
-                if (roll <= myweight)
+                weight += selectedTarget.Weight;
+                if (roll <= weight)
                 {
                     return selectedTarget.Target;
                 }
@@ -253,12 +253,12 @@ namespace BAT.AI
                 return part.MakeAIChose();
             }
 
-            var myweight = 0;
+            var weight = 0;
             for (int i = 0; i < _selectedSpells.Count; i++)
             {
                 var selectedSpell = _selectedSpells[i];
-                myweight += selectedSpell.Weight;
-                if (roll <= myweight)
+                weight += selectedSpell.Weight;
+                if (roll <= weight)
                 {
                     return selectedSpell.MakeAIChose();
                 }

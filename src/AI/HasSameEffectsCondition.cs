@@ -99,11 +99,11 @@ namespace BAT.AI
             hasOneOfEffect |= hasSome;
             hasAllOfEffect &= hasAll;
 
-            foreach (var eff in spell.StatusEffects)
+            foreach (var effect in spell.StatusEffects)
             {
                 // The effect name must parse to a TypeOfStatusEffect. HasFlag checks for that flag
                 // bit in the target's combined state.
-                var status = eff.effectName.ParseToEnum<TypeOfStatusEffect>();
+                var status = effect.effectName.ParseToEnum<TypeOfStatusEffect>();
                 if (target.State.HasFlag(status))
                 {
                     hasOneOfEffect = true;
@@ -130,7 +130,7 @@ namespace BAT.AI
         {
             hasSome = false;
             hasAll = true;
-            foreach (var eff in spellBuffs)
+            foreach (var effect in spellBuffs)
             {
                 // A target with no buffs in this category cannot match anything, so the loop stops
                 // early.
@@ -140,7 +140,7 @@ namespace BAT.AI
                     break;
                 }
 
-                if (targetBuffs.Any(x => x.IsPositive() == eff.IsPositive()))
+                if (targetBuffs.Any(x => x.IsPositive() == effect.IsPositive()))
                 {
                     hasSome = true;
                 }
