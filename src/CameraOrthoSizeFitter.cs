@@ -14,7 +14,7 @@ namespace BAT{
 
             // Using the long side over the short side makes portrait and landscape give the same
             // ratio.
-            float cRatio = (float)Screen.width / (float)Screen.height;
+            float cRatio = (float)Screen.width / Screen.height;
             if (cRatio < 1.0f)
                 cRatio = 1.0f / cRatio;
 

@@ -32,7 +32,7 @@ namespace BAT
 
             var main = Camera.main;
 
-            float cRatio = (float)Screen.width / (float)Screen.height;
+            float cRatio = (float)Screen.width / Screen.height;
             if (cRatio < 1f)
                 cRatio = 1f / cRatio;
 
