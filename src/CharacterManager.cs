@@ -40,9 +40,9 @@ namespace BAT
         /// One level per started 1000 experience, at least 1: 0 gives 1, 1000 gives 1, 1001 gives
         /// 2.
         /// </summary>
-        public static int CalculateLevel(int expirience)
+        public static int CalculateLevel(int experience)
         {
-            return (int)Math.Max(1, Math.Ceiling(expirience / 1000f));
+            return (int)Math.Max(1, Math.Ceiling(experience / 1000f));
         }
 
         /// <summary>
@@ -105,13 +105,13 @@ namespace BAT
         {
             amount = Mathf.Clamp(amount, 0, sData.playerCharacters.Count);
             List<string> dataIds = new List<string>();
-            List<sCharacter> results = new List<sCharacter>(sData.playerCharacters);
+            List<sCharacter> remaining = new List<sCharacter>(sData.playerCharacters);
 
             for (int i = 0; i < amount; i++)
             {
-                int ri = UnityEngine.Random.Range(0, results.Count);
-                sCharacter res = results[ri];
-                results.RemoveAt(ri);
+                int ri = UnityEngine.Random.Range(0, remaining.Count);
+                sCharacter res = remaining[ri];
+                remaining.RemoveAt(ri);
                 dataIds.Add(res.dataId);
             }
 
@@ -122,13 +122,13 @@ namespace BAT
         {
             amount = Mathf.Clamp(amount, 0, sData.playerCharacters.Count);
             List<sCharacter> characters = new List<sCharacter>();
-            List<sCharacter> results = new List<sCharacter>(sData.playerCharacters);
+            List<sCharacter> remaining = new List<sCharacter>(sData.playerCharacters);
 
             for (int i = 0; i < amount; i++)
             {
-                int ri = UnityEngine.Random.Range(0, results.Count);
-                sCharacter res = results[ri].Copy();
-                results.RemoveAt(ri);
+                int ri = UnityEngine.Random.Range(0, remaining.Count);
+                sCharacter res = remaining[ri].Copy();
+                remaining.RemoveAt(ri);
                 characters.Add(res);
             }
 
@@ -163,13 +163,13 @@ namespace BAT
 		/// </summary>
 		public sCharacter GetNormalized(string dataId, int level)
 		{
-			var scharData = GetPlayerCharacterByDataId(dataId);
+			var character = GetPlayerCharacterByDataId(dataId);
 			var upgrade = PlayerLevelsManager.Instance.GetCurrentUpgrade(dataId, level);
 			if (upgrade.characterId == dataId)
 			{
-				scharData.Upgrade(upgrade);
+				character.Upgrade(upgrade);
 			}
-			return scharData;
+			return character;
 		}
     }
 }

@@ -55,9 +55,9 @@ namespace BAT
             bool isTutorial = !TutorialManager.Instance.IsHardFinished;
             // Main menu is offered only after the hard tutorial is finished.
             MainMenuButton.gameObject.SetActive(!isTutorial);
-            const float rwValue = 2f, tollerance = 0.1f;
+            const float fastSpeed = 2f, tolerance = 0.1f;
             // The toggle reads as on when animation speed is within 0.1 of 2.
-            AnimationsSpeedToggle.isOn = Mathf.Abs(TimeManager.Instance.AnimationSpeed - rwValue) <= tollerance;
+            AnimationsSpeedToggle.isOn = Mathf.Abs(TimeManager.Instance.AnimationSpeed - fastSpeed) <= tolerance;
         }
 
         private void OnMusicToggle(bool isOn)

@@ -52,20 +52,20 @@ namespace BAT {
 			base.OnShow();
 
 			var missions = MissionManager.Instance.GetAllMissions();
-			var lastI = 0;
+			var shownCount = 0;
 			foreach(var mission in missions) {
 				var questItems = mission.prerequisites.Where(x => x.prereqType == "questItem").ToList();
 				foreach(var item in questItems) {
-					var el = GetItem(lastI);
+					var el = GetItem(shownCount);
 					el.gameObject.SetActive(true);
 					el.SetData(mission, item.prereqValue, item.prereqAmount);
 
-					lastI++;
+					shownCount++;
 				}
 			}
 
 			// Hides entries left over from an earlier show when fewer quest items exist now.
-			for(int i=lastI;i<guiItems.Count;i++) {
+			for(int i=shownCount;i<guiItems.Count;i++) {
 				guiItems[i].gameObject.SetActive(false);
 			}
 

@@ -387,29 +387,29 @@ namespace BAT
             
             for (int i = 0; i < maxFriendCount; i++)
 			{
-				sFriendData fr = friends[i];
-                if (String.IsNullOrEmpty(fr.playerId))
+				sFriendData friend = friends[i];
+                if (String.IsNullOrEmpty(friend.playerId))
                     continue;
                 
 				// Reuses an existing usage record for this friend so its accumulated amount
 				// carries over; otherwise a fresh record with the friend's name is made.
-				sCharacterUsage usedChar = friendsCharacter.FirstOrDefault(x => x.charId == fr.characterId && x.playerId == fr.playerId);
+				sCharacterUsage usedChar = friendsCharacter.FirstOrDefault(x => x.charId == friend.characterId && x.playerId == friend.playerId);
 				
 				if (usedChar == null)
 				{
 					usedChar = new sCharacterUsage();
-					usedChar.charId = fr.characterId;
-					usedChar.playerId = fr.playerId;
-					usedChar.name = fr.playerName;
+					usedChar.charId = friend.characterId;
+					usedChar.playerId = friend.playerId;
+					usedChar.name = friend.playerName;
 				}
                 // A friend already present in the pool is reshown in place instead of taking a new
                 // position.
                 GuiCharButton characterExist = poolCharacters.FirstOrDefault(x => x.CharacterUsage != null && x.CharacterUsage.charId == usedChar.charId && x.CharacterUsage.playerId == usedChar.playerId);
 				if (usedChar != null && characterExist != null)
 				{
-					if (usedChar.charId != fr.characterId)
+					if (usedChar.charId != friend.characterId)
 					{
-						usedChar.charId = fr.characterId;
+						usedChar.charId = friend.characterId;
 						int index = poolCharacters.IndexOf(characterExist);
 						SetCharacterData(index, usedChar);
 					}
@@ -429,17 +429,17 @@ namespace BAT
 
 			for (int i = 0; i < randomIds.Count; i++)
 			{
-				string charact = randomIds[i];
+				string characterId = randomIds[i];
 				// Random characters already placed in a party slot are left out so the same hero
 				// does not appear twice.
-				if (charactersInCommand.Contains(charact))
+				if (charactersInCommand.Contains(characterId))
 				{
 					continue;
 				}
 
                 // Random entries are the ones without a player id; a match already in the pool is
                 // reshown and counted.
-                GuiCharButton alreadySetted = poolCharacters.FirstOrDefault(x => x.CharacterId == charact && String.IsNullOrEmpty(x.PlayerId));
+                GuiCharButton alreadySetted = poolCharacters.FirstOrDefault(x => x.CharacterId == characterId && String.IsNullOrEmpty(x.PlayerId));
 				if (alreadySetted != null)
 				{
 					alreadySetted.gameObject.SetActive(true);
@@ -447,13 +447,13 @@ namespace BAT
 				}
 				else
 				{
-                    GuiCommandCharButton characterExist = commandCharacters.FirstOrDefault(x => x.CharacterId == charact && String.IsNullOrEmpty(x.PlayerId));
+                    GuiCommandCharButton characterExist = commandCharacters.FirstOrDefault(x => x.CharacterId == characterId && String.IsNullOrEmpty(x.PlayerId));
 					if (characterExist)
 					{
 						continue;
 					}
 					sCharacterUsage usage = new sCharacterUsage();
-					usage.charId = charact;
+					usage.charId = characterId;
 					SetCharacterData(poolCount, usage);
 					poolCount++;
 					// Stops once the pool reaches TotalAmount; with TotalAmount 30 and 10 friends
@@ -546,11 +546,11 @@ namespace BAT
                 {
                     // The briefing twin is found by reference before OnCommandButtonClick clears
                     // the slot; looking it up afterwards would no longer match.
-                    GuiCommandCharButton comBrigButton = briefingCharacters.FirstOrDefault(x => x.CharacterUsage == commandButton.CharacterUsage);
+                    GuiCommandCharButton briefingButton = briefingCharacters.FirstOrDefault(x => x.CharacterUsage == commandButton.CharacterUsage);
                     // Sends the replaced hero back to the pool before the new one takes the slot.
                     OnCommandButtonClick(commandButton);
                     commandButton.SetCharUsageInfo(poolButton.CharacterUsage);
-                    comBrigButton.SetCharUsageInfo(poolButton.CharacterUsage);
+                    briefingButton.SetCharUsageInfo(poolButton.CharacterUsage);
                     
                     poolButton.gameObject.SetActive(false);
                 }

@@ -171,9 +171,9 @@ namespace BAT
                 return;
             }
 
-            // AnalizeMission rewrites _data.modules in place, adding and removing teleport steps,
+            // AnalyzeMission rewrites _data.modules in place, adding and removing teleport steps,
             // so CreateModules must run after it.
-            AnalizeMission(_data);
+            AnalyzeMission(_data);
             var zoneId = string.Format("{0}_{1}", _data.location, _data.locationIndex);
             ActivateZone(zoneId);
 
@@ -195,7 +195,7 @@ namespace BAT
 
             // This must run after the player party is built, because outside dungeon and tutorial
             // missions it derives the enemy targets from that party's stats.
-            SetAvarageData();
+            SetAverageData();
             // Enemies are spawned for the first battle module after the current one; with no
             // current module yet, that is the first battle in the list.
             InitEnemies();
@@ -515,7 +515,7 @@ namespace BAT
         /// from the party averages: HP from the mean of (min+max)/2 damage and DMG from the mean
         /// max health, exactly as assigned below. An empty party would divide by zero here.
         /// </summary>
-        private void SetAvarageData()
+        private void SetAverageData()
         {
             if (MissionType == TypeOfMission.dungeon || MissionType == TypeOfMission.tutorial)
             {
@@ -594,7 +594,7 @@ namespace BAT
             var moduleGO = new GameObject();
             moduleGO.transform.SetParent(transform, false);
             moduleGO.name = string.Format("{0}_{1}", moduleInfo.moduleType, moduleInfo.moduleId);
-            // ParseToEnum is applied without a fallback; AnalizeMission has already dropped
+            // ParseToEnum is applied without a fallback; AnalyzeMission has already dropped
             // entries whose type does not parse.
             var moduleType = moduleInfo.moduleType.ParseToEnum<TypeOfMissionModule>();
             EncounterPart module = null;
@@ -851,7 +851,7 @@ namespace BAT
 
                 var sEnemyCharacter = CharacterManager.Instance.GetCharacterByDataId(enemyPosition.enemyId);
 
-                SetCharactHpDmg(sEnemyCharacter);
+                SetEnemyHpDmg(sEnemyCharacter);
                 // This scales the dodge chance on the data returned by GetCharacterByDataId,
                 // before the instance is initialized.
                 sEnemyCharacter.defense.dodgeChance *= _data.enemyDodgeCoef;
@@ -872,13 +872,13 @@ namespace BAT
         /// Damage is avg ± avg×deviation, rounded up and kept at 1 or more, for example 40 × 1 with
         /// 0.1 deviation gives 36 to 44.
         /// </summary>
-        private void SetCharactHpDmg(sEnemyCharacter sCharact)
+        private void SetEnemyHpDmg(sEnemyCharacter enemyData)
         {
 
             var missionHP = Hp;
             var missionDmg = Dmg;
 
-            int enemyHP = Mathf.CeilToInt(missionHP * sCharact.healthCoef.coef);
+            int enemyHP = Mathf.CeilToInt(missionHP * enemyData.healthCoef.coef);
             int hpLastNumber = enemyHP % 5;
             if (hpLastNumber > 2)
             {
@@ -890,16 +890,16 @@ namespace BAT
             }
 
 
-            sCharact.health.healthMax = enemyHP;
+            enemyData.health.healthMax = enemyHP;
 
-            float averageDmg = missionDmg * sCharact.dmgCoef.coef;
-            float deviationDmg = averageDmg * sCharact.dmgCoef.deviation;
+            float averageDmg = missionDmg * enemyData.dmgCoef.coef;
+            float deviationDmg = averageDmg * enemyData.dmgCoef.deviation;
 
             int minDmg = Mathf.CeilToInt(averageDmg - deviationDmg);
             int maxDmg = Mathf.CeilToInt(averageDmg + deviationDmg);
 
-            sCharact.damage.minDmg = Mathf.Clamp(minDmg, 1, int.MaxValue);
-            sCharact.damage.maxDmg = Mathf.Clamp(maxDmg, 1, int.MaxValue);
+            enemyData.damage.minDmg = Mathf.Clamp(minDmg, 1, int.MaxValue);
+            enemyData.damage.maxDmg = Mathf.Clamp(maxDmg, 1, int.MaxValue);
         }
 
 
@@ -920,7 +920,7 @@ namespace BAT
             if (!EnemyCommand.Contains(character)) return;
 
 
-            OnKillRewars(character);
+            OnKillRewards(character);
 
             if (EnemyKilled != null)
                 EnemyKilled(character);
@@ -933,7 +933,7 @@ namespace BAT
             get { return _progressReward ?? (_progressReward = new sTotalReward()); }
         }
 
-        private void OnKillRewars(BattleCharacter character)
+        private void OnKillRewards(BattleCharacter character)
         {
             var onKill = character.GetOnKill();
 
@@ -967,7 +967,7 @@ namespace BAT
         /// zone change also forces a playerIn afterwards), and a playerOut is added at the end if
         /// the party is still in. A changeLocation to the zone already active is dropped.
         /// </summary>
-        private static void AnalizeMission(sMission data)
+        private static void AnalyzeMission(sMission data)
         {
             var isEnemyInPending = false;
             var isPartyIn = false;

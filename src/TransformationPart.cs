@@ -102,19 +102,19 @@ namespace BAT
 		/// Fighters that are dead, have no link, have an empty target view id or a missing prefab
 		/// are skipped, so charsData may be empty and the part then only waits out Duration.
 		/// </summary>
-		protected void InitCharactersData(List<BattleCharacter> bCharacts)
+		protected void InitCharactersData(List<BattleCharacter> battleCharacters)
 		{
-			foreach(BattleCharacter bCharact in bCharacts)
+			foreach(BattleCharacter battleCharacter in battleCharacters)
 			{
-				if(!bCharact.IsAlive) continue;
-				sTranfromationLink link = sData.transformations.FirstOrDefault(x => x.characterId == bCharact.DataId);
+				if(!battleCharacter.IsAlive) continue;
+				sTranfromationLink link = sData.transformations.FirstOrDefault(x => x.characterId == battleCharacter.DataId);
 				if(link == null || string.IsNullOrEmpty(link.targetViewId)) continue;
 
 				BattleCharacter newViewPrefab = Parent.GetCharacterPrefab(link.targetViewId);
 				if(newViewPrefab == null) continue;
 
 				CharAnimData charData = new CharAnimData();
-				charData.BCharacter = bCharact;
+				charData.BCharacter = battleCharacter;
 				charData.NewView = newViewPrefab;
 				charData.startTime = UnityEngine.Time.time;
 				charsData.Add(charData);
