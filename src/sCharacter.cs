@@ -75,8 +75,7 @@ namespace BAT
         {
             get
             {
-                var power = 0.5f * (damage.minDmg + damage.maxDmg) * (Mathf.Clamp01(critical.critHitChance) * critical.critHitDamage + 1);
-                return power;
+                return 0.5f * (damage.minDmg + damage.maxDmg) * (Mathf.Clamp01(critical.critHitChance) * critical.critHitDamage + 1);
             }
         }
 
@@ -93,8 +92,7 @@ namespace BAT
             get
             {
                 // Example: 100 HP, 50 defense, 0.1 dodge gives 100 * 1.5 * 1.1 = 165.
-                float toughness = health.healthMax * (Defense / 100f + 1)* (defense.dodgeChance + 1);
-                return toughness;
+                return health.healthMax * (Defense / 100f + 1)* (defense.dodgeChance + 1);
             }
         }
 
@@ -103,8 +101,7 @@ namespace BAT
             get
             {
                 // Capped at 75 so defense never more than multiplies toughness by 1.75.
-                int defense = Mathf.Clamp(this.defense.defensePoints, 0, 75);
-                return defense;
+                return Mathf.Clamp(defense.defensePoints, 0, 75);
             }
         }
 

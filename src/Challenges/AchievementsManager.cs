@@ -232,9 +232,8 @@ namespace BAT.Challenges
 
         public static int CompareByProgress(AchievementBase ach1, AchievementBase ach2)
         {
-            float p1 = ach1.NormalizedProgress;
              // Arguments are swapped to sort descending: 0.8 sorts before 0.3.
-             return ach2.NormalizedProgress.CompareTo(p1);
+             return ach2.NormalizedProgress.CompareTo(ach1.NormalizedProgress);
         }
 
         /// <summary>
