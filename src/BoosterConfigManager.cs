@@ -200,22 +200,22 @@ namespace BAT {
             Debug.LogFormat("common: {0}, uncommon: {1}, rare: {2}, legendary: {3}", 
                 boosterData.guaranteedDrop.common, boosterData.guaranteedDrop.uncommon, boosterData.guaranteedDrop.rare, boosterData.guaranteedDrop.legendary);
 
-            sBoosterQuantity dr;
-            var guar = boosterData.guaranteedDrop + GetRandomLootQuantity(boosterData, powerLevel, out dr);
+            sBoosterQuantity levelDrop;
+            var totalQuantity = boosterData.guaranteedDrop + GetRandomLootQuantity(boosterData, powerLevel, out levelDrop);
 
-            booster.soft = dr.soft;
-            booster.hard = dr.hard;
+            booster.soft = levelDrop.soft;
+            booster.hard = levelDrop.hard;
 
             // Each rarity present reserves one item type. restMax is the number of extra distinct
             // items left to share. Example: maxTypes 5 with three rarities present leaves 2.
             var additional = 0;
-            if(guar.common != 0)
+            if(totalQuantity.common != 0)
                 additional++;
-            if(guar.uncommon != 0)
+            if(totalQuantity.uncommon != 0)
                 additional++;
-            if(guar.rare != 0)
+            if(totalQuantity.rare != 0)
                 additional++;
-            if(guar.legendary != 0)
+            if(totalQuantity.legendary != 0)
                 additional++;
 
             var restMax = boosterData.maxTypes - additional;
@@ -223,20 +223,20 @@ namespace BAT {
                 restMax = 0;
 
             // Rarities run from common to legendary, and earlier ones use up restMax first.
-            if (guar.common != 0) {
-                booster.AddRange(GetItemsByRarity(guar.common, TypeOfRarity.common, powerLevel, ref restMax), TypeOfRarity.common);
+            if (totalQuantity.common != 0) {
+                booster.AddRange(GetItemsByRarity(totalQuantity.common, TypeOfRarity.common, powerLevel, ref restMax), TypeOfRarity.common);
             }
 
-            if (guar.uncommon != 0) {
-                booster.AddRange(GetItemsByRarity(guar.uncommon, TypeOfRarity.uncommon, powerLevel, ref restMax), TypeOfRarity.uncommon);
+            if (totalQuantity.uncommon != 0) {
+                booster.AddRange(GetItemsByRarity(totalQuantity.uncommon, TypeOfRarity.uncommon, powerLevel, ref restMax), TypeOfRarity.uncommon);
             }
 
-            if (guar.rare != 0) {
-                booster.AddRange(GetItemsByRarity(guar.rare, TypeOfRarity.rare, powerLevel, ref restMax), TypeOfRarity.rare);
+            if (totalQuantity.rare != 0) {
+                booster.AddRange(GetItemsByRarity(totalQuantity.rare, TypeOfRarity.rare, powerLevel, ref restMax), TypeOfRarity.rare);
             }
 
-            if (guar.legendary != 0) {
-                booster.AddRange(GetItemsByRarity(guar.legendary, TypeOfRarity.legendary, powerLevel, ref restMax), TypeOfRarity.legendary);
+            if (totalQuantity.legendary != 0) {
+                booster.AddRange(GetItemsByRarity(totalQuantity.legendary, TypeOfRarity.legendary, powerLevel, ref restMax), TypeOfRarity.legendary);
             }
 
             return booster;
@@ -310,49 +310,49 @@ namespace BAT {
             return items;
         }
 
-        sGuaranteedQuantity GetRandomLootQuantity(sBooster boosterData, int powerLevel, out sBoosterQuantity dr) {
+        sGuaranteedQuantity GetRandomLootQuantity(sBooster boosterData, int powerLevel, out sBoosterQuantity levelDrop) {
             // A power level beyond the table gives no random drops and zero soft and hard.
             if (powerLevel >= boosterData.perPowerLevel.Count) {
-                dr = new sBoosterQuantity();
+                levelDrop = new sBoosterQuantity();
                 return new sGuaranteedQuantity();
             }
-            dr = boosterData.perPowerLevel[powerLevel];
+            levelDrop = boosterData.perPowerLevel[powerLevel];
 
-            var q = new sGuaranteedQuantity();
+            var randomQuantity = new sGuaranteedQuantity();
 
             // Cumulative thresholds. Example: legendary 0.05, rare 0.15, uncommon 0.3 gives
             // legendary below 0.05, rare below 0.2, uncommon below 0.5, and common otherwise.
             for (int i = 0; i < boosterData.quantity; i++) {
                 var rand = UnityEngine.Random.value;
-                var chance = dr.legendary;
+                var chance = levelDrop.legendary;
                 if(rand < chance) {
-                    q.legendary++;
+                    randomQuantity.legendary++;
                 } else {
-                    chance += dr.rare;
+                    chance += levelDrop.rare;
                     if(rand < chance) {
-                        q.rare++;
+                        randomQuantity.rare++;
                     } else {
-                        chance += dr.uncommon;
+                        chance += levelDrop.uncommon;
                         if (rand < chance) {
-                            q.uncommon++;
+                            randomQuantity.uncommon++;
                         } else {
-                            q.common++;
+                            randomQuantity.common++;
                         }
                     }
                 }
             }
-            return q;
+            return randomQuantity;
         }
 
         void SafelyAdd(List<sDataAmount> items, sEquipment item, int amount) {
             if (item == null)
                 return;
-            var exsistItem = items.FirstOrDefault(x => x.dataId == item.dataId);
-            if (exsistItem == null) {
-                exsistItem = new sDataAmount() { dataId = item.dataId };
-                items.Add(exsistItem);
+            var existingItem = items.FirstOrDefault(x => x.dataId == item.dataId);
+            if (existingItem == null) {
+                existingItem = new sDataAmount() { dataId = item.dataId };
+                items.Add(existingItem);
             }
-            exsistItem.amount += amount;
+            existingItem.amount += amount;
         }
     }
 }

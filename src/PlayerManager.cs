@@ -860,15 +860,15 @@ namespace BAT
 
 		public TimeSpan TimeToRefillLifeEnergy()
 		{
-			var cle = CurrentLifeEnergy;
-			var mle = MaxLifeEnergy;
+			var currentEnergy = CurrentLifeEnergy;
+			var maxEnergy = MaxLifeEnergy;
 			var now = CurrentLifeEnergyF;
 
-			if (cle < mle)
+			if (currentEnergy < maxEnergy)
 			{
 				// Missing energy times seconds per unit. Example: max 10, now 7.25, cost 300 s
 				// gives 825 s.
-				var timeToFullF = mle - now;
+				var timeToFullF = maxEnergy - now;
 				var seconds = Singleton<GameConstsManager>.Instance.LifeEnergySecondsCost;
 				var totalSeconds = timeToFullF * seconds;
 				return TimeSpan.FromSeconds(totalSeconds);
@@ -1065,11 +1065,11 @@ namespace BAT
 			_currentLevelExp = _nextLevelExp;
 			_nextLevelExp = Singleton<PlayerLevelsManager>.Instance.GetNextLevelExp(_currentLevel);
 
-			var mle = reward.maxLifeEnergy;
+			var newMaxLifeEnergy = reward.maxLifeEnergy;
 			// The energy maximum grows by the reward difference, and current energy rises by the
 			// same amount, so the gap to full stays the same.
-			var delta = mle - maxLifeEnergy;
-			maxLifeEnergy = mle;
+			var delta = newMaxLifeEnergy - maxLifeEnergy;
+			maxLifeEnergy = newMaxLifeEnergy;
 			sData.lifeEnergy.currentLifeEnergy += delta;
 
 			var amount = reward.equipSlots;
@@ -1516,19 +1516,19 @@ namespace BAT
 		/// </summary>
 		public void SubtractCurrencyAmount(List<CurrencyAmount> currencyAmounts, string itemId, string itemType)
 		{
-			foreach (var cA in currencyAmounts)
+			foreach (var currencyAmount in currencyAmounts)
 			{
-				if (cA.amount <= 0 || string.IsNullOrEmpty(cA.currencyId))
+				if (currencyAmount.amount <= 0 || string.IsNullOrEmpty(currencyAmount.currencyId))
 				{
 					continue;
 				}
 
-				var item = sData.currenciesBalance.FirstOrDefault(x => x.currencyId == cA.currencyId);
+				var item = sData.currenciesBalance.FirstOrDefault(x => x.currencyId == currencyAmount.currencyId);
 
-				item.amount -= cA.amount;
+				item.amount -= currencyAmount.amount;
 				item.amount = Mathf.Clamp(item.amount, 0, Int32.MaxValue);
 
-				AnalyticsWrapper.SubtractResourceEvent(cA.currencyId, cA.amount, itemId, itemType);
+				AnalyticsWrapper.SubtractResourceEvent(currencyAmount.currencyId, currencyAmount.amount, itemId, itemType);
 				OnBalanceChanged(item);
 			}
 
@@ -1537,14 +1537,14 @@ namespace BAT
 
 		#endregion
 
-		protected virtual void OnConsAmountChanged(sConsSlot obj)
+		protected virtual void OnConsAmountChanged(sConsSlot slot)
 		{
-			ConsAmountChanged?.Invoke(ConsInventory, obj);
+			ConsAmountChanged?.Invoke(ConsInventory, slot);
 		}
 
-		protected virtual void OnConsSlotAdded(sConsSlot obj)
+		protected virtual void OnConsSlotAdded(sConsSlot slot)
 		{
-			ConsSlotAdded?.Invoke(ConsInventory, obj);
+			ConsSlotAdded?.Invoke(ConsInventory, slot);
 		}
 
 		protected virtual void OnEquipAmountChanged(Equipment equipment)
@@ -1562,9 +1562,9 @@ namespace BAT
 			ConsumableSubtructed?.Invoke(itemId, amount);
 		}
 
-		protected virtual void OnBoosterOpened(BoosterConfigManager.Booster obj)
+		protected virtual void OnBoosterOpened(BoosterConfigManager.Booster booster)
 		{
-			BoosterOpened?.Invoke(obj);
+			BoosterOpened?.Invoke(booster);
 		}
 	}
 }

@@ -148,9 +148,9 @@ namespace BAT.Challenges
                     }
                     // Each recharged quest is removed once picked, so no quest is added twice in
                     // one refill.
-                    sPlayedQuest rCh = rechargedQuestList.Random();
-                    rechargedQuestList.Remove(rCh);
-                    sDailyQuest quest = sData.quests.FirstOrDefault(x => x.dataId == rCh.dataId);
+                    sPlayedQuest rechargedQuest = rechargedQuestList.Random();
+                    rechargedQuestList.Remove(rechargedQuest);
+                    sDailyQuest quest = sData.quests.FirstOrDefault(x => x.dataId == rechargedQuest.dataId);
                     var pq = GetPlayerQuestData(quest);
                     questsData.currentQuests.Add(pq);
                 }
@@ -229,13 +229,13 @@ namespace BAT.Challenges
         {
             while (true)
             {
-                DateTime currentT = BackendManager.Instance.CurrentServerTime;
-				if (currentT >= nextDay)
+                DateTime currentTime = BackendManager.Instance.CurrentServerTime;
+				if (currentTime >= nextDay)
 				{
 					sPlayerQuests questData = PlayerManager.Instance.DailyQuestsData;
 					nextDay = BackendManager.Instance.NextServerDay;
 					OnNewDay(questData);
-					DailyQuests = InitQuests(questData, currentT);
+					DailyQuests = InitQuests(questData, currentTime);
 					OnQuestsChanged();
 				}
 

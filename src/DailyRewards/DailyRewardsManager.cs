@@ -96,8 +96,8 @@ namespace BAT.DailyRewards
             }
             // еси сутки отслеживать не пропускал // время регистрации
             DateTime firstDay = BackendManager.Instance.GetDateTime(_playerData.firstDay);
-            DateTime Day = new DateTime(firstDay.Year, firstDay.Month, firstDay.Day, 0, 0, 0, DateTimeKind.Utc);
-            int day = (currentDate - Day).Days;
+            DateTime firstDayStart = new DateTime(firstDay.Year, firstDay.Month, firstDay.Day, 0, 0, 0, DateTimeKind.Utc);
+            int day = (currentDate - firstDayStart).Days;
             // с даты регистрации дейлика до сеодняшнего дня
 
             return day;
