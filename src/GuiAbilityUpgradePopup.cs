@@ -141,29 +141,29 @@ namespace BAT
         {
             List<sMagicEffect> upgradeEffects = new List<sMagicEffect>();
 
-            SkillUpgrade _skill = _guiAbilityUpgradeButton.Upgrade;
+            SkillUpgrade skill = _guiAbilityUpgradeButton.Upgrade;
 
-            int level = _skill.Level;
+            int level = skill.Level;
 
             // Level 0 means not yet learned, so level 1's effects are shown as a preview.
             if (level == 0)
                 level++;
 
-            sMagicUpgrade upgrade = _skill.GetLevelUpgrade(level);
+            sMagicUpgrade upgrade = skill.GetLevelUpgrade(level);
 
-            sMagicItem _skillMagic = new sMagicItem();
-            _skillMagic.AddMagicParts(upgrade.directUpgrades);
+            sMagicItem skillMagic = new sMagicItem();
+            skillMagic.AddMagicParts(upgrade.directUpgrades);
 
             int guiSkillEffectIndex = 0;
 
             // FirstOrDefault gives null when no TargetIcon matches PriorityTarget, and .Sprite
             // then throws, so Icons needs an entry for every target.
-            Target.sprite = Icons.FirstOrDefault(x => x.Target == _skillMagic.PriorityTarget).Sprite;
+            Target.sprite = Icons.FirstOrDefault(x => x.Target == skillMagic.PriorityTarget).Sprite;
 		
-			if (_skillMagic.PriorityPart is sBuff)
+			if (skillMagic.PriorityPart is sBuff)
 			{
-				sBuff pb = (sBuff)_skillMagic.PriorityPart;
-				Duration.text = pb.durationTurns.ToString();
+				sBuff priorityBuff = (sBuff)skillMagic.PriorityPart;
+				Duration.text = priorityBuff.durationTurns.ToString();
 			}
 			else
 			{
@@ -171,13 +171,13 @@ namespace BAT
 				Duration.text = "1";
             }
 			
-            if (_skillMagic.Revivals.Count != 0)
+            if (skillMagic.Revivals.Count != 0)
             {
                 float revival = 0;
 
-                foreach (sRevival pr in _skillMagic.Revivals)
+                foreach (sRevival revivalPart in skillMagic.Revivals)
                 {
-                    revival += pr.healthPercent;
+                    revival += revivalPart.healthPercent;
                 }
 
                 GuiSkillEffect guiSkillEffect = _guiEffects.GetItem(_guiEffectPrefab, guiSkillEffectIndex);
@@ -186,13 +186,13 @@ namespace BAT
                 guiSkillEffectIndex++;
             }
 
-            if (_skillMagic.SpellDamages.Count != 0)
+            if (skillMagic.SpellDamages.Count != 0)
             {
                 // Damage modifiers are multipliers, and their excess over 1 is added up. For
                 // example, 1.2 and 1.3 give 1 + 0.2 + 0.3 = 1.5.
                 float dmg = 1;
 
-                foreach (sSpellDamage parts in _skillMagic.SpellDamages)
+                foreach (sSpellDamage parts in skillMagic.SpellDamages)
                 {
                     dmg +=  parts.damageModifier - 1;
                 }
@@ -203,11 +203,11 @@ namespace BAT
                 guiSkillEffectIndex++;
             }
 			
-			if (_skillMagic.DamageBuffs.Count != 0)
+			if (skillMagic.DamageBuffs.Count != 0)
 			{
 				float dmg = 1;
 
-                foreach (sDamageBuff parts in _skillMagic.DamageBuffs)
+                foreach (sDamageBuff parts in skillMagic.DamageBuffs)
 				{
                     // Zero modifiers are skipped so they cannot make the product 0; the rest are
                     // multiplied. For example, 1.2 × 1.5 = 1.8.
@@ -223,11 +223,11 @@ namespace BAT
 				guiSkillEffectIndex++;
 			}
 			
-			if (_skillMagic.DefenseBuffs.Count != 0)
+			if (skillMagic.DefenseBuffs.Count != 0)
 			{
 				sDefenseBuff defence = new sDefenseBuff();
 
-				foreach (sDefenseBuff dbuff in _skillMagic.DefenseBuffs)
+				foreach (sDefenseBuff dbuff in skillMagic.DefenseBuffs)
 				{
 					defence.defensePoints += dbuff.defensePoints;
 					defence.dodgeChance += dbuff.dodgeChance;
@@ -261,11 +261,11 @@ namespace BAT
 				}
 			}
 
-			if (_skillMagic.CriticalBuffs.Count != 0)
+			if (skillMagic.CriticalBuffs.Count != 0)
 			{
 				sCritical crit = new sCritical();
 
-				foreach (sCriticalBuff cbuff in _skillMagic.CriticalBuffs)
+				foreach (sCriticalBuff cbuff in skillMagic.CriticalBuffs)
 				{
 					crit.critHitChance += cbuff.critHitChance;
 					crit.critHitDamage += cbuff.critHitDamage;
@@ -288,11 +288,11 @@ namespace BAT
 				}
 			}
 
-			if (_skillMagic.AttackBuffs.Count != 0)
+			if (skillMagic.AttackBuffs.Count != 0)
 			{
 				sAttackBuff abuff = new sAttackBuff();
 
-				foreach (sAttackBuff buff in _skillMagic.AttackBuffs)
+				foreach (sAttackBuff buff in skillMagic.AttackBuffs)
 				{
 					abuff.accuracy += buff.accuracy;
 					abuff.stunChance += buff.stunChance;
@@ -315,11 +315,11 @@ namespace BAT
 				}
             }
 
-			if (_skillMagic.HealthBuffs.Count != 0)
+			if (skillMagic.HealthBuffs.Count != 0)
 			{
 				sHealthBuff hbuff = new sHealthBuff();
 
-				foreach (sHealthBuff buff in _skillMagic.HealthBuffs)
+				foreach (sHealthBuff buff in skillMagic.HealthBuffs)
 				{
 					hbuff.healthMax += buff.healthMax;
 					hbuff.healingCoeff += buff.healingCoeff;
@@ -342,13 +342,13 @@ namespace BAT
 				}
 			}
 			
-			if (_skillMagic.InitiativeBuffs.Count != 0)
+			if (skillMagic.InitiativeBuffs.Count != 0)
 			{
 				int pts = 0;
 
-				foreach (sInitiativeBuff pi in _skillMagic.InitiativeBuffs)
+				foreach (sInitiativeBuff initiativeBuff in skillMagic.InitiativeBuffs)
 				{
-					pts += pi.initiativePoints;
+					pts += initiativeBuff.initiativePoints;
 				}
 
 				if (pts != 0)
@@ -360,24 +360,24 @@ namespace BAT
 				}
 			}
 			
-			if (_skillMagic.StatusEffects.Count != 0)
+			if (skillMagic.StatusEffects.Count != 0)
 			{
 				List<string> effects = new List<string>(); 
 
-				foreach (sStatusEffect pbs in _skillMagic.StatusEffects)
+				foreach (sStatusEffect statusEffect in skillMagic.StatusEffects)
 				{
 					// Status effects with the same name are shown only once, in the order they
 					// first appear.
-					if (!effects.Contains(pbs.effectName))
+					if (!effects.Contains(statusEffect.effectName))
 					{
-						effects.Add(pbs.effectName);
+						effects.Add(statusEffect.effectName);
 					}
 				}
 
-				foreach (string pbs in effects)
+				foreach (string effectName in effects)
 				{
 					GuiSkillEffect guiSkillEffect = _guiEffects.GetItem(_guiEffectPrefab, guiSkillEffectIndex);
-					guiSkillEffect.Title.text = Singleton<LocalizationManager>.Instance.GetTranslation(pbs);
+					guiSkillEffect.Title.text = Singleton<LocalizationManager>.Instance.GetTranslation(effectName);
 					// Status rows show only a title, so the value is cleared in case the reused
 					// row held old text.
 					guiSkillEffect.Value.text = string.Empty;
@@ -385,13 +385,13 @@ namespace BAT
 				}
 			}
 			
-			if (_skillMagic.Criticals.Count != 0)
+			if (skillMagic.Criticals.Count != 0)
 			{
 				sCritical crit = new sCritical();
 
-				foreach (sCritical pc in _skillMagic.Criticals)
+				foreach (sCritical critical in skillMagic.Criticals)
 				{
-					crit += pc;
+					crit += critical;
 				}
 
 				if (crit.critHitChance != 0)
@@ -411,13 +411,13 @@ namespace BAT
 				}
 			}
 
-			if (_skillMagic.AttackMods.Count != 0)
+			if (skillMagic.AttackMods.Count != 0)
 			{
 				sAttackMod attackmod = new sAttackMod();
 
-				foreach (sAttackMod am in _skillMagic.AttackMods)
+				foreach (sAttackMod mod in skillMagic.AttackMods)
 				{
-					attackmod += am;
+					attackmod += mod;
 				}
 
 				if (attackmod.accuracy != 0)

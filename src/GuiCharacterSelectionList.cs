@@ -74,10 +74,10 @@ namespace BAT
 		}
 
 		/// <summary>
-		/// currentCharact is matched by dataId; if none matches, currentIndex keeps its old value,
+		/// currentCharacterId is matched by dataId; if none matches, currentIndex keeps its old value,
 		/// which UpdateView wraps into range.
 		/// </summary>
-		public void Init(List<sCharacter> characters, string currentCharact, System.Action<int> updateViewCallback)
+		public void Init(List<sCharacter> characters, string currentCharacterId, System.Action<int> updateViewCallback)
 		{
 			updateView = updateViewCallback;
 
@@ -92,7 +92,7 @@ namespace BAT
 
                 charactersData.Add(data);
 
-                if (data.character.dataId == currentCharact)
+                if (data.character.dataId == currentCharacterId)
 				{
 					currentIndex = i;
 				}

@@ -50,19 +50,19 @@ namespace BAT
         /// The game is paused before the panel opens, and an unknown log type throws with the pause
         /// still set.
         /// </summary>
-        public void Show(BattleCharacter bCharact)
+        public void Show(BattleCharacter character)
         {
             Singleton<TimeManager>.Instance.SetPause();
 
             switch (GameLogger.CharLogType)
             {
                 case TypeOfLog.Dalmevan:
-                    PreviousState.text = bCharact.PreviousCharacterState.ToString();
-                    CurrentState.text = bCharact.CurrentCharacterState.ToString();
+                    PreviousState.text = character.PreviousCharacterState.ToString();
+                    CurrentState.text = character.CurrentCharacterState.ToString();
                     PopupRoot.gameObject.SetActive(true);
                     break;
                 case TypeOfLog.Landenia:
-                    AlternativeState.text = bCharact.CurrentCharacterState.ToAlternativeString();
+                    AlternativeState.text = character.CurrentCharacterState.ToAlternativeString();
                     AlternativeRoot.gameObject.SetActive(true);
                     break;
                 default:

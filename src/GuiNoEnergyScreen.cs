@@ -122,8 +122,8 @@ public class GuiNoEnergyScreen : GuiScreen<GuiNoEnergyScreen>
 		if (Singleton<LocalNotificationsManager>.Instance.State == LocalNotificationsState.not_initialized || Singleton<LocalNotificationsManager>.Instance.State == LocalNotificationsState.canceled1)
 		{
 			string translation = Singleton<LocalizationManager>.Instance.GetTranslation("enableLocalNotificationTitle");
-			string translation2 = Singleton<LocalizationManager>.Instance.GetTranslation("enableLocalNotificationMessage");
-			Singleton<GuiConfirmPopup>.Instance.Show(translation, translation2, null, OnLocalPNConfirm);
+			string message = Singleton<LocalizationManager>.Instance.GetTranslation("enableLocalNotificationMessage");
+			Singleton<GuiConfirmPopup>.Instance.Show(translation, message, null, OnLocalPNConfirm);
 		}
 	}
 

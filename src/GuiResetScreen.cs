@@ -36,8 +36,8 @@ namespace BAT
 		void OnBack()
 		{
 			TimeManager.Instance.ResetPause();
-			var can = GetComponent<Canvas>();
-			can.enabled = false;
+			var canvas = GetComponent<Canvas>();
+			canvas.enabled = false;
 		}
 
 		void OnResetClick()
@@ -54,8 +54,8 @@ namespace BAT
 
 		public void Show()
 		{
-			var can = GetComponent<Canvas>();
-			can.enabled = true;
+			var canvas = GetComponent<Canvas>();
+			canvas.enabled = true;
 			TimeManager.Instance.SetPause();
 		}
 	}

@@ -27,10 +27,10 @@ namespace BAT
 
             string equipId = item.ShopItem.dataId;
             int equipLevel = 1;
-            var findedEquip = PlayerManager.Instance.EquipmentInventory.Equipments.FirstOrDefault(x => x.DataId == equipId);
-            if (findedEquip != null)
+            var foundEquip = PlayerManager.Instance.EquipmentInventory.Equipments.FirstOrDefault(x => x.DataId == equipId);
+            if (foundEquip != null)
             {
-                equipLevel = findedEquip.Slot.level;
+                equipLevel = foundEquip.Slot.level;
             }
 
             var equip = ItemsManager.Instance.GetEquipment(equipId, equipLevel);
