@@ -26,7 +26,7 @@ namespace BAT
             Cached2.onValueChanged.AddListener(OnValueChanged);
         }
 
-        private void OnSceneLoading(string obj)
+        private void OnSceneLoading(string sceneName)
         {
             GameManager.Instance.StartSceneLoadingEH -= OnSceneLoading;
         }

@@ -25,7 +25,7 @@ namespace BAT
 
         }
 
-        void OnSceneLoading(string obj)
+        void OnSceneLoading(string sceneName)
         {
             Singleton<PlayerManager>.Instance.BalanceChangedEH -= OnBalanceChanged;
 

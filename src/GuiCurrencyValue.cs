@@ -25,7 +25,7 @@ namespace BAT
         /// Handlers are removed when a scene starts loading, so balance events stop reaching this
         /// label.
         /// </summary>
-        private void OnSceneLoading(string obj)
+        private void OnSceneLoading(string sceneName)
         {
             Singleton<PlayerManager>.Instance.BalanceChangedEH -= OnBalanceChanged;
             Singleton<GameManager>.Instance.StartSceneLoadingEH -= OnSceneLoading;

@@ -11,15 +11,15 @@ namespace BAT
 
         void Start()
         {
-            GameManager.Instance.InitedEH += Instance_InitedEH;
+            GameManager.Instance.InitedEH += OnGameInited;
         }
 
         /// <summary>
         /// Unsubscribes itself so the handler runs only once.
         /// </summary>
-        private void Instance_InitedEH()
+        private void OnGameInited()
         {
-            GameManager.Instance.InitedEH -= Instance_InitedEH;
+            GameManager.Instance.InitedEH -= OnGameInited;
             NoConnection.gameObject.SetActive(false);
         }
 

@@ -68,7 +68,7 @@ namespace BAT
             }
         }
 
-        private void OnSceneLoading(string obj)
+        private void OnSceneLoading(string sceneName)
         {
             GameManager.Instance.StartSceneLoadingEH -= OnSceneLoading;
             UnsubscribeEvents();

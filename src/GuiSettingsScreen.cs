@@ -105,7 +105,7 @@ namespace BAT
             fb.LoggedIn += OnLogin;
         }
 
-        private void OnLogin(FLoginResult obj)
+        private void OnLogin(FLoginResult result)
         {
             OnStateChanged();
         }

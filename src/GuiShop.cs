@@ -60,12 +60,12 @@ namespace BAT
                 item.OnItemClick = OnHardButtonClick;
             }
 
-            MetaShopManager.Instance.DataUpdated += MetaShopManager_Instance_DataUpdated;
+            MetaShopManager.Instance.DataUpdated += OnShopDataUpdated;
             GameManager.Instance.StartSceneLoadingEH += OnSceneLoading;
             PlayerManager.Instance.BalanceChangedEH += OnBalanceChanged;
         }
 
-        void OnBalanceChanged(IWallet arg1, Backend.CurrencyAmount arg2)
+        void OnBalanceChanged(IWallet wallet, Backend.CurrencyAmount currency)
         {
             if (!IsActive)
             {
@@ -78,9 +78,9 @@ namespace BAT
             }
         }
 
-        private void OnSceneLoading(string obj)
+        private void OnSceneLoading(string sceneName)
         {
-            MetaShopManager.Instance.DataUpdated -= MetaShopManager_Instance_DataUpdated;
+            MetaShopManager.Instance.DataUpdated -= OnShopDataUpdated;
             GameManager.Instance.StartSceneLoadingEH -= OnSceneLoading;
             PlayerManager.Instance.BalanceChangedEH -= OnBalanceChanged;
         }
@@ -118,7 +118,7 @@ namespace BAT
             TargetPage = TypeOfShopItem.equipment;
         }
 
-        void MetaShopManager_Instance_DataUpdated(sShop shopData)
+        void OnShopDataUpdated(sShop shopData)
         {
             if (!IsActive)
             {
