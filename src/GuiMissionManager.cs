@@ -28,7 +28,7 @@ namespace BAT
             GameManager.Instance.MissionFinished += OnMissionFinished;
             GuiRestZoneController.Instance.RestZoneFinished += OnRestZoneFinished;
             CombatManager.Instance.PlayerCharactersDead += OnPlayerCharactersDead;
-            PlayerManager.Instance.NewLevelReceived += PlayerManager_Instance_NewLevelReceived;
+            PlayerManager.Instance.NewLevelReceived += OnNewLevelReceived;
 
             OnInit();
         }
@@ -148,12 +148,12 @@ namespace BAT
             CurrentScreen = GuiReviveScreen.Instance;
         }
 
-        protected virtual void PlayerManager_Instance_NewLevelReceived(int obj)
+        protected virtual void OnNewLevelReceived(int level)
         {
             isNewLevel = true;
             // Unsubscribes after the first level-up, so isNewLevel is set once and stays true for
             // the rest of this manager's life.
-            PlayerManager.Instance.NewLevelReceived -= PlayerManager_Instance_NewLevelReceived;
+            PlayerManager.Instance.NewLevelReceived -= OnNewLevelReceived;
         }
 
         protected virtual void OnMissionFinished(bool isWin, sTotalReward reward)
@@ -192,7 +192,7 @@ namespace BAT
         /// </summary>
         public virtual void Uninit()
         {
-            PlayerManager.Instance.NewLevelReceived -= PlayerManager_Instance_NewLevelReceived;
+            PlayerManager.Instance.NewLevelReceived -= OnNewLevelReceived;
             GameManager.Instance.MissionFinished -= OnMissionFinished;
         }
 
