@@ -97,12 +97,12 @@ namespace BAT
             StartCoroutine(WaitFor(task, prefix, versions => callback(versions != null, versions ?? new List<S3ObjectVersion>())));
         }
 
-        public sVersionInfo GetVersionInfo(S3ObjectVersion obj)
+        public sVersionInfo GetVersionInfo(S3ObjectVersion objectVersion)
         {
             return new sVersionInfo
             {
-                key = Path.GetFileNameWithoutExtension(obj.Key),
-                version = obj.VersionId
+                key = Path.GetFileNameWithoutExtension(objectVersion.Key),
+                version = objectVersion.VersionId
             };
         }
 

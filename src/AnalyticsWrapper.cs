@@ -60,7 +60,7 @@ namespace BAT
         /// change events only report later changes. MainCharacter must be set by the time Inited is
         /// raised.
         /// </summary>
-        private void OnPlayerInited(PlayerManager obj)
+        private void OnPlayerInited(PlayerManager player)
         {
             OnCharacterChanged(PlayerManager.Instance.MainCharacter.dataId);
             OnNewLevel(PlayerManager.Instance.CurrentLevel);

@@ -162,9 +162,9 @@ namespace BAT
             OnInvitationSent();
         }
 
-        protected virtual void OnFreindsDataReceived(FUser[] obj)
+        protected virtual void OnFreindsDataReceived(FUser[] friends)
         {
-            FreindsDataReceived?.Invoke(obj);
+            FreindsDataReceived?.Invoke(friends);
         }
         
         protected virtual void OnLoggedIn(FLoginResult result)
@@ -175,9 +175,9 @@ namespace BAT
             LoggedIn?.Invoke(result);
         }
         
-        protected virtual void OnProfilePictureUrl(string obj)
+        protected virtual void OnProfilePictureUrl(string url)
         {
-            ProfilePictureUrl?.Invoke(obj);
+            ProfilePictureUrl?.Invoke(url);
         }
 
         protected virtual void OnLoggedOut()
@@ -185,9 +185,9 @@ namespace BAT
             LoggedOut?.Invoke();
         }
         
-        protected virtual void OnErrorMessage(string obj)
+        protected virtual void OnErrorMessage(string message)
         {
-            ErrorMessage?.Invoke(obj);
+            ErrorMessage?.Invoke(message);
         }
         
         protected virtual void OnInvitationSent()

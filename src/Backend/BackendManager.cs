@@ -126,10 +126,10 @@ namespace BAT.Backend
         public event Action<List<sFriendData>> FriendsDataEH;
         public event Action ConfigsLoadingErrorEH;
 
-        protected virtual void OnFriendsDataEH(List<sFriendData> obj)
+        protected virtual void OnFriendsDataEH(List<sFriendData> friends)
         {
             var handler = FriendsDataEH;
-            if (handler != null) handler(obj);
+            if (handler != null) handler(friends);
         }
 
         /// <summary>
@@ -872,18 +872,18 @@ namespace BAT.Backend
         /// <summary>
         /// Marks configs as loaded so a mode change does not restart the load.
         /// </summary>
-        protected virtual void OnConfigsLoaded(Dictionary<string, string> obj)
+        protected virtual void OnConfigsLoaded(Dictionary<string, string> configs)
         {
             _state = ConfigsState.Loaded;
 
             var handler = ConfigsLoaded;
-            if (handler != null) handler(obj);
+            if (handler != null) handler(configs);
         }
 
-        protected virtual void OnCalalogEH(List<CatalogItem> obj)
+        protected virtual void OnCalalogEH(List<CatalogItem> catalog)
         {
             Action<List<CatalogItem>> handler = CalalogEH;
-            if (handler != null) handler(obj);
+            if (handler != null) handler(catalog);
         }
 
         protected virtual void OnLoginEH()

@@ -112,10 +112,10 @@ namespace BAT.Backend
             if (handler != null) handler();
         }
 
-        protected virtual void OnServerTimeEh(DateTime obj)
+        protected virtual void OnServerTimeEh(DateTime serverTime)
         {
             var handler = ServerTimeEH;
-            if (handler != null) handler(obj);
+            if (handler != null) handler(serverTime);
         }
 
         protected virtual void OnAccountLinkingEh()
@@ -130,10 +130,10 @@ namespace BAT.Backend
             if (handler != null) handler();
         }
 
-        protected virtual void OnFriendsDataEh(List<sFriendData> obj)
+        protected virtual void OnFriendsDataEh(List<sFriendData> friends)
         {
             Action<List<sFriendData>> handler = FriendsDataEH;
-            if (handler != null) handler(obj);
+            if (handler != null) handler(friends);
         }
     }
 }

@@ -114,40 +114,40 @@ namespace BAT.Backend
             // Title data is requested only when the client is not yet logged in, so a second
             // login, such as switching login service, keeps the title data from the first payload
             // out of the new result.
-            GetPlayerCombinedInfoRequestParams parmas = GetCombinedParameters(!PlayFabClientAPI.IsClientLoggedIn());
+            GetPlayerCombinedInfoRequestParams infoRequestParams = GetCombinedParameters(!PlayFabClientAPI.IsClientLoggedIn());
             switch (loginType)
             {
                 case TypeOfAccount.GoolgeAccount:
                     PlayFabClientAPI.LoginWithGoogleAccount(
-                        new LoginWithGoogleAccountRequest {ServerAuthCode = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithGoogleAccountRequest {ServerAuthCode = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 case TypeOfAccount.Facebook:
                     PlayFabClientAPI.LoginWithFacebook(
-                        new LoginWithFacebookRequest {AccessToken = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithFacebookRequest {AccessToken = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 case TypeOfAccount.Steam:
                     PlayFabClientAPI.LoginWithSteam(
-                        new LoginWithSteamRequest {SteamTicket = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithSteamRequest {SteamTicket = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 case TypeOfAccount.GameCenter:
                     PlayFabClientAPI.LoginWithGameCenter(
-                        new LoginWithGameCenterRequest {PlayerId = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithGameCenterRequest {PlayerId = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 case TypeOfAccount.PlayFab:
                     PlayFabClientAPI.LoginWithPlayFab(
-                        new LoginWithPlayFabRequest {Username = tokenOrId, Password = parameter, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithPlayFabRequest {Username = tokenOrId, Password = parameter, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 case TypeOfAccount.Twitch:
                     PlayFabClientAPI.LoginWithTwitch(
-                        new LoginWithTwitchRequest {AccessToken = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithTwitchRequest {AccessToken = tokenOrId, CreateAccount = createAccount, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 case TypeOfAccount.Email:
                     PlayFabClientAPI.LoginWithEmailAddress(
-                        new LoginWithEmailAddressRequest {Email = tokenOrId, Password = parameter, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithEmailAddressRequest {Email = tokenOrId, Password = parameter, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 case TypeOfAccount.Kongregate:
                     PlayFabClientAPI.LoginWithKongregate(
-                        new LoginWithKongregateRequest {KongregateId = tokenOrId, AuthTicket = parameter, CreateAccount = createAccount, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        new LoginWithKongregateRequest {KongregateId = tokenOrId, AuthTicket = parameter, CreateAccount = createAccount, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     break;
                 // Any other account type falls back to a device login chosen by platform, with
                 // tokenOrId used as the device or custom id.
@@ -155,15 +155,15 @@ namespace BAT.Backend
                     if (Application.platform == RuntimePlatform.Android)
                     {
                         PlayFabClientAPI.LoginWithAndroidDeviceID(
-                            new LoginWithAndroidDeviceIDRequest {AndroidDeviceId = tokenOrId, CreateAccount = true, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                            new LoginWithAndroidDeviceIDRequest {AndroidDeviceId = tokenOrId, CreateAccount = true, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     }
                     else if (Application.platform == RuntimePlatform.IPhonePlayer)
                     {
-                        PlayFabClientAPI.LoginWithIOSDeviceID(new LoginWithIOSDeviceIDRequest {DeviceId = tokenOrId, CreateAccount = true, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        PlayFabClientAPI.LoginWithIOSDeviceID(new LoginWithIOSDeviceIDRequest {DeviceId = tokenOrId, CreateAccount = true, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     }
                     else
                     {
-                        PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest {CustomId = tokenOrId, CreateAccount = true, InfoRequestParameters = parmas, TitleId = titleId}, OnLogin, OnLoginError);
+                        PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest {CustomId = tokenOrId, CreateAccount = true, InfoRequestParameters = infoRequestParams, TitleId = titleId}, OnLogin, OnLoginError);
                     }
                     break;
             }
