@@ -58,9 +58,9 @@ namespace SimulationUpdate
 
         protected void Add(Invoke invoke)
         {
-            UpdateItem ui = gameObject.AddComponent<UpdateItem>();
-            ui.Create(invoke);
-            invokes.Add(invoke, ui);
+            UpdateItem updateItem = gameObject.AddComponent<UpdateItem>();
+            updateItem.Create(invoke);
+            invokes.Add(invoke, updateItem);
         }
 
         public void ChangeTimeStamp(Invoke invoke, DateTime stamp)
@@ -85,9 +85,9 @@ namespace SimulationUpdate
         {
             invokesToUpdate.Clear();
 
-            foreach (var ui in invokes)
+            foreach (var entry in invokes)
             {
-                Destroy(ui.Value);
+                Destroy(entry.Value);
             }
             invokes.Clear();
             // Cleared so the next Instance access finds or creates an updater again.

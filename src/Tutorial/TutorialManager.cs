@@ -614,18 +614,18 @@ namespace BAT.Tutorial
 					return CombatManager.Instance.Turn.ToString() == condition.value;
 				case TypeOfTutCondition.missionModuleId:
 					if (GameManager.Instance.Mission == null) return false;
-					var currentModule1 = GameManager.Instance.Mission.CurrentModule;
-					if (currentModule1 == null) return false;
-                    return currentModule1.ModuleInfo.moduleId == condition.value;
+					var moduleForId = GameManager.Instance.Mission.CurrentModule;
+					if (moduleForId == null) return false;
+                    return moduleForId.ModuleInfo.moduleId == condition.value;
 				case TypeOfTutCondition.missionModuleType:
 					if (GameManager.Instance.Mission == null) return false;
-					var currentModule2 = GameManager.Instance.Mission.CurrentModule;
-					if (currentModule2 == null) return false;
-					return currentModule2.ModuleInfo.moduleType == condition.value;
+					var moduleForType = GameManager.Instance.Mission.CurrentModule;
+					if (moduleForType == null) return false;
+					return moduleForType.ModuleInfo.moduleType == condition.value;
 				case TypeOfTutCondition.activeCharacter:
 					if (GameManager.Instance.Mission == null) return false;
-					var currentModul3 = GameManager.Instance.Mission.CurrentModule;
-					if (currentModul3 == null) return false;
+					var moduleForCharacter = GameManager.Instance.Mission.CurrentModule;
+					if (moduleForCharacter == null) return false;
 					if (CombatManager.Instance.State != TypeOfActionState.Thinking || CombatManager.Instance.CurrentCharacter == null) return false;
 					return CombatManager.Instance.CurrentCharacter.DataId == condition.value;
 				case TypeOfTutCondition.mission:
@@ -633,19 +633,19 @@ namespace BAT.Tutorial
 					if (mission == null) return false;
 					return mission.State == TypeOfPartState.finished;
 				case TypeOfTutCondition.missionState:
-					Mission mission2 = GameManager.Instance.Mission;
-					if (mission2 == null) return false;
-					return mission2.State.ToString() == condition.value;
+					Mission missionForState = GameManager.Instance.Mission;
+					if (missionForState == null) return false;
+					return missionForState.State.ToString() == condition.value;
 				case TypeOfTutCondition.finishedModuleType:
 					if (GameManager.Instance.Mission == null) return false;
-					var currModule = GameManager.Instance.Mission.CurrentModule;
-					if (currModule == null || currModule.State != TypeOfPartState.finished) return false;
-					return currModule.ModuleInfo.moduleType == condition.value;
+					var moduleForFinishedType = GameManager.Instance.Mission.CurrentModule;
+					if (moduleForFinishedType == null || moduleForFinishedType.State != TypeOfPartState.finished) return false;
+					return moduleForFinishedType.ModuleInfo.moduleType == condition.value;
 				case TypeOfTutCondition.finishedModuleId:
 					if (GameManager.Instance.Mission == null) return false;
-					var curModule = GameManager.Instance.Mission.CurrentModule;
-					if (curModule == null || curModule.State != TypeOfPartState.finished) return false;
-					return curModule.ModuleInfo.moduleId == condition.value;
+					var moduleForFinishedId = GameManager.Instance.Mission.CurrentModule;
+					if (moduleForFinishedId == null || moduleForFinishedId.State != TypeOfPartState.finished) return false;
+					return moduleForFinishedId.ModuleInfo.moduleId == condition.value;
 				case TypeOfTutCondition.guiScreen:
 				    switch (condition.value)
 				    {
