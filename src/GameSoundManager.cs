@@ -67,18 +67,18 @@ namespace BAT
             base.Awake();
             // Subscribed in Awake, so scene loads and player init are only seen after this
             // singleton exists.
-            Singleton<GameManager>.Instance.SceneLoadedEH += GameManager_Instance_SceneLoadedEH;
-            Singleton<PlayerManager>.Instance.Inited += PlayerManager_Instance_Inited;
+            Singleton<GameManager>.Instance.SceneLoadedEH += OnSceneLoaded;
+            Singleton<PlayerManager>.Instance.Inited += OnPlayerInited;
         }
 
-        private void PlayerManager_Instance_Inited(PlayerManager obj)
+        private void OnPlayerInited(PlayerManager player)
         {
             // Both settings default to true when the player has never saved them.
             Singleton<SoundManager>.Instance.IsSoundsEnabled = Singleton<PlayerManager>.Instance.GetSetting<bool>("IsSound",true);
             Singleton<SoundManager>.Instance.IsMusicEnabled = Singleton<PlayerManager>.Instance.GetSetting<bool>("IsMusic", true);
         }
 
-        private void GameManager_Instance_SceneLoadedEH(string sceneName)
+        private void OnSceneLoaded(string sceneName)
         {
             // Scenes without a SoundResources object keep the clip lists from the previous scene.
             soundResources = FindObjectOfType<SoundResources>();

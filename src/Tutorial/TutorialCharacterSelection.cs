@@ -36,7 +36,7 @@ namespace BAT.Tutorial {
             base.OnFinishButton();
         }
 
-        void OnSelectedChanged(sCharacter obj)
+        void OnSelectedChanged(sCharacter character)
         {
             // The first change event is skipped. The second counts as the player's own pick; the
             // handler then unsubscribes and hides the mark and the blocker.

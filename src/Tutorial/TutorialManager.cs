@@ -101,7 +101,7 @@ namespace BAT.Tutorial
 			return sNumber.number;
 		}
 
-		private void OnStepStateChanged(TypeOfTutStepState obj)
+		private void OnStepStateChanged(TypeOfTutStepState state)
 		{
 			if (StepStateChanged != null) StepStateChanged(currentStep);
 		}
@@ -197,7 +197,7 @@ namespace BAT.Tutorial
 
 		private bool isMissionSubscribed;
 
-		private void OnSceneLoading(string obj)
+		private void OnSceneLoading(string sceneName)
 		{
 			// The flag keeps a scene change that was not preceded by a mission scene from
 			// unsubscribing handlers that were never added.
@@ -208,7 +208,7 @@ namespace BAT.Tutorial
 				CombatManager.Instance.CurrentChanged -= OnCurrentBattleCharacterChanged;
 				CombatManager.Instance.StateChanged -= OnCombatManagerStateChanged;
 				Mission.Instance.ModuleChanged -= OnMissionModuleChanged;
-				Mission.Instance.ModuleStateChanged -= Mission_Instance_ModuleStateChanged;
+				Mission.Instance.ModuleStateChanged -= OnMissionModuleStateChanged;
 				GuiMissionManager.Instance.CurrentScreenChangedEH -= OnCurrentScreenChanged;
 			}
 		}
@@ -224,7 +224,7 @@ namespace BAT.Tutorial
 				CombatManager.Instance.CurrentChanged += OnCurrentBattleCharacterChanged;
 				CombatManager.Instance.StateChanged += OnCombatManagerStateChanged;
 				Mission.Instance.ModuleChanged += OnMissionModuleChanged;
-				Mission.Instance.ModuleStateChanged += Mission_Instance_ModuleStateChanged;
+				Mission.Instance.ModuleStateChanged += OnMissionModuleStateChanged;
 				GuiMissionManager.Instance.CurrentScreenChangedEH += OnCurrentScreenChanged;
 			}
 		}
@@ -234,20 +234,20 @@ namespace BAT.Tutorial
 			CheckConditions();
 		}
 
-		private void Mission_Instance_ModuleStateChanged(Mission sender, EncounterPart args)
+		private void OnMissionModuleStateChanged(Mission sender, EncounterPart module)
 		{
-			if (args.State == TypeOfPartState.finished)
+			if (module.State == TypeOfPartState.finished)
 			{
 				CheckConditions();
 			}
 		}
 
-		private void OnMissionModuleChanged(Mission arg1, EncounterPart arg2)
+		private void OnMissionModuleChanged(Mission mission, EncounterPart module)
 		{
 			CheckConditions();
 		}
 
-		private void OnCombatManagerStateChanged(BattleCharacter arg1, TypeOfActionState arg2)
+		private void OnCombatManagerStateChanged(BattleCharacter character, TypeOfActionState state)
 		{
 			CheckConditions();
 		}
@@ -257,7 +257,7 @@ namespace BAT.Tutorial
 			CheckConditions();
 		}
 
-		private void OnTurnChanged(int obj)
+		private void OnTurnChanged(int turn)
 		{
 			CheckConditions();
 		}

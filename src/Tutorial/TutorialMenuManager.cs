@@ -43,7 +43,7 @@ namespace BAT.Tutorial
 			}
 		}
 
-		private void OnSceneLoading(string obj)
+		private void OnSceneLoading(string sceneName)
 		{
 			// Handlers are released on scene change because this object belongs to the current
 			// scene.

@@ -110,7 +110,7 @@ namespace BAT.Tutorial
             }
         }
 
-        private void OnSceneLoading(string obj)
+        private void OnSceneLoading(string sceneName)
         {
             if (_isHardTutorial)
             {
