@@ -10,7 +10,7 @@ namespace BAT{
         /// </summary>
         void Start()
         {
-            var c = GetComponent<Camera>();
+            var camera = GetComponent<Camera>();
 
             // Using the long side over the short side makes portrait and landscape give the same
             // ratio.
@@ -23,7 +23,7 @@ namespace BAT{
 
             // Scales the size by reference ratio over screen ratio: at 1334x750 (1.779) on
             // 2436x1125 (2.165), rel is about 1.217 and size shrinks to about 0.82x.
-            c.orthographicSize /= rel;
+            camera.orthographicSize /= rel;
         }
     }
 }

@@ -1102,13 +1102,13 @@ namespace BAT
                                 data.modules.Insert(i, module);
                                 ++i;
                                 ++count;
-                                var module2 = new sModuleInfo
+                                var playerInModule = new sModuleInfo
                                 {
                                     moduleType = TypeOfMissionModule.playerIn.ToString()
                                 };
                                 // playerOut goes before the location change and playerIn after it;
                                 // the second ++i moves past the inserted playerIn.
-                                data.modules.Insert(i + 1, module2);
+                                data.modules.Insert(i + 1, playerInModule);
                                 ++i;
                                 ++count;
                             }
