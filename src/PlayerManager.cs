@@ -164,10 +164,10 @@ namespace BAT
 				// Stored energy plus one unit per LifeEnergySecondsCost seconds since the last
 				// save, clamped to [0, maxLifeEnergy]. Example: stored 3.5, cost 300 s, 900 s
 				// elapsed gives 6.5, shown as 6 by CurrentLifeEnergy.
-				var e = sData.lifeEnergy.currentLifeEnergy + seconds / Singleton<GameConstsManager>.Instance.LifeEnergySecondsCost;
-				e = Mathf.Clamp(e, 0, maxLifeEnergy);
+				var energy = sData.lifeEnergy.currentLifeEnergy + seconds / Singleton<GameConstsManager>.Instance.LifeEnergySecondsCost;
+				energy = Mathf.Clamp(energy, 0, maxLifeEnergy);
 
-				return e;
+				return energy;
 			}
 		}
 

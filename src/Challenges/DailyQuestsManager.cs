@@ -350,9 +350,9 @@ namespace BAT.Challenges
                 quests.currentQuests.Add(pq);
 
                 DateTime currentTime = BackendManager.Instance.CurrentServerTime;
-                var q = InitializeQuest(pq, currentTime);
-                SubscribeQuest(q);
-                DailyQuests.Add(q);
+                var replacementQuest = InitializeQuest(pq, currentTime);
+                SubscribeQuest(replacementQuest);
+                DailyQuests.Add(replacementQuest);
             }
 
             // Raised even when no replacement was found, so the list shrinks by one in that case.
